@@ -1,0 +1,29 @@
+using UnityEngine;
+using DG.Tweening;
+
+public class HideGrass : MonoBehaviour {
+
+    private void OnTriggerEnter(Collider collision) {
+        if (collision.gameObject.layer == 9 ||
+            collision.gameObject.layer == 10
+            ) {
+            BasePlayer player = collision.transform.GetComponentInParent<BasePlayer>();
+            // Only AI players are hidden in grass.
+            if (player != null && player.isAi) {
+                player._selfProp.isHide = true;
+                TransformTools.Hide(player.transform);
+            }
+        }
+    }
+    
+    /// <summary>
+    /// There is no layer check on exit, so any collider on an AI player un-hides it.
+    /// </summary>
+    private void OnTriggerExit(Collider collision) {
+        BasePlayer player = collision.transform.GetComponentInParent<BasePlayer>();
+        if (player != null && player.isAi) {
+            TransformTools.Show(player.transform);
+            player._selfProp.isHide = false;
+        }
+    }
+}

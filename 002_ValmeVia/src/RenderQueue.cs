@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class RenderQueue : MonoBehaviour {
+    public int _renderQueue = 3000;
+    private Material[] _material;
+    /// <summary>
+    /// The queue is reapplied every frame, so runtime edits to it take effect.
+    /// </summary>
+    void Start () {
+        _material = GetComponentsInChildren<Material>();
+    }
+    void Update () {
+        foreach (Material material in _material) {
+           material.renderQueue = _renderQueue;
+        }
+    }
+}

@@ -1,0 +1,4 @@
+using ValmeVia.Framework.PropertySet;
+
+public class RewardView : BasePanel {
+}
