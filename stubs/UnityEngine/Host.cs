@@ -10,7 +10,7 @@ using System.Threading;
 
 namespace UnityEngine
 {
-    public static class Host
+    public static partial class Host
     {
         // Each frame advances the one clock by this fixed step.
         public static float frameTime = 1f / 30f;

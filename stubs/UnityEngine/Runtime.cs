@@ -54,7 +54,7 @@ namespace UnityEngine
     public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
     public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
-    public static class Application
+    public static partial class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
@@ -120,7 +120,7 @@ namespace UnityEngine
 
     public enum KeyCode { None = 0, Space = 32, A = 97, Escape = 27, Mouse0 = 323 }
 
-    public static class Input
+    public static partial class Input
     {
         internal static bool s_Mouse, s_PrevMouse, s_NextMouse;
         internal static Vector3 s_MousePosition;
