@@ -20,9 +20,9 @@ public class BaseInterface : MonoBehaviour {
 			if(objS == state)
 				return;
 			objS = state;
-			// On the first change objPreS is still STATE_NULL and is treated as STATE_COMINGOUT,
+			// On the first change objPreS is still NULL and is treated as STATE_COMINGOUT,
 			// so ExitComing runs before the first entry hook.
-			if(objPreS == ObjState.STATE_NULL){
+			if(objPreS == ObjState.NULL){
 				objPreS = ObjState.STATE_COMINGOUT;
 				_isState = true;
 			}

@@ -935,7 +935,7 @@ public class GameManager : MonoBehaviour
             //获取prop
             PlayerProperty prop = DataManager._playerPropertyList[PlayerRoleID];
 
-            UnityEngine.Object resourceTemp = ResourceManager.S.GetNewResources("gameObject_" + PlayerRoleID, prop.prefabPath);
+            UnityEngine.Object resourceTemp = (UnityEngine.Object)ResourceManager.S.GetNewResources("gameObject_" + PlayerRoleID, prop.prefabPath);
             Transform playerRole = ((GameObject)GameObject.Instantiate(resourceTemp)).transform;
             playerRole.gameObject.SetActive(false);
             playerRole.SetParent(isAI ? _aiRoot : _playerRoot);
@@ -1038,7 +1038,7 @@ public class GameManager : MonoBehaviour
                 //获取prop
                 PlayerProperty prop = DataManager._playerPropertyList[PlayerRoleID];
 
-                UnityEngine.Object resourceTemp = ResourceManager.S.GetNewResources("gameObject_" + PlayerRoleID, prop.prefabPath);
+                UnityEngine.Object resourceTemp = (UnityEngine.Object)ResourceManager.S.GetNewResources("gameObject_" + PlayerRoleID, prop.prefabPath);
                 Transform playerRole = ((GameObject)GameObject.Instantiate(resourceTemp)).transform;
                 playerRole.gameObject.SetActive(isActive);
                 playerRole.SetParent(isAI ? _aiRoot : _playerRoot);

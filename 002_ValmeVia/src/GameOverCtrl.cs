@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using DG.Tweening;
 using KnifeKeyProto;
-using DragonU3DSDK;
 using System.Collections.Generic;
 using KnifeCommonProto;
 using System.Collections;
@@ -13,9 +12,7 @@ using ValmeVia.Framework.EnumSet;
 using KnifeClientProto;
 using ValmeVia.Framework.PropertySet;
 using UnityEngine.UI;
-using NewBehaviour;
 using Debugger;
-using Dat.AudioPlayer;
 
 public class GameOverCtrl : MonoBehaviour {
 

@@ -2,7 +2,6 @@ using ValmeVia;
 using ValmeVia.Framework;
 using ValmeVia.Framework.PropertySet;
 using DG.Tweening;
-using Braleza.Core;
 using KnifeCommonProto;
 using System;
 using UnityEngine;

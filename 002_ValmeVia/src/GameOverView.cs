@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
-using Braleza.Core;
 using ValmeVia.Framework;
 using ValmeVia.Framework.PropertySet;
 using ValmeVia;

@@ -1,10 +1,8 @@
 using UnityEngine;
-using Facebook.Unity;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
 using System;
 using ValmeVia.Framework.EnumSet;
-using ValmeVia.UI;
 using ValmeVia.Framework;
 
 /// <summary>

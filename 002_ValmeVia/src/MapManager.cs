@@ -5,7 +5,6 @@ using DG.Tweening;
 using ValmeVia.Framework;
 using ValmeVia.Framework.PropertySet;
 using ValmeVia.Framework.EnumSet;
-using ValmeVia.Framework.Manager;
 
 public class MapManager : MonoBehaviour {
 

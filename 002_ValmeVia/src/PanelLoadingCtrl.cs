@@ -290,7 +290,7 @@ public class PanelLoadingCtrl : MonoBehaviour
         yield return new WaitForSeconds(0.1f);
         PlayerProperty prop = DataManager._playerPropertyList[playerID];
         // 角色个物体缓存
-        Object player = ResourceManager.S.GetNewResources("gameObject_" + playerID, prop.prefabPath);
+        Object player = (Object)ResourceManager.S.GetNewResources("gameObject_" + playerID, prop.prefabPath);
         yield return new WaitForSeconds(0.02f);
 
         GameManager.S.GetWeapon(prop.weaponId);

@@ -305,8 +305,8 @@ public class PanelMenuCtrl : MonoBehaviour
         int days = day == DayOfWeek.Sunday ? 1 : 8 - (int)day;
         DateTime weekDate = new DateTime(currDate.Year, currDate.Month, currDate.Day).AddDays(days);
         Debuger._i("endWeekTime " + weekDate);
-        uint date1 = RecordDatas.S.GetUintTime(nextDate);
-        uint date2 = RecordDatas.S.GetUintTime(weekDate);
+        uint date1 = (uint)RecordDatas.S.GetUintTime(nextDate);
+        uint date2 = (uint)RecordDatas.S.GetUintTime(weekDate);
 
         // Sends the end of today and end of this week as uint times.
         ProtoManager.Instance.SendHeartBeat(date1, date2);

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ValmeVia.Framework;
 using ValmeVia.Framework.EnumSet;
-using ValmeVia.Framework.Math;
-using ValmeVia.Framework.Util;
 using ValmeVia.Framework.PropertySet;
 using ValmeVia.Framework.Res;
 using UnityEngine;
@@ -236,7 +234,7 @@ public class PlayerBird : BasePlayer {
         //None --> attackStandby
         if (_selfProp.atkSwitch)
         {
-            if (objS == ObjState.STATE_STAND || objS == ObjState.STATE_NONE)
+            if (objS == ObjState.STATE_STAND || objS == ObjState.NULL)
             {
                 //扔飞镖
                 float time_standby = (UnityEngine.Random.Range(0, 4f)) / _selfProp.curLv;
@@ -1259,7 +1257,7 @@ public class PlayerBird : BasePlayer {
 		    PlayerProperty prop = DataManager._playerPropertyList[id];
 		
 		    //初始化prefab,  clear
-            UnityEngine.Object par = ResourceManager.S.GetNewResources("gameObject_" + id, prop.prefabPath);
+            UnityEngine.Object par = (UnityEngine.Object)ResourceManager.S.GetNewResources("gameObject_" + id, prop.prefabPath);
 
 		    //id唯一性奠定player、image id,
 		    PlayerBird tmePlayer = (Instantiate(par) as GameObject).GetComponent<PlayerBird>();
@@ -1342,7 +1340,7 @@ public class PlayerBird : BasePlayer {
 		    PlayerProperty prop = DataManager._playerPropertyList[id];
 		
 		    //初始化prefab,  clear
-            UnityEngine.Object par = ResourceManager.S.GetNewResources("gameObject_" + id, prop.prefabPath);
+            UnityEngine.Object par = (UnityEngine.Object)ResourceManager.S.GetNewResources("gameObject_" + id, prop.prefabPath);
 		    
 		    //id唯一性奠定player、image id,
 		    PlayerBird tmePlayer = (Instantiate(par) as GameObject).GetComponent<PlayerBird>();

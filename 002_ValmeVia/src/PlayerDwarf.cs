@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 using ValmeVia.Framework;
+using EnumSet = ValmeVia.Framework.EnumSet;
 using ValmeVia.Framework.Res;
 using ValmeVia.Framework.PropertySet;
 using System;
@@ -138,7 +139,7 @@ public class PlayerDwarf : BasePlayer {
             }
         }
         if (_selfProp.atkSwitch) {
-            if (objS == EnumSet.ObjState.STATE_STAND || objS == EnumSet.ObjState.STATE_WALLK) {
+            if (objS == EnumSet.ObjState.STATE_STAND || objS == EnumSet.ObjState.STATE_WALK) {
                 SetState(EnumSet.ObjState.STATE_AI_STANDBY);
                 // The delay shrinks as the level rises. For example, a roll of 3 gives 3 seconds
                 // at level 1 and 1 second at level 3. A curLv of zero would make the delay
@@ -573,7 +574,7 @@ public class PlayerDwarf : BasePlayer {
             for (int i = 0; i < len; i++) {
                 int id = groupIds[i];
                 PlayerProperty prop = DataManager._playerPropertyList[id];
-                UnityEngine.Object pre = ResourceManager.S.GetNewResources("gameObject_" + id, prop.prefabPath);
+                UnityEngine.Object pre = (UnityEngine.Object)ResourceManager.S.GetNewResources("gameObject_" + id, prop.prefabPath);
                 PlayerDwarf player = (UnityEngine.GameObject.Instantiate(pre) as GameObject).GetComponent<PlayerDwarf>();
                 Transform child = player.transform;
                 player.InitProperty(prop, parent._actionProp);
@@ -619,7 +620,7 @@ public class PlayerDwarf : BasePlayer {
             for (int i = 0; i < len; i++) {
                 int id = groupIds[i];
                 PlayerProperty prop = DataManager._playerPropertyList[id];
-                UnityEngine.Object pre = ResourceManager.S.GetNewResources("gameObject_" + id, prop.prefabPath);
+                UnityEngine.Object pre = (UnityEngine.Object)ResourceManager.S.GetNewResources("gameObject_" + id, prop.prefabPath);
                 PlayerDwarf player = (UnityEngine.GameObject.Instantiate(pre) as GameObject).GetComponent<PlayerDwarf>();
                 Transform child = player.transform;
                 player.InitProperty(prop, parent._actionProp);

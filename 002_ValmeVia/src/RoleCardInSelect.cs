@@ -31,7 +31,7 @@ public class RoleCardInSelect : RoleCardBase
     /// <summary>
     /// Passing false moves the card but keeps cardParent as its home parent.
     /// </summary>
-    public void SetParent(Transform parent, bool changeCardParent)
+    public void SetParent(Transform parent, bool changeCardParent = true)
     {
         transform.SetParent(parent);
         transform.localPosition = Vector3.zero;

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ValmeVia.Item.Data;
-using ValmeVia.Item;
 using ValmeVia.Framework;
 using ValmeVia.Framework.PropertySet;
 

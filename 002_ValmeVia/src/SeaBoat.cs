@@ -1,5 +1,4 @@
 using UnityEngine;
-using Constants;
 using DG.Tweening;
 
 public class SeaBoat : MonoBehaviour {

@@ -261,7 +261,7 @@ public class TotalTaskCtrl : MonoBehaviour {
         // both panels and keeps the result until Back.
         ServerBox box = new ServerBox(totalTaskItem.GetBoxId(), () => {
             UIManager.S.PushPanel(UIPanelType.RewardPanel);
-            EventManager.S.dispatchEvent("reward", "reward", new ServerReward(RewardState.TOTALTASK, totalTaskItem.GetBoxId(), sc.roles, sc.items, actionEvent: (ServerReward sr) => {
+            EventManager.S.dispatchEvent("reward", "reward", new ServerReward(RewardState.TOTALTASK, totalTaskItem.GetBoxId(), sc.roles, sc.items, _onBack: (ServerReward sr) => {
                 UIManager.S.PopPanel();
                 UIManager.S.PopPanel();
                 serverReward = sr;

@@ -1,7 +1,6 @@
 using System.Collections; 
 using DG.Tweening;
 using UnityEngine;
-using ValmeVia.Utility;
 using ValmeVia.Framework.EnumSet;
 using ValmeVia.Framework.PropertySet;
 

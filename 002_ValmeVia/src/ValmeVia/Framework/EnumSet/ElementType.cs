@@ -1,7 +1,3 @@
-using ValmeVia.Viewer;
-
-using ValmeVia.Event;
-using ValmeVia.Common;
 using UnityEngine;
 
 namespace ValmeVia.Framework.EnumSet

@@ -1,10 +1,5 @@
 using UnityEngine;
 
-using ValmeVia.Viewer;
-
-using ValmeVia.Event;
-using ValmeVia.Common;
-
 namespace ValmeVia.Framework.EnumSet
 {
 	public enum HurtPart

@@ -1,8 +1,3 @@
-using ValmeVia.Viewer;
-
-using ValmeVia.Event;
-using ValmeVia.Common;
-
 namespace ValmeVia.Framework.EnumSet
 {
 	public enum ObjState
@@ -14,6 +9,8 @@ namespace ValmeVia.Framework.EnumSet
 		STATE_AI_STANDBY,
 		STATE_ATTACK_STANDBY,
 		STATE_ATTACK,
+		// The partner mole's animator state while the other attacks (PlayerBean sends the same 6).
+		STATE_ATTACK_IN=STATE_ATTACK,
 		STATE_ATTACK_OVER,
 		STATE_HURT,
 		STATE_DEFENCE_STANDBY,

@@ -12,5 +12,6 @@ namespace ValmeVia.Framework.EnumSet
 		KILLTASK,
 		SIGNIN,
 		SPECIALMODE,
+		NORMAL,
 	}
 }

@@ -1,10 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using ValmeVia.Event;
-using ValmeVia.Tools;
-using ValmeVia.Common;
-using ValmeVia.Manager;
 using System;
 
 

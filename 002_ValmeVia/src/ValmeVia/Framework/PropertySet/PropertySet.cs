@@ -1,8 +1,5 @@
-using ValmeVia.Config;
 using System;
-using ValmeVia.Events;
 using UnityEngine;
-using ValmeVia.Tools;
 using System.Collections.Generic;
 using UnityEngine.UI;
 
