@@ -1,5 +1,5 @@
-// Stand-in for Unity's Resources folder: text assets from files under 002_ValmeVia/Resources, prefabs from their
-// layout files, and a blank placeholder, named after its path, for missing art and anything else.
+// Stand-in for Unity's Resources folder: text assets from files under 002_ValmeVia/Resources, and a blank
+// placeholder, named after its path, for missing art and anything else.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,8 +20,6 @@ namespace UnityEngine
     {
         static readonly string[] s_TextExtensions = { ".txt", ".json", ".bytes", ".csv", "" };
         static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
-        // Builds a prefab asset from its layout file (set by the prefab reader).
-        internal static Func<string, string, GameObject> s_PrefabReader;
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
@@ -53,11 +51,7 @@ namespace UnityEngine
                 var go = Load(path, typeof(GameObject)) as GameObject;
                 return go == null ? null : go.GetComponent(type);
             }
-            if (type == typeof(GameObject) || type == typeof(Object))
-            {
-                if (File.Exists(file + ".prefab") && s_PrefabReader != null) return s_PrefabReader(path, File.ReadAllText(file + ".prefab"));
-                return new GameObject(Path.GetFileName(path), true);
-            }
+            if (type == typeof(GameObject) || type == typeof(Object)) return new GameObject(Path.GetFileName(path), true);
             if (type.IsAbstract) return null;
             var placeholder = (Object)Activator.CreateInstance(type, true);
             placeholder.name = Path.GetFileName(path);
