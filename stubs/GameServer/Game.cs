@@ -89,7 +89,7 @@ namespace GameServer
                     _out.Add(new SCGetTownServerInfo_0x0202 { server_ip = "127.0.0.1", server_port = (uint)_server.TownPort });
                     return _out;
                 case CSGetClinetVersion_0x203 _:
-                    _out.Add(new SCGetClinetVersion_0x203 { version = _server.Version, needUpdate = 0, serverTime = now });
+                    _out.Add(new SCGetClinetVersion_0x203 { version = _server.Version, needUpdate = _server.ForceUpdate ? 1u : 0u, address = _server.UpdateAddress, serverTime = now });
                     return _out;
                 case CSLoginTown_0x3000 r:
                     if (!_players.TryGetValue(r.account, out p))

@@ -30,6 +30,10 @@ namespace GameServer
         /// <summary>The version the 0x203 reply names (the client compares it with Application.version).</summary>
         public string Version = "1.0.0";
 
+        /// <summary>Whether an update to Version is forced (needUpdate 1), and where the 0x203 reply says to get it.</summary>
+        public bool ForceUpdate;
+        public string UpdateAddress = "http://updates.example/knife/android/";
+
         /// <summary>When above 0, every write is sent in two parts: its first SplitAt bytes, then the rest 100 ms later.</summary>
         public int SplitAt;
 
@@ -59,8 +63,8 @@ namespace GameServer
 
         public void Stop()
         {
-            _login.Stop();
-            _town.Stop();
+            _login?.Stop();
+            _town?.Stop();
             lock (_clients)
             {
                 foreach (TcpClient client in _clients)

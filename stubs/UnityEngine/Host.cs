@@ -14,8 +14,9 @@ namespace UnityEngine
     {
         // Each frame advances the one clock by this fixed step.
         public static float frameTime = 1f / 30f;
-        // When set, Frame() waits so that the clock does not run ahead of real time.
+        // When set, Frame() waits so that the clock does not run ahead of real time times speed.
         public static bool paced;
+        public static float speed = 1f;
         public static string version = "1.0.0";
         public static string dataPath = Path.Combine(AppContext.BaseDirectory, "PersistentData");
         public static string resourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
@@ -60,7 +61,7 @@ namespace UnityEngine
             Time.s_Time += frameTime * Time.timeScale;
             if (paced)
             {
-                double due = s_LastWall + frameTime, now = s_Wall.Elapsed.TotalSeconds;
+                double due = s_LastWall + frameTime / speed, now = s_Wall.Elapsed.TotalSeconds;
                 if (due > now) Thread.Sleep(TimeSpan.FromSeconds(due - now));
                 s_LastWall = Math.Max(due, now);
             }

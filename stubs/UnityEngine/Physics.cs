@@ -36,6 +36,8 @@ namespace UnityEngine
 
     public class Collider : Component
     {
+        // A trigger reports OnTriggerEnter instead of a collision.
+        public bool isTrigger;
     }
 
     public struct ContactPoint

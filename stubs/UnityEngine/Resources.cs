@@ -1,5 +1,5 @@
-// Stand-in for Unity's Resources folder: text assets from files under 002_ValmeVia/Resources, and a blank
-// placeholder, named after its path, for missing art and anything else.
+// Stand-in for Unity's Resources folder: text assets from files under 002_ValmeVia/Resources, prefabs from their
+// layout files (Prefabs.cs), and a blank placeholder, named after its path, for missing art and anything else.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,7 +51,8 @@ namespace UnityEngine
                 var go = Load(path, typeof(GameObject)) as GameObject;
                 return go == null ? null : go.GetComponent(type);
             }
-            if (type == typeof(GameObject) || type == typeof(Object)) return new GameObject(Path.GetFileName(path), true);
+            if (type == typeof(GameObject) || type == typeof(Object))
+                return File.Exists(file + ".prefab") ? Prefabs.Build(File.ReadAllText(file + ".prefab")) : new GameObject(Path.GetFileName(path), true);
             if (type.IsAbstract) return null;
             var placeholder = (Object)Activator.CreateInstance(type, true);
             placeholder.name = Path.GetFileName(path);
@@ -120,6 +121,9 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
+
+        // Every root object, those kept by DontDestroyOnLoad too.
+        public GameObject[] GetRootGameObjects() { return Host.Roots().ToArray(); }
     }
 
     public static class SceneManager

@@ -52,7 +52,11 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
+        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
+
         public Sprite sprite;
+        // Filled: a bar that shows fillAmount of itself.
+        public Type type;
         float m_FillAmount = 1f;
 
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }

@@ -1,0 +1,109 @@
+using KnifeClientProto;
+using Observers;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using ValmeVia.Framework;
+using Xunit;
+
+// The first jobs from the start, against the server stand-in: boot, login, the version check and the connection's
+// waiting and error boxes.
+public class StartTests
+{
+    const string StartButton = "[click] MenuPanel(Clone)/Button_Start";
+
+    [Fact]
+    public void BootFillsTheBarsAndShowsTheStartButtonOnceTheLoginServerHasAnswered()
+    {
+        using (var game = new StartedGame(serverUp: false))
+        {
+            game.Do("wait 0.5");
+            var loading = Object.FindObjectOfType<FirstLoading>();
+            float fill = loading.bar.fillAmount, x = ((RectTransform)loading.sword).anchoredPosition.x;
+            game.Do("wait 0.5");
+            Assert.True(loading.bar.fillAmount > fill && ((RectTransform)loading.sword).anchoredPosition.x > x);
+            game.WaitFor(() => SceneManager.GetActiveScene().name == "KnifeVsKnife", 10f, "KnifeVsKnife opens");
+
+            // No login server yet: the bar holds below 0.9 and there is nothing to start.
+            string held = game.Do("wait 3", "screen");
+            Assert.Matches(@"MenuPanel\(Clone\)/loading/bar: fill 0\.[78]\d", held);
+            Assert.Equal(held, game.Do("wait 1.5", "screen"));
+
+            // The silent retry after the first timeout reaches it.
+            game.server.Start();
+            string ready = game.Do("wait 6", "screen");
+            Assert.Contains(StartButton, ready);
+            Assert.DoesNotContain("loading/bar", ready);
+        }
+    }
+
+    [Fact]
+    public void LoginGoesToTheGuideMatchThenOnASecondRunToTheLobbyAsTheSamePlayer()
+    {
+        using (var game = new StartedGame())
+        {
+            int heartbeats = 0, configs = 0;
+            Facade.Instance.RegisterObserver(MessageID.ID_SC_GetClientGameConfig.ToString(), note => { configs++; return true; });
+            Assert.Contains(StartButton, game.Do("wait 9", "screen"));
+            ProtoManager.Instance.onResult3015 += sc => heartbeats++;
+            Assert.StartsWith("== LoadingPanel(Clone)", game.Do("click Button_Start", "wait 2", "screen"));
+            Assert.True(GameManager.S.needGuide);
+            Assert.Equal(1, configs);
+            game.Do("wait 31");
+            Assert.Equal(2, heartbeats);
+
+            // The guide is done on the server; the next run logs the same device into the same player.
+            string nick = RecordDatas.S.GetPlayerNick();
+            ProtoManager.Instance.Send3008(KnifeKeyProto.Key.KEY_NEW_PLAYER_TASK_DONE, null);
+            game.Do("wait 1");
+            game.Launch();
+            string again = null;
+            Facade.Instance.RegisterObserver(MessageID.ID_SC_LoginTown.ToString(), note => { again = ((SCLoginTown_0x3000)note.Body).nick; return true; });
+            game.Do("wait 9", "click Button_Start", "wait 2");
+            Assert.Equal(nick, again);
+            Assert.False(GameManager.S.needGuide);
+            Assert.Contains("PvpSelectPanel(Clone)", game.Do("screen"));
+        }
+    }
+
+    [Fact]
+    public void AnotherVersionAsksToUpdateAndAForcedUpdateOnlyOpensItsAddress()
+    {
+        using (var game = new StartedGame())
+        {
+            game.server.Version = "1.0.1";
+            string box = game.Do("wait 9", "screen");
+            Assert.Contains("MessageBox(Clone)/box/content: A new version is out. Update now?", box);
+            Assert.DoesNotContain(StartButton, box);
+            Assert.Contains(StartButton, game.Do("click Button_No", "wait 2", "screen"));
+
+            game.server.ForceUpdate = true;
+            game.Launch();
+            box = game.Do("wait 9", "screen");
+            Assert.DoesNotContain("Button_No", box);
+            Assert.Equal("open URL: " + game.server.UpdateAddress, game.Do("click Button_Yes", "wait 1"));
+            Assert.DoesNotContain(StartButton, game.Do("wait 5", "screen"));
+        }
+    }
+
+    [Fact]
+    public void WithNoServerTheBoxesRetryAndAfterARestartTheGameLogsInAgain()
+    {
+        using (var game = new StartedGame(serverUp: false))
+        {
+            game.WaitFor(() => GameObject.Find("LoadingBox(Clone)") != null, 15f, "the waiting box of the silent retry");
+            game.WaitFor(() => GameObject.Find("MessageBox(Clone)") != null, 12f, "the timeout box");
+            Assert.Contains("box/content: The connection timed out. Please try again.", game.Do("screen"));
+            game.server.Start();
+            Assert.Contains(StartButton, game.Do("click Button_Yes", "wait 5", "screen"));
+            game.Do("click Button_Start", "wait 2");
+
+            int logins = 0;
+            Facade.Instance.RegisterObserver(MessageID.ID_SC_LoginTown.ToString(), note => { logins++; return true; });
+            game.server.Stop();
+            game.Do("wait 5");
+            game.server.Start();
+            game.Do("wait 5");
+            Assert.Equal(1, logins);
+        }
+    }
+}
