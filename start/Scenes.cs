@@ -40,8 +40,15 @@ public static class Scenes
         proto.AddComponent<ProtocolProxy>();
         proto.AddComponent<ProtoManager>();
 
-        Child(Canvas(), "PanelRoot").AddComponent<RectTransform>();
-        new GameObject("UICamera").AddComponent<Camera>().orthographic = true;
+        var uiCamera = new GameObject("UICamera").AddComponent<Camera>();
+        uiCamera.orthographic = true;
+        // The UI is drawn by UICamera: Unity fits a camera's canvas into its view, a unit a pixel, which puts the
+        // dragged role cards and the slots SelectRoleCtrl measures through that camera where the pointer is.
+        GameObject canvas = Canvas();
+        canvas.GetComponent<Canvas>().worldCamera = uiCamera;
+        canvas.transform.position = Vector3.forward * 100f;
+        canvas.transform.localScale = Vector3.one * (2f * uiCamera.orthographicSize / Screen.height);
+        Child(canvas, "PanelRoot").AddComponent<RectTransform>();
 
         var pool = new GameObject("Decorate").AddComponent<SpawnPool>();
         foreach (string name in s_Decorations) pool.prefabs.Add(Resources.Load<GameObject>("Prefabs/Decorate/" + name));

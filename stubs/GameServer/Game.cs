@@ -182,26 +182,8 @@ namespace GameServer
                 }
                 case CSSetActivity_0x3008 r:
                 {
-                    // An activity is claimed once: its key turns 1 and its Activity row is paid. A sign-in
-                    // day (keys 2..8) needs the day before it claimed on an earlier date.
                     SCSetActivity_0x3008 sc = new SCSetActivity_0x3008();
-                    bool open = Value(p, r.id) == 0;
-                    if (open && r.id > 2 && r.id <= 8)
-                    {
-                        KeyValue prev = d.keyValues.Find(o => o.id == r.id - 1);
-                        open = prev != null && Date(prev.startTime) < Date(now);
-                    }
-                    if (open)
-                    {
-                        Set(p, r.id, 1, now);
-                        Dictionary<int, int> reward;
-                        if (_tables.activity.TryGetValue((int)r.id, out reward))
-                        {
-                            List<Item> items = reward.Select(kv => new Item { itemID = (uint)kv.Key, count = (uint)kv.Value }).ToList();
-                            sc.items.AddRange(Copy(items, 1));
-                            AddItems(p, items);
-                        }
-                    }
+                    sc.items.AddRange(SetActivity(p, r.id, now));
                     _out.Add(sc);
                     break;
                 }
@@ -432,8 +414,31 @@ namespace GameServer
             _out.Add(sc);
         }
 
-        // A new player: some coins, in team 1 the first three main roles that neither cups nor ads
-        // unlock, and the first three missions.
+        // An activity is claimed once: its key turns 1 and its Activity row is paid (the paid items are
+        // returned). A sign-in day (keys 2..8) needs the day before it claimed on an earlier date.
+        private List<Item> SetActivity(Player p, uint id, uint now)
+        {
+            bool open = Value(p, id) == 0;
+            if (open && id > 2 && id <= 8)
+            {
+                KeyValue prev = p.data.keyValues.Find(o => o.id == id - 1);
+                open = prev != null && Date(prev.startTime) < Date(now);
+            }
+            if (!open)
+                return new List<Item>();
+            Set(p, id, 1, now);
+            Dictionary<int, int> reward;
+            if (!_tables.activity.TryGetValue((int)id, out reward))
+                return new List<Item>();
+            List<Item> items = reward.Select(kv => new Item { itemID = (uint)kv.Key, count = (uint)kv.Value }).ToList();
+            AddItems(p, items);
+            return Copy(items, 1);
+        }
+
+        // A new player: some coins, the first three main roles that neither cups nor ads unlock, the
+        // first alone in team 1 (the guide match's team; the second guide has the player seat the
+        // others), the first three missions, and the activities the server was told new accounts
+        // have claimed (Server.Claimed).
         private Player NewPlayer(string account)
         {
             Player p = new Player { account = account, userID = _nextUserID++ };
@@ -443,11 +448,13 @@ namespace GameServer
             foreach (int id in _tables.roles.Values.Where(o => o[2] == 0 && !_tables.unlocks.Any(u => u[1] == o[0])).Select(o => o[0]).Take(3))
             {
                 index++;
-                p.data.roles.Add(new Role { roleID = (uint)id, roleGroup = 1, groupIndex = index, level = 1 });
+                p.data.roles.Add(new Role { roleID = (uint)id, roleGroup = index == 1 ? 1u : 0u, groupIndex = index == 1 ? 1u : 0u, level = 1 });
             }
             uint pos = 0;
             foreach (int id in _tables.missions.Keys.Take(3))
                 p.data.activity.Add(new RandActivity { id = (uint)id, pos = ++pos });
+            foreach (uint id in _server.Claimed)
+                SetActivity(p, id, (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
             _players[account] = p;
             return p;
         }

@@ -34,6 +34,12 @@ namespace GameServer
         public bool ForceUpdate;
         public string UpdateAddress = "http://updates.example/knife/android/";
 
+        /// <summary>
+        /// Activities (Activity table ids) a new account starts with claimed, as its 0x3008 would claim them:
+        /// 1 is the guide match's, 2 the first sign-in day.
+        /// </summary>
+        public List<uint> Claimed = new List<uint>();
+
         /// <summary>When above 0, every write is sent in two parts: its first SplitAt bytes, then the rest 100 ms later.</summary>
         public int SplitAt;
 

@@ -1,0 +1,203 @@
+using KnifeKeyProto;
+using UnityEngine;
+using ValmeVia.Framework;
+using ValmeVia.Framework.EnumSet;
+using Xunit;
+
+// The lobby, the lineup and the role upgrades from the start, against the server stand-in. Its new accounts start
+// with the guide match's and the first sign-in day's activities claimed, as a player who has done both.
+public class LobbyTests
+{
+    const string Detail = "UpgradeRolePanel(Clone)/detail/";
+
+    static StartedGame Lobby()
+    {
+        var game = new StartedGame();
+        game.server.Claimed.AddRange(new uint[] { 1, 2 });
+        Login(game);
+        return game;
+    }
+
+    // Boot, Start, and the lobby once it has slid in.
+    static void Login(StartedGame game)
+    {
+        game.WaitFor(() => GameObject.Find("Button_Start") != null, 20f, "the start button");
+        game.Do("click Button_Start");
+        game.WaitFor(() => Object.FindObjectOfType<PanelPvpCtrl>() != null, 10f, "the lobby");
+        game.Do("wait 1");
+    }
+
+    // Runs the commands, then frames until the server has answered (the waiting box is gone) and the counters have
+    // scrolled to their new values.
+    static string Answered(StartedGame game, params string[] lines)
+    {
+        game.Do(lines);
+        game.Do("wait 0.3");
+        game.WaitFor(() => GameObject.Find("LoadingBox(Clone)") == null, 10f, "the server's answer");
+        return game.Do("wait 1.5", "screen");
+    }
+
+    // The battle end GameOverCtrl sends after a won PvP match.
+    static void Won(StartedGame game, int kills)
+    {
+        ProtoManager.Instance.Send3002(1, true, 1, kills, 0, (int)GameMode.PVP, 0, 3, 0, 0, false, null);
+        Answered(game);
+    }
+
+    [Fact]
+    public void TheLobbyShowsTheServersCountsPagesByDragAndClaimsTheKillTaskBoxOnlyAtItsGoal()
+    {
+        using (var game = Lobby())
+        {
+            string lobby = game.Do("screen");
+            Assert.Contains("topLeft/coin/txt: 1200", lobby);
+            Assert.Contains("topLeft/cup/txt: 0", lobby);
+            Assert.Contains("Button_Role/upgradeTip/txt: 2", lobby);
+            Assert.Contains("Button_Train/needCup: 50", lobby);
+            Won(game, 1);
+            Won(game, 1);
+
+            // Two kills of three: the box shows its progress and takes no click.
+            game.Launch();
+            Login(game);
+            lobby = game.Do("screen");
+            Assert.Contains("killTask/doing/txt: 2/3", lobby);
+            Assert.Equal("nothing to click at reward/box", game.Do("click reward/box"));
+
+            // The third win reaches the goal, finishes the first task and brings the role its 30 cups unlock.
+            Won(game, 1);
+            game.Launch();
+            Login(game);
+            lobby = game.Do("screen");
+            Assert.Contains("topLeft/cup/txt: 30", lobby);
+            Assert.Contains("Button_Task/tip/txt: 1", lobby);
+            Assert.Contains("Button_Role/newTip/txt: 1", lobby);
+            Assert.Contains("[click] PvpSelectPanel(Clone)/bottomLeft/killTask/reward/box", lobby);
+
+            // A drag on the PvP button pages to the saw mode and opens nothing; below its cups the saw mode stays shut.
+            var content = (RectTransform)GameObject.Find("Button_PVP").transform.parent;
+            Assert.Equal(lobby, game.Do("drag Button_PVP 900 375 300 375", "wait 1", "click Button_Train", "wait 1", "screen"));
+            // The content follows the pointer from where the drag began, one 60-pixel step after the press.
+            Assert.Equal(-540f, content.anchoredPosition.x, 1);
+
+            // The interstitial closes, the claim goes out and its reply (0x3021) pushes the box panel.
+            game.Do("click reward/box");
+            game.WaitFor(() => GameObject.Find("BoxPanel(Clone)") != null, 5f, "the box panel");
+        }
+    }
+
+    [Fact]
+    public void TheLineupSeatsThreeRolesByDragSavesThemAndStartsTheMatchWithTheSecondGuideThenGoesBack()
+    {
+        using (var game = Lobby())
+        {
+            // The guide match's team: one role seated, the other two in the list, the second guide's hand moving.
+            string lineup = game.Do("click Button_PVP", "wait 2", "screen");
+            Assert.StartsWith("== SelectRolePanel(Clone)", lineup);
+            Assert.Contains("[click] SelectRolePanel(Clone)/up/slot0/1001", lineup);
+            Assert.Contains("content/RoleCardGroup(Clone)/c0/1002", lineup);
+            Assert.Contains("content/RoleCardGroup(Clone)/c1/1004", lineup);
+            int seated = 0;
+            EventManager.S.addEventListener("card_on_sit", (type, arg) => seated++);
+            Transform hand = Object.FindObjectOfType<GuideSecondTip>().hand;
+            Vector3 from = hand.localPosition;
+            game.Do("wait 1.5");
+            Assert.NotEqual(from, hand.localPosition);
+
+            // Slots sit at 417, 667 and 917 across, 495 up; the list at 217, 367... across, 175 up.
+            lineup = game.Do("drag 1002 217 175 667 495", "wait 0.5", "drag 1004 367 175 667 495", "wait 0.5", "screen");
+            Assert.Contains("up/slot1/1004", lineup);
+            Assert.Contains("content/RoleCardGroup(Clone)/c1/1002", lineup);
+            lineup = game.Do("drag 1002 367 175 917 495", "wait 0.5", "drag 1001 417 495 917 495", "wait 0.5", "click Button_Back", "wait 1", "screen");
+            Assert.Contains("up/slot0/1002", lineup);
+            Assert.Contains("up/slot1/1004", lineup);
+            Assert.Contains("up/slot2/1001", lineup);
+            Assert.Equal(2, seated);
+
+            Assert.StartsWith("== LoadingPanel(Clone)", Answered(game, "click Button_Go"));
+            Assert.Equal(new[] { 1002, 1004, 1001 }, RecordDatas.S.GetBattledRoles(1));
+            Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_NEW_PLAYER_TASK_DONE_STEP_2));
+
+            // The next run finds the lineup and the guide step on the server; back saves and returns to the lobby.
+            game.Launch();
+            Login(game);
+            Assert.Contains("up/slot2/1001", game.Do("click Button_PVP", "wait 2", "screen"));
+            Assert.False(Object.FindObjectOfType<GuideSecondTip>().hand.gameObject.activeSelf);
+            Assert.StartsWith("== PvpSelectPanel(Clone)", Answered(game, "click Button_Back"));
+        }
+    }
+
+    [Fact]
+    public void UpgradingShowsTheRolesStatsAndGainsSpendsTheCoinsOnTheServerAndTheAdButtonGivesGold()
+    {
+        using (var game = Lobby())
+        {
+            RecordDatas.S.RequireAddRole(1005);
+            string roles = Answered(game, "click Button_Role", "wait 3");
+            Assert.Contains(Detail + "name: Dog", roles);
+            Assert.Contains(Detail + "level: 1", roles);
+            Assert.Contains(Detail + "attack: 20", roles);
+            Assert.Contains(Detail + "health: 100", roles);
+            Assert.Contains(Detail + "progress/txt: 2/2", roles);
+            Assert.Contains(Detail + "Button_Upgrade/price: 100", roles);
+            Assert.Contains("content/1004/level/txt: 1", roles);
+            Assert.DoesNotContain("content/1003/level/txt", roles);
+            Assert.NotNull(GameObject.Find("PlayerDog(Clone)"));
+            Assert.NotNull(GameObject.Find("WeaponGun(Clone)"));
+
+            // The role just added is new until its card is seen.
+            GameObject mark = GameObject.Find("1005").transform.Find("new").gameObject;
+            Assert.True(mark.activeSelf);
+            Assert.Contains(Detail + "name: Dragon", game.Do("click 1005", "wait 0.5", "screen"));
+            Assert.False(mark.activeSelf);
+            Assert.False(RecordDatas.S.IsNewRole(1005));
+
+            string confirm = game.Do("click 1002", "click Button_Upgrade", "screen");
+            Assert.Contains(Detail + "Button_Upgrade/price: Upgrade / 100", confirm);
+            Assert.Contains(Detail + "attackUp: + 2", confirm);
+            Assert.Contains(Detail + "healthUp: + 10", confirm);
+            string upgraded = Answered(game, "click Button_Upgrade");
+            Assert.Contains(Detail + "level: 2", upgraded);
+            Assert.Contains(Detail + "attack: 22", upgraded);
+            Assert.Contains(Detail + "health: 110", upgraded);
+            Assert.Contains(Detail + "progress/txt: 0/4", upgraded);
+            Assert.Contains("content/1002/level/txt: 2", upgraded);
+            Assert.Contains("gold/txt: 1100", upgraded);
+            Assert.Equal(2, RecordDatas.S.GetRoleLevel(1002));
+
+            // A locked role that ads unlock offers the ad button; its rewarded ad brings gold.
+            Assert.Contains("gold/txt: 1200", Answered(game, "click 1009", "click Button_Ads"));
+        }
+    }
+
+    [Fact]
+    public void TooFewCoinsOfferAnAdForGoldUntilTheDailyCapAndARefusalFromTheServerShowsTheErrorBox()
+    {
+        using (var game = Lobby())
+        {
+            // Fragments for four level-ups of the dog, which leave 200 coins against the next price of 500.
+            RecordDatas.S.RequireAddItem(1002, 40);
+            Answered(game, "click Button_Role", "wait 3");
+            for (int i = 0; i < 4; i++) Answered(game, "click Button_Upgrade", "click Button_Upgrade");
+            string refused = game.Do("click Button_Upgrade", "click Button_Upgrade", "wait 0.5", "screen");
+            Assert.Contains("box/content: Watch a video to get coins and role cards?", refused);
+            Assert.Contains("gold/txt: 300", Answered(game, "click Button_Yes"));
+
+            // Four more gold ads reach the day's five; after the next level-up the shortfall shows the cap.
+            game.Do("click 1009");
+            for (int i = 0; i < 4; i++) Answered(game, "click Button_Ads");
+            Assert.Contains("gold/txt: 200", Answered(game, "click 1002", "click Button_Upgrade", "click Button_Upgrade"));
+            refused = game.Do("click Button_Upgrade", "click Button_Upgrade", "wait 0.5", "screen");
+            Assert.Contains("box/content: You have watched all of today's videos!", refused);
+            Assert.DoesNotContain("Button_No", refused);
+            game.Do("click Button_Yes");
+
+            // Tapped three times before the reply, the upgrade goes twice; the server refuses the second.
+            game.Do("click 1004", "wait 0.5");
+            GameObject upgrade = GameObject.Find("Button_Upgrade");
+            for (int i = 0; i < 3; i++) Host.Click(upgrade);
+            Assert.Contains("MessageBox(Clone)/box/title: Error", game.Do("wait 1", "screen"));
+            Assert.Equal(2, RecordDatas.S.GetRoleLevel(1004));
+        }
+    }
+}
