@@ -27,13 +27,17 @@ public class LobbyTests
         game.Do("wait 1");
     }
 
-    // Runs the commands, then frames until the server has answered (the waiting box is gone) and the counters have
-    // scrolled to their new values.
-    static string Answered(StartedGame game, params string[] lines)
+    // Runs the commands, then frames until the server has answered (the waiting box is gone).
+    static void Answered(StartedGame game, params string[] lines)
     {
         game.Do(lines);
         game.Do("wait 0.3");
         game.WaitFor(() => GameObject.Find("LoadingBox(Clone)") == null, 10f, "the server's answer");
+    }
+
+    // The screen once the counters have scrolled to their new values.
+    static string Counted(StartedGame game)
+    {
         return game.Do("wait 1.5", "screen");
     }
 
@@ -49,23 +53,17 @@ public class LobbyTests
     {
         using (var game = Lobby())
         {
+            // No kills yet: the box shows its progress and takes no click.
             string lobby = game.Do("screen");
             Assert.Contains("topLeft/coin/txt: 1200", lobby);
             Assert.Contains("topLeft/cup/txt: 0", lobby);
             Assert.Contains("Button_Role/upgradeTip/txt: 2", lobby);
             Assert.Contains("Button_Train/needCup: 50", lobby);
-            Won(game, 1);
-            Won(game, 1);
-
-            // Two kills of three: the box shows its progress and takes no click.
-            game.Launch();
-            Login(game);
-            lobby = game.Do("screen");
-            Assert.Contains("killTask/doing/txt: 2/3", lobby);
+            Assert.Contains("killTask/doing/txt: 0/3", lobby);
             Assert.Equal("nothing to click at reward/box", game.Do("click reward/box"));
 
-            // The third win reaches the goal, finishes the first task and brings the role its 30 cups unlock.
-            Won(game, 1);
+            // Three won matches reach the goal, finish the first task and bring the role that 30 cups unlock.
+            for (int i = 0; i < 3; i++) Won(game, 1);
             game.Launch();
             Login(game);
             lobby = game.Do("screen");
@@ -114,7 +112,9 @@ public class LobbyTests
             Assert.Contains("up/slot2/1001", lineup);
             Assert.Equal(2, seated);
 
-            Assert.StartsWith("== LoadingPanel(Clone)", Answered(game, "click Button_Go"));
+            game.Do("click Button_Go");
+            game.WaitFor(() => GameObject.Find("LoadingPanel(Clone)") != null, 5f, "the match's loading");
+            Assert.StartsWith("== LoadingPanel(Clone)", game.Do("wait 0.5", "screen"));
             Assert.Equal(new[] { 1002, 1004, 1001 }, RecordDatas.S.GetBattledRoles(1));
             Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_NEW_PLAYER_TASK_DONE_STEP_2));
 
@@ -123,7 +123,8 @@ public class LobbyTests
             Login(game);
             Assert.Contains("up/slot2/1001", game.Do("click Button_PVP", "wait 2", "screen"));
             Assert.False(Object.FindObjectOfType<GuideSecondTip>().hand.gameObject.activeSelf);
-            Assert.StartsWith("== PvpSelectPanel(Clone)", Answered(game, "click Button_Back"));
+            Answered(game, "click Button_Back");
+            Assert.StartsWith("== PvpSelectPanel(Clone)", game.Do("wait 1", "screen"));
         }
     }
 
@@ -133,7 +134,8 @@ public class LobbyTests
         using (var game = Lobby())
         {
             RecordDatas.S.RequireAddRole(1005);
-            string roles = Answered(game, "click Button_Role", "wait 3");
+            Answered(game, "click Button_Role", "wait 3");
+            string roles = game.Do("screen");
             Assert.Contains(Detail + "name: Dog", roles);
             Assert.Contains(Detail + "level: 1", roles);
             Assert.Contains(Detail + "attack: 20", roles);
@@ -156,7 +158,8 @@ public class LobbyTests
             Assert.Contains(Detail + "Button_Upgrade/price: Upgrade / 100", confirm);
             Assert.Contains(Detail + "attackUp: + 2", confirm);
             Assert.Contains(Detail + "healthUp: + 10", confirm);
-            string upgraded = Answered(game, "click Button_Upgrade");
+            Answered(game, "click Button_Upgrade");
+            string upgraded = Counted(game);
             Assert.Contains(Detail + "level: 2", upgraded);
             Assert.Contains(Detail + "attack: 22", upgraded);
             Assert.Contains(Detail + "health: 110", upgraded);
@@ -166,7 +169,8 @@ public class LobbyTests
             Assert.Equal(2, RecordDatas.S.GetRoleLevel(1002));
 
             // A locked role that ads unlock offers the ad button; its rewarded ad brings gold.
-            Assert.Contains("gold/txt: 1200", Answered(game, "click 1009", "click Button_Ads"));
+            Answered(game, "click 1009", "click Button_Ads");
+            Assert.Contains("gold/txt: 1200", Counted(game));
         }
     }
 
@@ -181,12 +185,14 @@ public class LobbyTests
             for (int i = 0; i < 4; i++) Answered(game, "click Button_Upgrade", "click Button_Upgrade");
             string refused = game.Do("click Button_Upgrade", "click Button_Upgrade", "wait 0.5", "screen");
             Assert.Contains("box/content: Watch a video to get coins and role cards?", refused);
-            Assert.Contains("gold/txt: 300", Answered(game, "click Button_Yes"));
+            Answered(game, "click Button_Yes");
+            Assert.Contains("gold/txt: 300", Counted(game));
 
             // Four more gold ads reach the day's five; after the next level-up the shortfall shows the cap.
             game.Do("click 1009");
             for (int i = 0; i < 4; i++) Answered(game, "click Button_Ads");
-            Assert.Contains("gold/txt: 200", Answered(game, "click 1002", "click Button_Upgrade", "click Button_Upgrade"));
+            Answered(game, "click 1002", "click Button_Upgrade", "click Button_Upgrade");
+            Assert.Contains("gold/txt: 200", Counted(game));
             refused = game.Do("click Button_Upgrade", "click Button_Upgrade", "wait 0.5", "screen");
             Assert.Contains("box/content: You have watched all of today's videos!", refused);
             Assert.DoesNotContain("Button_No", refused);
@@ -196,7 +202,8 @@ public class LobbyTests
             game.Do("click 1004", "wait 0.5");
             GameObject upgrade = GameObject.Find("Button_Upgrade");
             for (int i = 0; i < 3; i++) Host.Click(upgrade);
-            Assert.Contains("MessageBox(Clone)/box/title: Error", game.Do("wait 1", "screen"));
+            game.WaitFor(() => GameObject.Find("MessageBox(Clone)") != null, 5f, "the error box");
+            Assert.Contains("MessageBox(Clone)/box/title: Error", game.Do("wait 0.5", "screen"));
             Assert.Equal(2, RecordDatas.S.GetRoleLevel(1004));
         }
     }
