@@ -179,7 +179,7 @@ public class LobbyTests
     {
         using (var game = Lobby())
         {
-            // Fragments for four level-ups of the dog, which leave 200 coins against the next price of 500.
+            // Fragments enough for the dog's level-ups; four of them leave 200 coins against the next price, 500.
             RecordDatas.S.RequireAddItem(1002, 40);
             Answered(game, "click Button_Role", "wait 3");
             for (int i = 0; i < 4; i++) Answered(game, "click Button_Upgrade", "click Button_Upgrade");
