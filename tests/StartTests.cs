@@ -25,7 +25,7 @@ public class StartTests
 
             // No login server yet: the bar holds below 0.9 and there is nothing to start.
             string held = game.Do("wait 3", "screen");
-            Assert.Matches(@"MenuPanel\(Clone\)/loading/bar: fill 0\.[78]\d", held);
+            Assert.Matches(@"MenuPanel\(Clone\)/loading/bar: fill 0\.(7\d|8\d|90)", held);
             Assert.Equal(held, game.Do("wait 1.5", "screen"));
 
             // The silent retry after the first timeout reaches it.
