@@ -113,7 +113,7 @@ public class Commands
     }
 
     // What a player would read: each open panel or box in the order shown, and in it each active text, each filled
-    // image with its fill, and each object that takes a click.
+    // image with its fill, each other image with the sprite the game gave it, and each object that takes a click.
     public string Screen()
     {
         var s = new StringBuilder();
@@ -153,6 +153,7 @@ public class Commands
         if (text != null && text.enabled && text.text.Length > 0) s.Append("  ").Append(path).Append(": ").Append(text.text.Replace("\n", " / ")).Append('\n');
         var image = t.GetComponent<Image>();
         if (image != null && image.enabled && image.type == Image.Type.Filled) s.Append("  ").Append(path).Append(": fill ").Append(image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture)).Append('\n');
+        else if (image != null && image.enabled && image.sprite != null) s.Append("  ").Append(path).Append(": image ").Append(image.sprite.name).Append('\n');
         if (t.GetComponent<IPointerClickHandler>() != null && Reachable(t)) s.Append("  [click] ").Append(path).Append('\n');
         foreach (Transform child in t)
             if (child.gameObject.activeSelf) Show(child, path + "/" + child.name, s);
