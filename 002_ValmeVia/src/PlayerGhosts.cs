@@ -472,7 +472,7 @@ public class PlayerGhosts : BasePlayer
                     --cntLength;
                 }
 
-                CreateWeapons();
+                CreateWeapons(true);
                 //以下为子方列表为空时操作，
                 _weaponNext.transform.localPosition = Vector3.up * -6f;
 
@@ -867,7 +867,7 @@ public class PlayerGhosts : BasePlayer
             _prop.legCrit = _available[0]._prop.legCrit;
             GameManager.S.GetWeapon(_prop.weaponId);
             //初始化位置改为InitAttackOver 改变成攻击4 以操作攻击判断
-            CreateWeapons();
+            CreateWeapons(true);
             // The first group weapon is locked until it rises, the same way as after a throw.
             this._selfProp.atkSwitch = false;
             _weaponNext.transform.localPosition = Vector3.up * -6f;

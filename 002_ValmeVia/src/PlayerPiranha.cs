@@ -60,7 +60,9 @@ public class PlayerPiranha : BasePlayer
 
 		// Weapons stuck in the piranha are destroyed once eating ends, so none stay attached
 		// afterwards.
-		DestroyAllColliderWeapons ();
+		if (WeaponHurtControl != null) {
+			WeaponHurtControl ();
+		}
 	}
 	#endregion
 
