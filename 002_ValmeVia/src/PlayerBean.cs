@@ -359,7 +359,7 @@ public class PlayerBean : BasePlayer
         {
             GameManager.S.GetOtherPlayer(this).doubleScore();
         }
-        if (boomPart == HurtPart.HURT_BOOM_IN || boomPart == HurtPart.HURT_BOOM_OUT || boomPart == HurtPart.HURT_HEAD)
+        if (boomPart == HurtPart.HURT_BOOM_IN || boomPart == HurtPart.HURT_BOOM_OUT || part == HurtPart.HURT_HEAD)
         {
             AudioManager.S.PlayAudio("audio_crit_boy");
         }

@@ -118,7 +118,7 @@ public class PlayerMoles : BasePlayer
 		// Randomly chooses which mole the state machine drives first; _curHoleAnimtor must follow
 		// that choice.
 		bool isBoy = Random.Range(0 , 2) > 0;
-		_animTor = _boyAnimtor;
+		_animTor = isBoy ? _boyAnimtor : _girlAnimtor;
 		if(GameManager.S.needGuide)
 		{
 			isBoy = false;
@@ -442,7 +442,7 @@ public class PlayerMoles : BasePlayer
 			GameManager.S.GetOtherPlayer(this).doubleScore();
 		}
 
-		if(boomPart == HurtPart.HURT_BOOM_IN || boomPart == HurtPart.HURT_BOOM_OUT || boomPart == HurtPart.HURT_HEAD)
+		if(boomPart == HurtPart.HURT_BOOM_IN || boomPart == HurtPart.HURT_BOOM_OUT || part == HurtPart.HURT_HEAD)
 		{
 			AudioManager.S.PlayAudio ("audio_crit_boy");
 		}
