@@ -16,6 +16,7 @@ public class MapSea : MapBase
     // Use this for initialization
     public override void Start()
     {
+        base.Start();
         bgv2 = Vector2.zero;
         bgspd = new Vector2(0.02f, 0);
 
