@@ -1,0 +1,215 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using KnifeKeyProto;
+using UnityEngine;
+using ValmeVia.Framework.EnumSet;
+using Xunit;
+
+// The match from the start, against the server stand-in: the VS screen and the battle with its contacts and clip
+// events delivered as the host would, each fighter type, and the rules the fight rests on.
+public class BattleTests
+{
+    const string Knife = "WeaponKnife(Clone)(Clone)";
+    const string Mole = "AIRoot/PlayerMoles(Clone)/model/girl/mole";
+
+    [Fact]
+    public void TheGuideMatchShowsBothSidesThenAThrowHitsBuildsTheComboAndAKnockoutBringsTheNextFighter()
+    {
+        using (var game = new StartedGame())
+        {
+            game.Do("wait 9", "click Button_Start");
+            game.WaitFor(() => GameObject.Find("LoadingPanel(Clone)") != null, 2f, "the VS screen");
+            var aiName = GameObject.Find("LoadingPanel(Clone)").transform.Find("ai/name").GetComponent<UnityEngine.UI.Text>();
+            game.WaitFor(() => aiName.text.Length > 0, 6f, "the AI team is drawn");
+            string vs = game.Do("screen");
+            Assert.Contains("LoadingPanel(Clone)/my/name: " + ValmeVia.Framework.RecordDatas.S.GetNickname(), vs);
+            Assert.Contains("LoadingPanel(Clone)/my/cards/c0/icon: image 1001", vs);
+            Assert.Matches(@"LoadingPanel\(Clone\)/ai/name: Player\d+", vs);
+            Assert.Contains("LoadingPanel(Clone)/ai/cards/c0/icon: image 1004", vs);
+            Assert.Contains("LoadingPanel(Clone)/ai/cards/c1/icon: image 1001", vs);
+            Assert.Equal("grass", MapManager.S.mapInfo.art);
+
+            // The fight holds on the guide's first bubble until it is clicked.
+            game.WaitFor(() => GameManager.S._isGamePause, 6f, "the guide's bubble");
+            Assert.Contains("[click] GameRunPanel(Clone)/guide/say", game.Do("screen"));
+            game.Do("click say", "swipe 300 300 380 300", "wait 0.6");
+            WeaponKnife3D thrown = Thrown().Single();
+            Assert.True(thrown._rigidBody.velocity.x > 0f);
+            Transform next = GameManager.S._weaponsPlayRoot.GetChild(0);
+            Assert.True(next.localPosition.y < 0f);
+
+            BasePlayer mole = GameManager.S._playerAI;
+            game.Do("hit " + Knife + " edge " + Mole + "/head");
+            Assert.Equal(40, mole._selfProp.curHp);
+            Assert.Contains("GameRunPanel(Clone)/top/hpAI/hp: fill 0.40", game.Do("screen"));
+            Assert.Equal(1, GameManager.S._player.ComboNum);
+
+            // The mole ducks into another hole (the guide counts the hit) while the next knife rises.
+            game.Do("event " + Mole + " AnimEvent 16", "wait 1.2");
+            Assert.Equal(0f, next.localPosition.y);
+            game.Do("swipe 300 300 380 300", "wait 0.6", "hit " + Knife + " edge " + Mole + "/head");
+            Assert.Equal(0, mole._selfProp.curHp);
+            Assert.Equal(2, GameManager.S._player.ComboNum);
+
+            game.Do("event " + Mole + " ExitDead");
+            game.WaitFor(() => GameManager.S._playerAI is PlayerShorts, 8f, "the next AI fighter comes in");
+            Assert.Contains("GameRunPanel(Clone)/top/hpAI/hp: fill 1.00", game.Do("wait 1", "screen"));
+            Assert.Empty(GameManager.S._playerAIID);
+        }
+    }
+
+    [Fact]
+    public void EachFighterTypeEntersAndThrowsItsOwnWeapon()
+    {
+        using (var game = LoggedIn())
+        {
+            foreach (int id in new[] { 1001, 1002, 1003, 1004, 1005, 1006, 1007, 1008, 1009, 1010, 1011, 1012 })
+            {
+                StartMatch(game, id);
+                BasePlayer fighter = GameManager.S._player;
+                Assert.Equal(Path.GetFileName(DataManager._playerPropertyList[id].prefabPath), fighter.GetType().Name);
+                string weapon = Path.GetFileName(DataManager._weaponPropertyList[DataManager._playerPropertyList[id].weaponId].prefabPath);
+                game.Do("swipe 300 300 380 300", "wait 0.6");
+                List<WeaponKnife3D> thrown = Thrown().Where(w => w._player.transform.IsChildOf(fighter.transform)).ToList();
+                Assert.NotEmpty(thrown);
+                Assert.All(thrown, w => Assert.StartsWith(weapon + "(Clone)", w.name));
+                Assert.All(thrown, w => Assert.Equal(KnifeState.STATE_MOVING, w._state));
+                EndMatch();
+            }
+        }
+    }
+
+    [Fact]
+    public void AnEdgeHitDealsTheAttackersDamageTimesThePartsCritAndTheBackBouncesOff()
+    {
+        using (var game = LoggedIn())
+        {
+            StartMatch(game, 1001);
+            BasePlayer ai = GameManager.S._playerAI;
+            int damage = GameManager.S._player._selfProp.curDmg, hp = ai._selfProp.curHp;
+            foreach (string part in new[] { "leg", "body", "head" })
+            {
+                WeaponKnife3D knife = Throw(game);
+                Transform target = ai.GetComponentsInChildren<Transform>().First(t => t.CompareTag(part));
+                Contact(knife, "edge", target);
+                int crit = part == "head" ? ai._prop.headCrit : part == "body" ? ai._prop.bodyCrit : ai._prop.legCrit;
+                Assert.Equal(Mathf.Max(0, hp - damage * crit), ai._selfProp.curHp);
+                hp = ai._selfProp.curHp;
+                game.Do("wait 1");
+            }
+
+            EndMatch();
+            StartMatch(game, 1001);
+            ai = GameManager.S._playerAI;
+            WeaponKnife3D back = Throw(game);
+            Contact(back, "edge", ai.GetComponentsInChildren<Transform>().First(t => t.CompareTag("body")));
+            Assert.Equal(1, GameManager.S._player.ComboNum);
+            hp = ai._selfProp.curHp;
+            game.Do("wait 1");
+            back = Throw(game);
+            Contact(back, "back", ai.GetComponentsInChildren<Transform>().First(t => t.CompareTag("head")));
+            game.Do("wait 1");
+            Assert.Equal(hp, ai._selfProp.curHp);
+            Assert.Equal(0, GameManager.S._player.ComboNum);
+            Assert.True(back == null);
+        }
+    }
+
+    [Fact]
+    public void AfterTheRampageTimeBothLoseAShareOfTheirHpEachSecondAndTimeOutCountsTheFightersLeft()
+    {
+        using (var game = LoggedIn())
+        {
+            StartMatch(game, 1001, 1002, 1003);
+            GameManager manager = GameManager.S;
+            BasePlayer me = manager._player, ai = manager._playerAI;
+            int myHp = me._selfProp.curHp, aiHp = ai._selfProp.curHp;
+            manager._leftTime = manager.TIME_RAMPAGE + 0.5f;
+            game.Do("wait 0.4");
+            Assert.Equal(myHp, me._selfProp.curHp);
+            game.WaitFor(() => me._selfProp.curHp < myHp, 2f, "the rampage's first tick");
+            game.Do("wait 2.1");
+            // Three ticks so far, one a second, each RAMPAGE_DMG percent of the maximum.
+            Assert.Equal(myHp - 3 * Mathf.CeilToInt(manager.RAMPAGE_DMG * me._selfProp.curMaxHp / 100f), me._selfProp.curHp);
+            Assert.Equal(aiHp - 3 * Mathf.CeilToInt(manager.RAMPAGE_DMG * ai._selfProp.curMaxHp / 100f), ai._selfProp.curHp);
+
+            // Two waiting fighters a side: a draw.
+            manager._leftTime = 0.1f;
+            game.Do("wait 0.5");
+            Assert.Equal("draw", manager.gameOverState);
+            EndMatch();
+
+            // The player has more: a win, the AI goes.
+            StartMatch(game, 1001, 1002, 1003);
+            manager._playerAIID.Clear();
+            manager._leftTime = 0.1f;
+            game.Do("wait 0.5");
+            Assert.Equal("win", manager.gameOverState);
+            Assert.Equal(ObjState.STATE_WIN, manager._player.objS);
+            Assert.Null(manager._playerAI);
+            EndMatch();
+
+            // The AI has more: a loss, the player goes.
+            StartMatch(game, 1001);
+            manager._leftTime = 0.1f;
+            game.Do("wait 0.5");
+            Assert.Equal("fail", manager.gameOverState);
+            Assert.Null(manager._player);
+        }
+    }
+
+    // A player whose guide is done: the next run logs into the lobby.
+    static StartedGame LoggedIn()
+    {
+        var game = new StartedGame();
+        game.Do("wait 9", "click Button_Start", "wait 2");
+        ProtoManager.Instance.Send3008(Key.KEY_NEW_PLAYER_TASK_DONE, null);
+        game.Do("wait 1");
+        game.Launch();
+        game.Do("wait 9", "click Button_Start", "wait 2");
+        Assert.False(GameManager.S.needGuide);
+        // The fights need no server: their frames run as fast as they can.
+        Host.paced = false;
+        return game;
+    }
+
+    // A PvP match as the lineup starts it: the loading panel with the player's fighters, and an AI team for the cups.
+    static void StartMatch(StartedGame game, params int[] mine)
+    {
+        GameManager.S.gamemode = GameMode.PVP;
+        var loading = (PanelLoadingView)UIManager.S.PushPanel(UIPanelType.LoadingPanel, true, false);
+        loading._ctrl.ResetPlayerID(false, new List<int>(mine));
+        loading._ctrl.GenerateAI();
+        game.WaitFor(() => GameObject.Find("LoadingPanel(Clone)") == null && GameManager.S._isStartAttack, 15f, "the fight starts");
+        game.Do("wait 1");
+    }
+
+    // Where the game over panel leads: back to the menu, the match's panels closed.
+    static void EndMatch()
+    {
+        GameManager.S.BackToMenu();
+        foreach (string panel in new[] { "GameOverPanel(Clone)", "GameRunPanel(Clone)", "LoadingPanel(Clone)" })
+            if (GameObject.Find(panel) != null) UIManager.S.PopPanel();
+    }
+
+    // The player's throw, in flight.
+    static WeaponKnife3D Throw(StartedGame game)
+    {
+        game.Do("swipe 300 300 380 300", "wait 0.6");
+        return Thrown().Single(w => w._player == GameManager.S._player);
+    }
+
+    static IEnumerable<WeaponKnife3D> Thrown()
+    {
+        return UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects()
+            .Select(go => go.GetComponent<WeaponKnife3D>()).Where(w => w != null && w.gameObject.activeSelf && w._state == KnifeState.STATE_MOVING);
+    }
+
+    // The knife's part meets the fighter's collider.
+    static void Contact(WeaponKnife3D knife, string part, Transform target)
+    {
+        Collider own = knife.transform.Find(part).GetComponent<Collider>();
+        Host.SendEvent(knife.gameObject, "OnCollisionEnter", new Collision(target.GetComponent<Collider>(), new ContactPoint(own.transform.position, own)));
+    }
+}
