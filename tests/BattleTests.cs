@@ -18,8 +18,8 @@ public class BattleTests
     {
         using (var game = new StartedGame())
         {
-            game.Do("wait 9", "click Button_Start");
-            game.WaitFor(() => GameObject.Find("LoadingPanel(Clone)") != null, 2f, "the VS screen");
+            Login(game);
+            game.WaitFor(() => GameObject.Find("LoadingPanel(Clone)") != null, 5f, "the VS screen");
             var aiName = GameObject.Find("LoadingPanel(Clone)").transform.Find("ai/name").GetComponent<UnityEngine.UI.Text>();
             game.WaitFor(() => aiName.text.Length > 0, 6f, "the AI team is drawn");
             string vs = game.Do("screen");
@@ -163,15 +163,25 @@ public class BattleTests
     static StartedGame LoggedIn()
     {
         var game = new StartedGame();
-        game.Do("wait 9", "click Button_Start", "wait 2");
+        Login(game);
+        game.WaitFor(() => GameObject.Find("LoadingPanel(Clone)") != null, 5f, "the guide match");
         ProtoManager.Instance.Send3008(Key.KEY_NEW_PLAYER_TASK_DONE, null);
         game.Do("wait 1");
         game.Launch();
-        game.Do("wait 9", "click Button_Start", "wait 2");
+        bool configured = false;
+        Observers.Facade.Instance.RegisterObserver(KnifeClientProto.MessageID.ID_SC_GetClientGameConfig.ToString(), note => { configured = true; return true; });
+        Login(game);
+        game.WaitFor(() => configured, 5f, "the login");
         Assert.False(GameManager.S.needGuide);
         // The fights need no server: their frames run as fast as they can.
         Host.paced = false;
         return game;
+    }
+
+    static void Login(StartedGame game)
+    {
+        game.WaitFor(() => GameObject.Find("Button_Start") != null, 15f, "the start button");
+        game.Do("click Button_Start");
     }
 
     // A PvP match as the lineup starts it: the loading panel with the player's fighters, and an AI team for the cups.
