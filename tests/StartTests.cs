@@ -11,6 +11,15 @@ public class StartTests
 {
     const string StartButton = "[click] MenuPanel(Clone)/Button_Start";
 
+    static bool Started() { return GameObject.Find("Button_Start") != null; }
+
+    // The screen once the version's box is up.
+    static string Box(StartedGame game)
+    {
+        game.WaitFor(() => GameObject.Find("MessageBox(Clone)") != null, 12f, "the version's box");
+        return game.Do("wait 0.5", "screen");
+    }
+
     [Fact]
     public void BootFillsTheBarsAndShowsTheStartButtonOnceTheLoginServerHasAnswered()
     {
@@ -30,7 +39,8 @@ public class StartTests
 
             // The silent retry after the first timeout reaches it.
             game.server.Start();
-            string ready = game.Do("wait 6", "screen");
+            game.WaitFor(Started, 8f, "the start button");
+            string ready = game.Do("screen");
             Assert.Contains(StartButton, ready);
             Assert.DoesNotContain("loading/bar", ready);
         }
@@ -43,9 +53,10 @@ public class StartTests
         {
             int heartbeats = 0, configs = 0;
             Facade.Instance.RegisterObserver(MessageID.ID_SC_GetClientGameConfig.ToString(), note => { configs++; return true; });
-            Assert.Contains(StartButton, game.Do("wait 9", "screen"));
+            game.WaitFor(Started, 12f, "the start button");
             ProtoManager.Instance.onResult3015 += sc => heartbeats++;
-            Assert.StartsWith("== LoadingPanel(Clone)", game.Do("click Button_Start", "wait 2", "screen"));
+            game.Do("click Button_Start");
+            game.WaitFor(() => Object.FindObjectOfType<PanelLoadingCtrl>() != null, 5f, "the guide match's loading");
             Assert.True(GameManager.S.needGuide);
             Assert.Equal(1, configs);
             game.Do("wait 31");
@@ -58,10 +69,11 @@ public class StartTests
             game.Launch();
             string again = null;
             Facade.Instance.RegisterObserver(MessageID.ID_SC_LoginTown.ToString(), note => { again = ((SCLoginTown_0x3000)note.Body).nick; return true; });
-            game.Do("wait 9", "click Button_Start", "wait 2");
+            game.WaitFor(Started, 12f, "the start button");
+            game.Do("click Button_Start");
+            game.WaitFor(() => Object.FindObjectOfType<PanelPvpCtrl>() != null, 5f, "the lobby");
             Assert.Equal(nick, again);
             Assert.False(GameManager.S.needGuide);
-            Assert.Contains("PvpSelectPanel(Clone)", game.Do("screen"));
         }
     }
 
@@ -71,14 +83,15 @@ public class StartTests
         using (var game = new StartedGame())
         {
             game.server.Version = "1.0.1";
-            string box = game.Do("wait 9", "screen");
+            string box = Box(game);
             Assert.Contains("MessageBox(Clone)/box/content: A new version is out. Update now?", box);
             Assert.DoesNotContain(StartButton, box);
-            Assert.Contains(StartButton, game.Do("click Button_No", "wait 2", "screen"));
+            game.Do("click Button_No");
+            game.WaitFor(Started, 5f, "the start button");
 
             game.server.ForceUpdate = true;
             game.Launch();
-            box = game.Do("wait 9", "screen");
+            box = Box(game);
             Assert.DoesNotContain("Button_No", box);
             Assert.Equal("open URL: " + game.server.UpdateAddress, game.Do("click Button_Yes", "wait 1"));
             Assert.DoesNotContain(StartButton, game.Do("wait 5", "screen"));
@@ -94,16 +107,17 @@ public class StartTests
             game.WaitFor(() => GameObject.Find("MessageBox(Clone)") != null, 12f, "the timeout box");
             Assert.Contains("box/content: The connection timed out. Please try again.", game.Do("screen"));
             game.server.Start();
-            Assert.Contains(StartButton, game.Do("click Button_Yes", "wait 5", "screen"));
-            game.Do("click Button_Start", "wait 2");
+            game.Do("click Button_Yes");
+            game.WaitFor(Started, 8f, "the start button");
+            game.Do("click Button_Start");
+            game.WaitFor(() => Object.FindObjectOfType<PanelLoadingCtrl>() != null, 5f, "the login");
 
             int logins = 0;
             Facade.Instance.RegisterObserver(MessageID.ID_SC_LoginTown.ToString(), note => { logins++; return true; });
             game.server.Stop();
             game.Do("wait 5");
             game.server.Start();
-            game.Do("wait 5");
-            Assert.Equal(1, logins);
+            game.WaitFor(() => logins == 1, 8f, "the login after the restart");
         }
     }
 }
