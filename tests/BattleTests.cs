@@ -159,10 +159,11 @@ public class BattleTests
         }
     }
 
-    // A player whose guide is done: the next run logs into the lobby.
+    // A player whose guide is done and who has signed in today: the next run logs into the lobby.
     static StartedGame LoggedIn()
     {
         var game = new StartedGame();
+        game.server.Claimed.Add(2);
         Login(game);
         game.WaitFor(() => GameObject.Find("LoadingPanel(Clone)") != null, 5f, "the guide match");
         ProtoManager.Instance.Send3008(Key.KEY_NEW_PLAYER_TASK_DONE, null);

@@ -20,8 +20,8 @@ public class SignInCtrl : MonoBehaviour
     private ServerReward serverReward;
 
     /// <summary>
-    /// Stays true once the day's box animation has played, so re-enabling this component does not
-    /// replay the check-in.
+    /// Stays true once the day's box animation has played, until the panel closes, so re-enabling
+    /// this component does not replay the check-in.
     /// </summary>
     private bool hasShowReward = false;
 
@@ -85,6 +85,7 @@ public class SignInCtrl : MonoBehaviour
         // Clears the click handler so a second tap during the exit animation cannot send another
         // claim.
         EventTriggerListener.Get(getBtnObj).onClick = null;
+        hasShowReward = false;
         PlayExitAnimation(() => {
 
             UIManager.S.PopPanel();
