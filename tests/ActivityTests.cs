@@ -65,4 +65,62 @@ public class ActivityTests
             Assert.Contains(Days + "day2/coin/txt: x150", panel);
         }
     }
+
+    // The battle end GameOverCtrl sends after a won match of that mode.
+    static void Won(StartedGame game, GameMode mode)
+    {
+        ProtoManager.Instance.Send3002(1, true, 1, 1, 0, (int)mode, 0, 3, 0, 0, false, null);
+        Answered(game);
+    }
+
+    // A box's click animation, then its opening in the box panel, as their clip events end them; the reward panel's Next.
+    static string Opened(StartedGame game, string box, string id)
+    {
+        game.Do("event " + box + "/box_" + id + "(Clone) FinishClick");
+        game.WaitFor(() => GameObject.Find("BoxPanel(Clone)") != null, 5f, "the box panel");
+        game.Do("event BoxPanel(Clone)/box/box_" + id + "(Clone) FinishOpen");
+        game.WaitFor(() => GameObject.Find("Button_Next") != null, 5f, "the reward");
+        return game.Do("wait 2", "screen");
+    }
+
+    [Fact]
+    public void TheTimedTasksShowTheWonMatchesClaimAFinishedOneAndRefreshOneAfterAnAd()
+    {
+        using (var game = Lobby(2))
+        {
+            for (int i = 0; i < 3; i++) Won(game, GameMode.PVP);
+            string tasks = game.Do("click Button_Task", "wait 1.5", "screen");
+            Assert.Contains("[click] TotalTaskPanel(Clone)/tasks/task0/reward", tasks);
+            Assert.Contains("task1/doing/description: Defeat 10 fighters", tasks);
+            Assert.Contains("task1/doing/progress: 3/10", tasks);
+            Assert.Contains("task2/doing/description: Land 5 headshots", tasks);
+            Assert.Contains("task2/doing/progress: 3/5", tasks);
+            Assert.NotNull(Object.FindObjectOfType<TotalTaskCtrl>().transform.Find("tasks/task2/doing/box/box_102(Clone)"));
+            Assert.Equal("nothing to click at task1/reward", game.Do("click task1/reward"));
+
+            // The finished task's box, after the interstitial, is claimed (0x3010), opened and shown; its slot then waits.
+            game.Do("click task0/reward");
+            string reward = Opened(game, "task0/reward/box", "101");
+            Assert.Contains("RewardPanel(Clone)/items/RewardCoin(Clone)/num: x50", reward);
+            Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
+            Answered(game, "click Button_Next");
+            tasks = game.Do("wait 1", "screen");
+            Assert.Matches(@"task0/finish/timer: \d+H \d+Min", tasks);
+
+            // A refresh after its interstitial (0x3009) turns the slot to a new task; the day's refresh is then used.
+            Answered(game, "click task2/doing/Button_Refresh");
+            tasks = game.Do("wait 1", "screen");
+            Assert.Contains("task2/doing/description: Win a battle with 2 fighters standing", tasks);
+            Assert.Contains("task2/doing/progress: 0/2", tasks);
+            Assert.DoesNotContain("task2/doing/Button_Refresh", tasks);
+            string used = game.Do("click task1/doing/Button_Refresh", "wait 1", "screen");
+            Assert.Contains("box/content: You have used today's task refresh.", used);
+            Assert.Contains("task1/doing/description: Defeat 10 fighters", used);
+            Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_RESET_ACTIVITY_NUM));
+
+            // The claimed coins are the player's; Back hands them to the lobby for its next entry.
+            Assert.StartsWith("== PvpSelectPanel(Clone)\n", game.Do("click Button_Yes", "click Button_Back", "wait 1", "screen"));
+            Assert.Equal(1250, RecordDatas.S.GetGoldNum());
+        }
+    }
 }

@@ -108,11 +108,11 @@ public class TotalTaskCtrl : MonoBehaviour {
     /// 刷新按钮点击
     /// </summary>
     private void OnResetActivity(int pos) {
-        // When a refresh has already been used this shows a notice but does not return, so the
-        // refresh request below still goes out.
+        // When a refresh has already been used this only shows a notice.
         if (RecordDatas.S.GetValueByKey(Key.KEY_RESET_ACTIVITY_NUM) >= 1) {
             MessageBox msg = new MessageBox();
             msg.CreateOneButtonBox(1005, 1008);
+            return;
         }
         if (!GameManager.S.needShowAds) {
             RequireResetActivity(pos);
