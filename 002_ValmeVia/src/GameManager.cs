@@ -669,6 +669,7 @@ public class GameManager : MonoBehaviour
                 //tombStonePre Prefabs/
                 gameOverState = "fail";
                 _playerTomb.SetActive(true);
+                _player = null;
             }
             this.gameOverState = gameOverState;
             EventManager.S.dispatchEvent("countDown", "-1");

@@ -1,0 +1,219 @@
+using System.Collections.Generic;
+using KnifeKeyProto;
+using UnityEngine;
+using ValmeVia.Framework;
+using ValmeVia.Framework.EnumSet;
+using Xunit;
+
+// After the match, from the start against the server stand-in: the game over panel and the battle end on the server,
+// the reward box with its clip events delivered as the host would, the reward panel's claim and its doubling by ad.
+public class GameOverTests
+{
+    const string Over = "GameOverPanel(Clone)/";
+    const string Items = "RewardPanel(Clone)/items/";
+
+    [Fact]
+    public void AWonMatchSendsTheBattleEndItsReplyMovesTheCupsAndTasksAndItsBoxOpensIntoTheRewardThatNextClaims()
+    {
+        using (var game = Lobby())
+        {
+            // The knife's coin bursts earned four coins of combo gold.
+            Play(game, 1001, 1002);
+            GameManager.S.AddComboGolds(4);
+            TimeOut(true);
+            GameObject box = End(game, "box_101(Clone)");
+            string over = game.Do("screen");
+            Assert.Contains(Over + "flag: image flagwin", over);
+            Assert.Contains(Over + "title: image gamewin", over);
+            Assert.Contains(Over + "right/cup/num: +10", over);
+            Assert.Contains(Over + "right/unlock/current: 10", over);
+            Assert.Contains(Over + "right/unlock/end: 30", over);
+            Assert.Contains(Over + "right/unlock/slider: fill 0.33", over);
+            Assert.Contains(Over + "task/name: Win 3 battles", over);
+            Assert.Contains(Over + "task/progress: 1/3", over);
+            Assert.Equal(10, RecordDatas.S.GetCupNum());
+            Assert.Equal(1, RecordDatas.S.GetConWins());
+            Assert.Equal("nothing to click at box/click", game.Do("click box/click"));
+
+            // The box lands and takes the click; the combo gold counts off towards it.
+            Assert.Contains(Over + "combo/count: 4", game.Do("event box_101(Clone) FallGround", "event box_101(Clone) FinishFall", "screen"));
+            game.Do("click box/click", "event box_101(Clone) FinishClick", "wait 0.5");
+            Assert.Equal("== BoxPanel(Clone)", game.Do("screen").Split('\n')[^1]);
+            Assert.False(box.activeInHierarchy);
+
+            // It opens on the box panel, then the reward lists the server's box: the coins with the combo gold, two
+            // fragments of the weakest role held, one of the first role that fragments unlock; no ad doubles box 101.
+            string reward = game.Do("event box_101(Clone) FinishOpen", "wait 4", "screen");
+            Assert.Contains("RewardPanel(Clone)/coff: total X1", reward);
+            Assert.Contains(Items + "RewardCoin(Clone)/num: x54", reward);
+            Assert.Contains(Items + "RewardFragment(Clone)/head: image 1001", reward);
+            Assert.Contains(Items + "RewardFragment(Clone)/num: x2", reward);
+            Assert.Contains(Items + "RewardFragment(Clone)/head: image 1003", reward);
+            Assert.Contains(Items + "RewardFragment(Clone)/progress/txt: 1/10", reward);
+            Assert.DoesNotContain("Button_Ads", reward);
+
+            int coins = RecordDatas.S.GetGoldNum();
+            Answered(game, "click Button_Next");
+            Assert.Equal(coins + 54, RecordDatas.S.GetGoldNum());
+            Assert.Equal(2, RecordDatas.S.GetItemCount(1001));
+            Assert.Equal(1, RecordDatas.S.GetItemCount(1003));
+            Assert.Contains("PvpSelectPanel(Clone)/topLeft/cup/txt: 10", game.Do("wait 2", "screen"));
+        }
+    }
+
+    [Fact]
+    public void TheThirdWinInARowGivesBox102WhoseAdClaimsItTimesThreeAndCountsTheAd()
+    {
+        using (var game = Lobby())
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                ProtoManager.Instance.Send3002(1, true, 1, 0, 0, (int)GameMode.PVP, 0, 3, 0, 0, false, null);
+                Answered(game);
+            }
+            Play(game, 1001, 1002);
+            TimeOut(true);
+            End(game, "box_102(Clone)");
+            game.Do("event box_102(Clone) FallGround", "event box_102(Clone) FinishFall", "click box/click", "event box_102(Clone) FinishClick",
+                "wait 0.5", "event box_102(Clone) FinishOpen", "wait 4");
+            string reward = game.Do("screen");
+            Assert.Contains("RewardPanel(Clone)/coff: total X3", reward);
+            Assert.Contains(Items + "RewardCoin(Clone)/num: x100", reward);
+            Assert.Contains("[click] RewardPanel(Clone)/Button_Ads", reward);
+
+            // The rewarded ad plays to its end: the ad is counted, the claim goes with coefficient 3 and the counts roll up.
+            int coins = RecordDatas.S.GetGoldNum(), fragments = RecordDatas.S.GetItemCount(1001);
+            Answered(game, "click Button_Ads");
+            Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
+            Assert.Equal(coins + 300, RecordDatas.S.GetGoldNum());
+            Assert.Equal(fragments + 12, RecordDatas.S.GetItemCount(1001));
+            reward = game.Do("wait 1.5", "screen");
+            Assert.Contains(Items + "RewardCoin(Clone)/num: x300", reward);
+            Assert.Contains(Items + "RewardFragment(Clone)/num: x12", reward);
+            Assert.DoesNotContain("Button_Ads", reward);
+
+            // Next now only goes back.
+            game.Do("click Button_Next", "wait 1");
+            Assert.Equal(coins + 300, RecordDatas.S.GetGoldNum());
+            Assert.Contains("== PvpSelectPanel(Clone)", game.Do("screen"));
+        }
+    }
+
+    [Fact]
+    public void ADrawEndsBothStreaksAndItsBoxOpensAfterTheInterstitialAndAKnockoutLossSendsNoFighterLeft()
+    {
+        using (var game = Lobby())
+        {
+            ProtoManager.Instance.Send3002(1, true, 1, 0, 0, (int)GameMode.PVP, 0, 3, 0, 0, false, null);
+            Answered(game);
+            Play(game, 1001, 1002, 1003);
+            TimeOut(false);
+            End(game, "box_101(Clone)");
+            string over = game.Do("screen");
+            Assert.Contains(Over + "flag: image flagdraw", over);
+            Assert.Contains(Over + "title: image gamedraw", over);
+            Assert.Equal(0, RecordDatas.S.GetConWins());
+            Assert.Equal(0, RecordDatas.S.GetConFails());
+
+            // No click animation for a box not won: the interstitial closes, the ad is counted and the reward opens.
+            game.Do("event box_101(Clone) FallGround", "event box_101(Clone) FinishFall", "click box/click");
+            game.WaitFor(() => GameObject.Find("RewardPanel(Clone)") != null, 2f, "the reward after the interstitial");
+            Assert.Null(GameObject.Find("BoxPanel(Clone)"));
+            Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
+            Answered(game, "wait 4", "click Button_Next");
+
+            // The player's only fighter is knocked out: a loss with none left.
+            Play(game, 1001);
+            BasePlayer me = GameManager.S._player;
+            me._selfProp.curHp = 0;
+            me.SetState(ObjState.STATE_DEAD);
+            game.Do("event PlayerRoot/PlayerShorts(Clone)/model ExitDead");
+            End(game, "box_101(Clone)");
+            Assert.Equal("fail", GameManager.S.gameOverState);
+            Assert.Equal(0, GameManager.S.GetBattleData().aliveRoleNum);
+            Assert.Contains(Over + "flag: image flagfail", game.Do("screen"));
+            Assert.Equal(1, RecordDatas.S.GetConFails());
+        }
+    }
+
+    [Fact]
+    public void TheGuideMatchsEndMarksTheGuideDoneAndItsRewardIsAddedWhenItClosesSoTheNextLoginGoesToTheLobby()
+    {
+        using (var game = new StartedGame())
+        {
+            game.WaitFor(() => GameObject.Find("Button_Start") != null, 20f, "the start button");
+            game.Do("click Button_Start");
+            game.WaitFor(() => GameManager.S._isGamePause && GameObject.Find("say") != null, 15f, "the guide's bubble");
+            game.Do("click say");
+            TimeOut(true);
+            End(game, "box_102(Clone)");
+            Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_NEW_PLAYER_TASK_DONE));
+            Assert.False(GameManager.S.needGuide);
+            Assert.DoesNotContain("right/cup/num", game.Do("screen"));
+
+            game.Do("event box_102(Clone) FallGround", "event box_102(Clone) FinishFall", "click box/click", "event box_102(Clone) FinishClick",
+                "wait 0.5", "event box_102(Clone) FinishOpen", "wait 4");
+            Assert.Contains(Items + "RewardCoin(Clone)/num: x100", game.Do("screen"));
+            int coins = RecordDatas.S.GetGoldNum();
+            game.Do("click Button_Next", "wait 1");
+            Assert.Equal(coins + 100, RecordDatas.S.GetGoldNum());
+            Assert.Equal(2, RecordDatas.S.GetItemCount(1004));
+
+            game.Launch();
+            Login(game);
+            Assert.False(GameManager.S.needGuide);
+        }
+    }
+
+    // A player who has done the guide and signed in today, in the lobby.
+    static StartedGame Lobby()
+    {
+        var game = new StartedGame();
+        game.server.Claimed.AddRange(new uint[] { 1, 2 });
+        Login(game);
+        return game;
+    }
+
+    static void Login(StartedGame game)
+    {
+        game.WaitFor(() => GameObject.Find("Button_Start") != null, 20f, "the start button");
+        game.Do("click Button_Start");
+        game.WaitFor(() => Object.FindObjectOfType<PanelPvpCtrl>() != null, 10f, "the lobby");
+        game.Do("wait 1");
+    }
+
+    // A PvP match of these fighters against an AI team of three, as the lineup starts it.
+    static void Play(StartedGame game, params int[] mine)
+    {
+        GameManager.S.gamemode = GameMode.PVP;
+        var loading = (PanelLoadingView)UIManager.S.PushPanel(UIPanelType.LoadingPanel, true, false);
+        loading._ctrl.ResetPlayerID(false, new List<int>(mine));
+        loading._ctrl.GenerateAI();
+        game.WaitFor(() => GameObject.Find("LoadingPanel(Clone)") == null && GameManager.S._isStartAttack, 15f, "the fight starts");
+    }
+
+    // The clock runs out: with the AI's waiting fighters gone the player has more left and wins.
+    static void TimeOut(bool aiGone)
+    {
+        if (aiGone) GameManager.S._playerAIID.Clear();
+        GameManager.S._leftTime = 0.1f;
+    }
+
+    // The match ends: the server's reply brings the game over panel's box, which falls once the panel has shown the
+    // result.
+    static GameObject End(StartedGame game, string box)
+    {
+        Animator animator = null;
+        game.WaitFor(() => (animator = Object.FindObjectOfType<RewardBox>()?.GetComponent<Animator>()) != null && animator.GetBool("fall"), 15f, "the box falls");
+        Assert.Equal(box, animator.name);
+        return animator.gameObject;
+    }
+
+    // Runs the commands, then frames until the server has answered (the waiting box is gone).
+    static void Answered(StartedGame game, params string[] lines)
+    {
+        game.Do(lines);
+        game.Do("wait 0.3");
+        game.WaitFor(() => GameObject.Find("LoadingBox(Clone)") == null, 10f, "the server's answer");
+    }
+}
