@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using GameAnalyticsSDK;
 using KnifeKeyProto;
 using UnityEngine;
 using ValmeVia.Framework;
@@ -33,6 +35,7 @@ public class GameOverTests
             Assert.Contains(Over + "task/progress: 1/3", over);
             Assert.Equal(10, RecordDatas.S.GetCupNum());
             Assert.Equal(1, RecordDatas.S.GetConWins());
+            Assert.Equal("Design:ga_gameover_3v3_win", GameAnalytics.events.Last());
             Assert.Equal("nothing to click at box/click", game.Do("click box/click"));
 
             // The box lands and takes the click; the combo gold counts off towards it.
@@ -84,6 +87,7 @@ public class GameOverTests
             // The rewarded ad plays to its end: the ad is counted, the claim goes with coefficient 3 and the counts roll up.
             int coins = RecordDatas.S.GetGoldNum(), fragments = RecordDatas.S.GetItemCount(1001);
             Answered(game, "click Button_Ads");
+            Assert.Equal("Design:ga_click_double_ad_3v3_jiesuanshuangbei", GameAnalytics.events.Last());
             Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
             Assert.Equal(coins + 300, RecordDatas.S.GetGoldNum());
             Assert.Equal(fragments + 12, RecordDatas.S.GetItemCount(1001));
@@ -144,6 +148,7 @@ public class GameOverTests
             game.WaitFor(() => GameObject.Find("Button_Start") != null, 20f, "the start button");
             game.Do("click Button_Start");
             game.WaitFor(() => GameManager.S._isGamePause && GameObject.Find("say") != null, 15f, "the guide's bubble");
+            // The clock runs out on one fighter a side: a draw, with no cups, and no ad before the guide's box opens.
             game.Do("click say");
             TimeOut(true);
             End(game, "box_102(Clone)");
@@ -151,17 +156,21 @@ public class GameOverTests
             Assert.False(GameManager.S.needGuide);
             Assert.DoesNotContain("right/cup/num", game.Do("screen"));
 
-            game.Do("event box_102(Clone) FallGround", "event box_102(Clone) FinishFall", "click box/click", "event box_102(Clone) FinishClick",
-                "wait 0.5", "event box_102(Clone) FinishOpen", "wait 4");
+            game.Do("event box_102(Clone) FallGround", "event box_102(Clone) FinishFall", "click box/click", "wait 4");
             Assert.Contains(Items + "RewardCoin(Clone)/num: x100", game.Do("screen"));
+            Assert.Equal(0, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
             int coins = RecordDatas.S.GetGoldNum();
             game.Do("click Button_Next", "wait 1");
             Assert.Equal(coins + 100, RecordDatas.S.GetGoldNum());
             Assert.Equal(2, RecordDatas.S.GetItemCount(1004));
 
+            // The analytics' once-ever and once-a-day counts are kept in PlayerPrefs for the next run.
+            int today = GameAnalytics.events.Count(e => e == "Design:ga_enter_game_today");
             game.Launch();
             Login(game);
             Assert.False(GameManager.S.needGuide);
+            Assert.Equal(1, PPManager.GetInt("ga_guide_result_draw"));
+            Assert.Equal(today, GameAnalytics.events.Count(e => e == "Design:ga_enter_game_today"));
         }
     }
 
