@@ -19,6 +19,9 @@ public class GameOverTests
     {
         using (var game = Lobby())
         {
+            // Nine fragments of the first locked role: the next box's fragment completes it, so it gives the role.
+            RecordDatas.S.RequireAddItem(1003, 9);
+            Answered(game);
             // The knife's coin bursts earned four coins of combo gold.
             Play(game, 1001, 1002);
             GameManager.S.AddComboGolds(4);
@@ -44,22 +47,24 @@ public class GameOverTests
             Assert.Equal("== BoxPanel(Clone)", game.Do("screen").Split('\n')[^1]);
             Assert.False(box.activeInHierarchy);
 
-            // It opens on the box panel, then the reward lists the server's box: the coins with the combo gold, two
-            // fragments of the weakest role held, one of the first role that fragments unlock; no ad doubles box 101.
+            // It opens on the box panel, then the reward lists the server's box: the role, the coins with the combo
+            // gold and two fragments of the weakest role held; no ad doubles box 101.
             string reward = game.Do("event box_101(Clone) FinishOpen", "wait 4", "screen");
             Assert.Contains("RewardPanel(Clone)/coff: total X1", reward);
+            Assert.Contains(Items + "RewardRole(Clone)/num: x1", reward);
+            Assert.NotNull(Object.FindObjectOfType<RewardRole>().transform.Find("role/PlayerBean(Clone)"));
             Assert.Contains(Items + "RewardCoin(Clone)/num: x54", reward);
             Assert.Contains(Items + "RewardFragment(Clone)/head: image 1001", reward);
             Assert.Contains(Items + "RewardFragment(Clone)/num: x2", reward);
-            Assert.Contains(Items + "RewardFragment(Clone)/head: image 1003", reward);
-            Assert.Contains(Items + "RewardFragment(Clone)/progress/txt: 1/10", reward);
+            Assert.Contains(Items + "RewardFragment(Clone)/progress/txt: 2/2", reward);
             Assert.DoesNotContain("Button_Ads", reward);
 
             int coins = RecordDatas.S.GetGoldNum();
             Answered(game, "click Button_Next");
             Assert.Equal(coins + 54, RecordDatas.S.GetGoldNum());
             Assert.Equal(2, RecordDatas.S.GetItemCount(1001));
-            Assert.Equal(1, RecordDatas.S.GetItemCount(1003));
+            Assert.True(RecordDatas.S.HasRole(1003));
+            Assert.True(RecordDatas.S.IsNewRole(1003));
             Assert.Contains("PvpSelectPanel(Clone)/topLeft/cup/txt: 10", game.Do("wait 2", "screen"));
         }
     }

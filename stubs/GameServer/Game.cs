@@ -23,8 +23,9 @@ namespace GameServer
         public SCLoginTown_0x3000 data = new SCLoginTown_0x3000();
         // End of the player's current day; the daily counts reset once it has passed.
         public uint dayEnd;
-        // A shown reward waiting for its claim, by claim request id (0x3005, 0x3013, 0x3014, 0x3024).
+        // A shown reward waiting for its claim, by claim request id (0x3005, 0x3013, 0x3014, 0x3024): its items and roles.
         public Dictionary<uint, List<Item>> pending = new Dictionary<uint, List<Item>>();
+        public Dictionary<uint, List<Role>> pendingRoles = new Dictionary<uint, List<Role>>();
         public uint battleBox;
         // The special mode gifts by mode id.
         public Dictionary<uint, SCGetSpecailModeGift_0x3022> gifts = new Dictionary<uint, SCGetSpecailModeGift_0x3022>();
@@ -171,7 +172,7 @@ namespace GameServer
                 case CSGetBattleGift_0x3005 r:
                 {
                     SCGetBattleGift_0x3005 sc = new SCGetBattleGift_0x3005();
-                    sc.items.AddRange(Claim(p, 0x3005, r.coeff));
+                    sc.items.AddRange(Claim(p, 0x3005, r.coeff, sc.roles));
                     // Doubling the gold or diamond box is counted per day.
                     if (sc.items.Count > 0 && r.coeff > 1 && p.battleBox == 102)
                         Add(p, (uint)Key.KEY_GOLD_BOX_DOUBLE_NUM_WHEN_BATTLE_END, 1);
@@ -216,7 +217,7 @@ namespace GameServer
                     }
                     task.downTime = p.dayEnd > now ? p.dayEnd : now + 86400;
                     SCGetActivityReward_0x3010 sc = new SCGetActivityReward_0x3010();
-                    sc.items.AddRange(Show(p, 0x3014, Box(p, (uint)mission[1], 0)));
+                    sc.items.AddRange(Show(p, 0x3014, Box(p, (uint)mission[1], 0, sc.roles), sc.roles));
                     _out.Add(sc);
                     _tasks.Add(task);
                     break;
@@ -224,14 +225,14 @@ namespace GameServer
                 case CSAddCountDownTaskRandReward_0x3013 r:
                 {
                     SCAddCountDownTaskRandReward_0x3013 sc = new SCAddCountDownTaskRandReward_0x3013();
-                    sc.items.AddRange(Claim(p, 0x3013, r.coeff));
+                    sc.items.AddRange(Claim(p, 0x3013, r.coeff, sc.roles));
                     _out.Add(sc);
                     break;
                 }
                 case CSAddActivityReward_0x3014 r:
                 {
                     SCAddActivityReward_0x3014 sc = new SCAddActivityReward_0x3014();
-                    sc.items.AddRange(Claim(p, 0x3014, r.coeff));
+                    sc.items.AddRange(Claim(p, 0x3014, r.coeff, sc.roles));
                     _out.Add(sc);
                     break;
                 }
@@ -281,7 +282,7 @@ namespace GameServer
                         break;
                     }
                     SCGetKillPlayerTaskReward_0x3021 sc = new SCGetKillPlayerTaskReward_0x3021();
-                    sc.items.AddRange(Show(p, 0x3013, Box(p, state < 2 ? 101u : 102u, 0)));
+                    sc.items.AddRange(Show(p, 0x3013, Box(p, state < 2 ? 101u : 102u, 0, sc.roles), sc.roles));
                     _out.Add(sc);
                     Set(p, (uint)Key.KEY_KILL_PLAYER_TASK_KILL_STATE, state + 1, now);
                     Set(p, (uint)Key.KEY_KILL_PLAYER_TASK_KILL_NUM, 0, now);
@@ -310,7 +311,7 @@ namespace GameServer
                         break;
                     }
                     SCGetSpecailModeReward_0x3023 sc = new SCGetSpecailModeReward_0x3023();
-                    sc.items.AddRange(Show(p, 0x3024, Box(p, gift.boxId, 0)));
+                    sc.items.AddRange(Show(p, 0x3024, Box(p, gift.boxId, 0, sc.roles), sc.roles));
                     _out.Add(sc);
                     Set(p, gift.keyId, 1, now);
                     break;
@@ -318,7 +319,7 @@ namespace GameServer
                 case CSGetSpecailModeDoubleReward_0x3024 r:
                 {
                     SCGetSpecailModeDoubleReward_0x3024 sc = new SCGetSpecailModeDoubleReward_0x3024();
-                    sc.items.AddRange(Claim(p, 0x3024, r.coeff));
+                    sc.items.AddRange(Claim(p, 0x3024, r.coeff, sc.roles));
                     _out.Add(sc);
                     break;
                 }
@@ -386,7 +387,7 @@ namespace GameServer
                     d.conWins = 0;
                 }
                 p.battleBox = sc.boxType;
-                sc.items.AddRange(Show(p, 0x3005, Box(p, sc.boxType, r.comboGolds)));
+                sc.items.AddRange(Show(p, 0x3005, Box(p, sc.boxType, r.comboGolds, sc.roles), sc.roles));
 
                 if (r.killRoleNum > 0 && Value(p, (uint)Key.KEY_KILL_PLAYER_TASK_KILL_STATE) < KillGoals.Length)
                     Add(p, (uint)Key.KEY_KILL_PLAYER_TASK_KILL_NUM, r.killRoleNum);
@@ -503,9 +504,10 @@ namespace GameServer
 
         /// <summary>
         /// Box 101, 102 or 103 (k = 1, 2, 3): 50k coins plus extra, 2k fragments of the lowest-level
-        /// role held and k fragments of the first locked role that fragments unlock.
+        /// role held and k fragments of the first locked role that fragments unlock, or that role itself
+        /// (added to roles) when those fragments would complete it.
         /// </summary>
-        private List<Item> Box(Player p, uint boxId, uint extraCoins)
+        private List<Item> Box(Player p, uint boxId, uint extraCoins, List<Role> roles)
         {
             uint k = Math.Clamp(boxId - 100, 1u, 3u);
             List<Item> items = new List<Item> { new Item { itemID = Coin, count = 50 * k + extraCoins } };
@@ -513,25 +515,34 @@ namespace GameServer
             if (lowest != null)
                 items.Add(new Item { itemID = lowest.roleID, count = 2 * k });
             int[] locked = _tables.roles.Values.FirstOrDefault(o => o[1] > 0 && p.data.roles.Find(r => r.roleID == o[0]) == null);
-            if (locked != null)
+            if (locked != null && Count(p, (uint)locked[0]) + k >= locked[1])
+                roles.Add(new Role { roleID = (uint)locked[0], level = 1 });
+            else if (locked != null)
                 items.Add(new Item { itemID = (uint)locked[0], count = k });
             return items;
         }
 
         // Keeps a shown reward for its claim request and returns the copy to show.
-        private List<Item> Show(Player p, uint claim, List<Item> items)
+        private List<Item> Show(Player p, uint claim, List<Item> items, List<Role> roles)
         {
             p.pending[claim] = items;
+            p.pendingRoles[claim] = roles.ToList();
             return Copy(items, 1);
         }
 
-        // Pays the reward waiting for this claim, times the ad coefficient; nothing when none waits.
-        private List<Item> Claim(Player p, uint claim, uint coeff)
+        // Pays the reward waiting for this claim, its items times the ad coefficient and its roles not yet
+        // held (added to roles); nothing when none waits.
+        private List<Item> Claim(Player p, uint claim, uint coeff, List<Role> roles)
         {
             List<Item> items;
             if (!p.pending.TryGetValue(claim, out items))
                 return new List<Item>();
             p.pending.Remove(claim);
+            foreach (Role role in p.pendingRoles[claim])
+            {
+                if (p.data.roles.Find(o => o.roleID == role.roleID) == null)
+                    roles.Add(AddRole(p, role.roleID, false));
+            }
             List<Item> paid = Copy(items, Math.Max(coeff, 1));
             AddItems(p, paid);
             return Copy(paid, 1);
