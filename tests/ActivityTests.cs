@@ -1,6 +1,8 @@
+using System.Linq;
 using KnifeCommonProto;
 using KnifeKeyProto;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using ValmeVia.Framework;
 using ValmeVia.Framework.EnumSet;
 using Xunit;
@@ -10,16 +12,34 @@ using Xunit;
 public class ActivityTests
 {
     const string Days = "SignInPanel(Clone)/root/days/";
+    const string Saw = "SawPanel(Clone)/";
 
     static StartedGame Lobby(params uint[] claimed)
     {
         var game = new StartedGame();
         game.server.Claimed.AddRange(new uint[] { (uint)Key.KEY_NEW_PLAYER_TASK_DONE, (uint)Key.KEY_NEW_PLAYER_TASK_DONE_STEP_2 });
         game.server.Claimed.AddRange(claimed);
+        Login(game);
+        return game;
+    }
+
+    static void Login(StartedGame game)
+    {
         game.WaitFor(() => GameObject.Find("Button_Start") != null, 20f, "the start button");
         game.Do("click Button_Start");
         game.WaitFor(() => Object.FindObjectOfType<PanelPvpCtrl>() != null, 10f, "the lobby");
         game.Do("wait 1");
+    }
+
+    // Signed in today with the cups that open the saw mode (five won PvP matches) and these won saw matches, in the
+    // lobby of the next run.
+    static StartedGame SawLobby(int sawWins)
+    {
+        var game = Lobby(2);
+        for (int i = 0; i < 5; i++) Won(game, GameMode.PVP);
+        for (int i = 0; i < sawWins; i++) Won(game, GameMode.DianJu);
+        game.Launch();
+        Login(game);
         return game;
     }
 
@@ -53,7 +73,7 @@ public class ActivityTests
             Assert.Equal(1, RecordDatas.S.GetValueByKey(2));
             Assert.Equal(-1, RecordDatas.S.GetCurrentSignInCount());
 
-            // A day later in the same run, the lobby shown again opens the panel again: seen, day 1 claimed, day 2 today.
+            // A day later in the same run, the lobby shown again opens it again: seen, day 1 claimed, day 2 today.
             double now = RecordDatas.S.GetUintTime(RecordDatas.S.GetCurrentTime());
             RecordDatas.S.SetKeyValue(new KeyValue { id = 2, value = 1, startTime = (uint)(now - 86400) });
             game.Do("click Button_PVP", "wait 2", "drag 1002 217 175 667 495", "wait 0.5", "drag 1004 217 175 917 495", "wait 0.5");
@@ -73,14 +93,13 @@ public class ActivityTests
         Answered(game);
     }
 
-    // A box's click animation, then its opening in the box panel, as their clip events end them; the reward panel's Next.
+    // A box's click animation, then its opening in the box panel, as their clip events end them: the reward.
     static string Opened(StartedGame game, string box, string id)
     {
         game.Do("event " + box + "/box_" + id + "(Clone) FinishClick");
         game.WaitFor(() => GameObject.Find("BoxPanel(Clone)") != null, 5f, "the box panel");
         game.Do("event BoxPanel(Clone)/box/box_" + id + "(Clone) FinishOpen");
-        game.WaitFor(() => GameObject.Find("Button_Next") != null, 5f, "the reward");
-        return game.Do("wait 2", "screen");
+        return game.Do("wait 4", "screen");
     }
 
     [Fact]
@@ -98,7 +117,7 @@ public class ActivityTests
             Assert.NotNull(Object.FindObjectOfType<TotalTaskCtrl>().transform.Find("tasks/task2/doing/box/box_102(Clone)"));
             Assert.Equal("nothing to click at task1/reward", game.Do("click task1/reward"));
 
-            // The finished task's box, after the interstitial, is claimed (0x3010), opened and shown; its slot then waits.
+            // The finished task's box is claimed after the interstitial (0x3010), opened and shown; its slot waits.
             game.Do("click task0/reward");
             string reward = Opened(game, "task0/reward/box", "101");
             Assert.Contains("RewardPanel(Clone)/items/RewardCoin(Clone)/num: x50", reward);
@@ -121,6 +140,118 @@ public class ActivityTests
             // The claimed coins are the player's; Back hands them to the lobby for its next entry.
             Assert.StartsWith("== PvpSelectPanel(Clone)\n", game.Do("click Button_Yes", "click Button_Back", "wait 1", "screen"));
             Assert.Equal(1250, RecordDatas.S.GetGoldNum());
+        }
+    }
+
+    // The player's weapon in flight after a throw.
+    static WeaponKnife3D Thrown(StartedGame game)
+    {
+        WeaponKnife3D weapon = null;
+        game.Do("swipe 300 300 380 300");
+        game.WaitFor(() => (weapon = SceneManager.GetActiveScene().GetRootGameObjects().Select(go => go.GetComponent<WeaponKnife3D>())
+            .FirstOrDefault(w => w != null && w._state == KnifeState.STATE_MOVING && w._player != null && !w._player.isAi)) != null, 5f, "the throw");
+        return weapon;
+    }
+
+    [Fact]
+    public void TheSawModeAtItsCupsShowsItsGiftsAndGoPlaysOneFighterAgainstTheAiOnTheSawMapBackToTheSawPanel()
+    {
+        using (var game = SawLobby(0))
+        {
+            Answered(game, "click Button_Train");
+            string saw = game.Do("wait 1.5", "screen");
+            Assert.Contains(Saw + "up/reward: image reward_normal", saw);
+            Assert.Contains(Saw + "up/reward/title: 1 win Box", saw);
+            Assert.Contains(Saw + "down/slider: fill 0.00", saw);
+            Assert.Contains(Saw + "down/progress/1/reward: image box_101", saw);
+            Assert.Contains(Saw + "down/progress/3/reward: image box_103", saw);
+            Assert.Contains(Saw + "down/progress/win: WIN 0/5", saw);
+
+            // Go: one of the player's roles against one AI fighter on the saw map, for the saw's 90 seconds.
+            game.Do("click Button_Go");
+            game.WaitFor(() => GameObject.Find("LoadingPanel(Clone)") == null && GameManager.S._isStartAttack, 15f, "the fight starts");
+            Assert.True(RecordDatas.S.HasRole(GameManager.S._player._prop.id));
+            Assert.Empty(GameManager.S._playerID);
+            Assert.Empty(GameManager.S._playerAIID);
+            Assert.Matches(@"GameRunPanel\(Clone\)/top/time/txt: (90|8\d)\n", game.Do("screen"));
+            DianJuMove carriage = Object.FindObjectOfType<DianJuMove>();
+            Assert.Same(carriage, Object.FindObjectOfType<MapDianJu>().GetComponentInChildren<DianJuMove>());
+
+            // The saw meeting the player takes a share of its hp each second.
+            BasePlayer me = GameManager.S._player;
+            Collider body = me.GetComponentsInChildren<Collider>().First();
+            Host.SendEvent(carriage.gameObject, "OnTriggerEnter", body);
+            game.WaitFor(() => me._selfProp.curHp < me._selfProp.curMaxHp, 1.5f, "the saw's cut");
+            Host.SendEvent(carriage.gameObject, "OnTriggerExit", body);
+            game.Do("wait 1");
+            Assert.Equal(me._selfProp.curMaxHp - 20, me._selfProp.curHp);
+
+            // Each weapon that meets the saw pushes it towards the AI; the second camera shows it past the middle, and
+            // at the end its fire burns the AI each second.
+            for (int i = 0; i < 24 && carriage.score < 24; i++)
+            {
+                int score = carriage.score;
+                game.Do("hit " + Thrown(game).name + " edge dianjufly", "wait 0.5");
+                Assert.True(carriage.score > score);
+            }
+            Assert.Equal(1, ConfigManager.dianjuSide);
+            Assert.Contains("== SecondCam(Clone)", game.Do("wait 2", "screen"));
+            Assert.Equal(24f, carriage.transform.localPosition.x);
+            BasePlayer ai = GameManager.S._playerAI;
+            game.WaitFor(() => ai._selfProp.curHp <= 0, 8f, "the fire burns the AI");
+
+            // The end of its death clip ends the match: the game over panel shows the win, then the saw panel shows the
+            // first gift reached.
+            Host.SendEvent(ai.GetComponentInChildren<ChildPlayer>().gameObject, "ExitDead", null);
+            game.WaitFor(() => GameObject.Find("GameOverPanel(Clone)") != null, 5f, "the game over panel");
+            Assert.Contains("GameOverPanel(Clone)/flag: image flagwin", game.Do("wait 0.5", "screen"));
+            game.WaitFor(() => GameObject.Find("SawPanel(Clone)") != null, 10f, "back to the saw panel");
+            saw = game.Do("wait 2", "screen");
+            Assert.Contains(Saw + "up/reward: image reward_current", saw);
+            Assert.Contains(Saw + "down/progress/win: WIN 1/5", saw);
+            Assert.Contains(Saw + "down/slider: fill 0.20", saw);
+            Assert.Equal(1, RecordDatas.S.GetSawWinTime());
+        }
+    }
+
+    [Fact]
+    public void AGiftWhoseWinsAreReachedIsClaimedByItsBoxAndDoubledByAnAdAndAFailedAdLeavesItsBoxToTapAgain()
+    {
+        using (var game = SawLobby(1))
+        {
+            // The first gift (odd id) opens after an interstitial (0x3023); box 101 is not doubled.
+            Answered(game, "click Button_Train");
+            game.Do("wait 1.5", "click up/reward");
+            string reward = Opened(game, "up/reward/box", "101");
+            Assert.Contains("RewardPanel(Clone)/items/RewardCoin(Clone)/num: x50", reward);
+            Assert.DoesNotContain("Button_Ads", reward);
+            Answered(game, "click Button_Next");
+            string saw = game.Do("wait 3", "screen");
+            Assert.Contains(Saw + "gold/txt: 1250", saw);
+            Assert.Contains(Saw + "up/reward/title: 3 win Box", saw);
+            Assert.DoesNotContain(Saw + "down/progress/1/reward", saw);
+            Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
+
+            // Two more wins reach the second gift (even id), behind a rewarded ad. That ad fails: nothing is claimed
+            // and the box takes a tap again.
+            Won(game, GameMode.DianJu);
+            Won(game, GameMode.DianJu);
+            game.Do("click Button_Back", "wait 1", "click Button_Train", "wait 1.5");
+            UnityEngine.Advertisements.Advertisement.FailNextShowForTest();
+            game.Do("click up/reward", "event up/reward/box/box_102(Clone) FinishClick", "wait 1");
+            Assert.Null(GameObject.Find("BoxPanel(Clone)"));
+            Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
+            game.Do("click up/reward");
+            reward = Opened(game, "up/reward/box", "102");
+            Assert.Contains("RewardPanel(Clone)/coff: total X3", reward);
+            Assert.Contains("RewardPanel(Clone)/items/RewardCoin(Clone)/num: x100", reward);
+
+            // The reward's ad claims it three times over (0x3024); Next then returns to the saw panel.
+            Answered(game, "click Button_Ads");
+            Assert.Contains("RewardPanel(Clone)/items/RewardCoin(Clone)/num: x300", game.Do("wait 2", "screen"));
+            Answered(game, "click Button_Next");
+            Assert.Contains(Saw + "gold/txt: 1550", game.Do("wait 3", "screen"));
+            Assert.Equal(3, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
         }
     }
 }
