@@ -54,10 +54,23 @@ public class ActivityTests
     [Fact]
     public void TheSignInOpensOnADayNotYetClaimedClaimsItAndOpensAgainSeenOnTheNextDay()
     {
-        using (var game = Lobby())
+        using (var game = new StartedGame())
         {
-            // Today's card falls, then Get shows; the other days wait face down, the seventh with its box.
-            string panel = game.Do("screen");
+            // A new player's guide match ends in a draw on the clock; its reward closes into the first lobby.
+            game.server.Claimed.Add((uint)Key.KEY_NEW_PLAYER_TASK_DONE_STEP_2);
+            game.WaitFor(() => GameObject.Find("Button_Start") != null, 20f, "the start button");
+            game.Do("click Button_Start");
+            game.WaitFor(() => GameManager.S._isGamePause && GameObject.Find("say") != null, 15f, "the guide's bubble");
+            game.Do("click say");
+            GameManager.S._playerAIID.Clear();
+            GameManager.S._leftTime = 0.1f;
+            game.WaitFor(() => Object.FindObjectOfType<RewardBox>()?.GetComponent<Animator>().GetBool("fall") == true, 15f, "the box");
+            game.Do("event box_102(Clone) FallGround", "event box_102(Clone) FinishFall", "click box/click", "wait 4");
+            Answered(game, "click Button_Next");
+
+            // The lobby opens the sign-in before its coins fly: today's card falls, then Get shows; the other days
+            // wait face down, the seventh with its box.
+            string panel = game.Do("wait 1", "screen");
             Assert.Contains("== SignInPanel(Clone)", panel);
             Assert.Contains(Days + "day1/coin/txt: x100", panel);
             Assert.Contains(Days + "day2/card/day: 2", panel);
@@ -65,7 +78,8 @@ public class ActivityTests
             Assert.DoesNotContain("Button_Get", panel);
             Assert.Contains("[click] SignInPanel(Clone)/root/Button_Get", game.Do("wait 1.5", "screen"));
 
-            // Get claims day 1 (activity 2): its coins reach the player and the lobby counts them up.
+            // Get claims day 1 (activity 2): its coins reach the player, and the lobby counts up the guide's and the
+            // day's.
             Answered(game, "click Button_Get");
             string lobby = game.Do("wait 3", "screen");
             Assert.DoesNotContain("SignInPanel", lobby);
@@ -83,6 +97,21 @@ public class ActivityTests
             Assert.Contains(Days + "day1/coin/txt: x100", panel);
             Assert.DoesNotContain(Days + "day1/card", panel);
             Assert.Contains(Days + "day2/coin/txt: x150", panel);
+        }
+    }
+
+    [Fact]
+    public void OnADayAlreadyClaimedTheLobbyOpensNoSignInAndAfterTheSeventhDayNoneOpensAgain()
+    {
+        using (var game = Lobby(2))
+        {
+            Assert.DoesNotContain("SignInPanel", game.Do("wait 1", "screen"));
+            Assert.Equal(-1, RecordDatas.S.GetCurrentSignInCount());
+
+            // The whole week claimed, the last day yesterday: no eighth day.
+            double yesterday = RecordDatas.S.GetUintTime(RecordDatas.S.GetCurrentTime()) - 86400;
+            for (uint day = 2; day <= 8; day++) RecordDatas.S.SetKeyValue(new KeyValue { id = day, value = 1, startTime = (uint)yesterday });
+            Assert.Equal(-1, RecordDatas.S.GetCurrentSignInCount());
         }
     }
 
@@ -143,6 +172,27 @@ public class ActivityTests
         }
     }
 
+    [Fact]
+    public void PastTheAdLimitARefreshOnlyShowsItsMessageAndAClaimAsksFirstThenGoesOnWithoutAnAd()
+    {
+        using (var game = Lobby(2))
+        {
+            for (int i = 0; i < 3; i++) Won(game, GameMode.PVP);
+            ProtoManager.Instance.Send3016(100);
+            Answered(game, "click Button_Task");
+            string refused = game.Do("wait 1.5", "click task1/doing/Button_Refresh", "wait 0.5", "screen");
+            Assert.Contains("box/content: You have watched all of today's videos!", refused);
+            Assert.Contains("task1/doing/description: Defeat 10 fighters", refused);
+            Assert.Equal(0, RecordDatas.S.GetValueByKey(Key.KEY_RESET_ACTIVITY_NUM));
+
+            game.Do("click Button_Yes", "click task0/reward", "event task0/reward/box/box_101(Clone) FinishClick", "wait 0.5");
+            Assert.Contains("box/content: You have watched 100 ads, so rewards no longer need one. Continue?", game.Do("screen"));
+            game.Do("click Button_Yes");
+            game.WaitFor(() => GameObject.Find("BoxPanel(Clone)") != null, 5f, "the box panel");
+            Assert.Equal(100, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
+        }
+    }
+
     // The player's weapon in flight after a throw.
     static WeaponKnife3D Thrown(StartedGame game)
     {
@@ -176,6 +226,8 @@ public class ActivityTests
             Assert.Matches(@"GameRunPanel\(Clone\)/top/time/txt: (90|8\d)\n", game.Do("screen"));
             DianJuMove carriage = Object.FindObjectOfType<DianJuMove>();
             Assert.Same(carriage, Object.FindObjectOfType<MapDianJu>().GetComponentInChildren<DianJuMove>());
+            // The fight needs no server: its frames run as fast as they can.
+            Host.paced = false;
 
             // The saw meeting the player takes a share of its hp each second.
             BasePlayer me = GameManager.S._player;
@@ -202,6 +254,7 @@ public class ActivityTests
 
             // The end of its death clip ends the match: the game over panel shows the win, then the saw panel shows the
             // first gift reached.
+            Host.paced = true;
             Host.SendEvent(ai.GetComponentInChildren<ChildPlayer>().gameObject, "ExitDead", null);
             game.WaitFor(() => GameObject.Find("GameOverPanel(Clone)") != null, 5f, "the game over panel");
             Assert.Contains("GameOverPanel(Clone)/flag: image flagwin", game.Do("wait 0.5", "screen"));
@@ -252,6 +305,27 @@ public class ActivityTests
             Answered(game, "click Button_Next");
             Assert.Contains(Saw + "gold/txt: 1550", game.Do("wait 3", "screen"));
             Assert.Equal(3, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
+        }
+    }
+
+    [Fact]
+    public void TheNoAdsPurchaseIsRefusedByTheStoreAndAdsKeepShowing()
+    {
+        using (var game = Lobby(2))
+        {
+            // The lobby hides its ads button whatever the ads state (PanelPvpCtrl.cs:209); shown here, its tap asks the
+            // store for the no-ads product, which the store refuses.
+            GameObject ads = Object.FindObjectOfType<PanelPvpCtrl>().transform.Find("topRight/Button_Ads").gameObject;
+            Assert.False(ads.activeSelf);
+            string failed = null;
+            Debug.logger.logEnabled = true;
+            Application.logMessageReceived += (message, stack, type) => { if (message.StartsWith("OnPurchaseFailed")) failed = message; };
+            ads.SetActive(true);
+            game.Do("click Button_Ads", "wait 1");
+            Assert.Equal("OnPurchaseFailed: FAIL. Product: 'com.ac.knife.noads', PurchaseFailureReason: PaymentDeclined", failed);
+            Assert.True(GameManager.S.needShowAds);
+            Assert.Equal(0, RecordDatas.S.GetValueByKey(Key.KEY_PLAYER_NO_ADS));
+            Assert.Equal(Vector3.zero, ads.transform.localPosition);
         }
     }
 }
