@@ -134,6 +134,7 @@ public class LobbyTests
         using (var game = Lobby())
         {
             RecordDatas.S.RequireAddRole(1005);
+            game.WaitFor(() => RecordDatas.S.HasRole(1005), 5f, "the added role");
             Answered(game, "click Button_Role", "wait 3");
             string roles = game.Do("screen");
             Assert.Contains(Detail + "name: Dog", roles);
