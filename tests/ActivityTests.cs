@@ -8,7 +8,8 @@ using ValmeVia.Framework.EnumSet;
 using Xunit;
 
 // The lobby's activities from the start, against the server stand-in: the daily sign-in, the timed tasks, the saw
-// mode and the no-ads purchase. New accounts here have played the guide match and seated the second guide's team.
+// mode and the no-ads purchase. New accounts here have done the second guide's step and, but in the sign-in's test,
+// the guide match.
 public class ActivityTests
 {
     const string Days = "SignInPanel(Clone)/root/days/";
@@ -87,7 +88,8 @@ public class ActivityTests
             Assert.Equal(1, RecordDatas.S.GetValueByKey(2));
             Assert.Equal(-1, RecordDatas.S.GetCurrentSignInCount());
 
-            // A day later in the same run, the lobby shown again opens it again: seen, day 1 claimed, day 2 today.
+            // A day later in the same run, the lobby shown again (Back from a full lineup) opens it again: seen, day
+            // 1 claimed, day 2 today.
             double now = RecordDatas.S.GetUintTime(RecordDatas.S.GetCurrentTime());
             RecordDatas.S.SetKeyValue(new KeyValue { id = 2, value = 1, startTime = (uint)(now - 86400) });
             game.Do("click Button_PVP", "wait 2", "drag 1002 217 175 667 495", "wait 0.5", "drag 1004 217 175 917 495", "wait 0.5");
