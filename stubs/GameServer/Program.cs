@@ -6,14 +6,13 @@ namespace GameServer
 {
     public static class Program
     {
-        // dotnet run --project stubs/GameServer -- [--port 6666] [--town-port 6667] [--version 1.0.0] [--force-update] [--claimed 1,2]
+        // dotnet run --project stubs/GameServer -- [--port 6666] [--town-port 6667] [--version 1.0.0] [--force-update]
         public static void Main(string[] args)
         {
             int loginPort = 6666;
             int townPort = 6667;
             string version = null;
             bool force = false;
-            string claimed = "";
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--port" && i + 1 < args.Length)
@@ -24,15 +23,11 @@ namespace GameServer
                     version = args[++i];
                 else if (args[i] == "--force-update")
                     force = true;
-                else if (args[i] == "--claimed" && i + 1 < args.Length)
-                    claimed = args[++i];
             }
 
             Server server = new Server(loginPort, townPort);
             server.Version = version ?? server.Version;
             server.ForceUpdate = force;
-            foreach (string id in claimed.Split(',', StringSplitOptions.RemoveEmptyEntries))
-                server.Claimed.Add(uint.Parse(id));
             server.Start();
             Console.WriteLine("GameServer listening on 127.0.0.1:" + server.LoginPort + " (login) and 127.0.0.1:" + server.TownPort + " (town)");
             Thread.Sleep(Timeout.Infinite);
