@@ -17,19 +17,7 @@ public class ActivityTests
 
     static StartedGame Lobby(params uint[] claimed)
     {
-        var game = new StartedGame();
-        game.server.Claimed.AddRange(new uint[] { (uint)Key.KEY_NEW_PLAYER_TASK_DONE, (uint)Key.KEY_NEW_PLAYER_TASK_DONE_STEP_2 });
-        game.server.Claimed.AddRange(claimed);
-        Login(game);
-        return game;
-    }
-
-    static void Login(StartedGame game)
-    {
-        game.WaitFor(() => GameObject.Find("Button_Start") != null, 20f, "the start button");
-        game.Do("click Button_Start");
-        game.WaitFor(() => Object.FindObjectOfType<PanelPvpCtrl>() != null, 10f, "the lobby");
-        game.Do("wait 1");
+        return StartedGame.Lobby(claimed.Concat(new[] { (uint)Key.KEY_NEW_PLAYER_TASK_DONE, (uint)Key.KEY_NEW_PLAYER_TASK_DONE_STEP_2 }).ToArray());
     }
 
     // Signed in today with the cups that open the saw mode (five won PvP matches) and these won saw matches, in the
@@ -37,19 +25,11 @@ public class ActivityTests
     static StartedGame SawLobby(int sawWins)
     {
         var game = Lobby(2);
-        for (int i = 0; i < 5; i++) Won(game, GameMode.PVP);
-        for (int i = 0; i < sawWins; i++) Won(game, GameMode.DianJu);
+        for (int i = 0; i < 5; i++) game.Won(GameMode.PVP, 1);
+        for (int i = 0; i < sawWins; i++) game.Won(GameMode.DianJu, 1);
         game.Launch();
-        Login(game);
+        game.Login();
         return game;
-    }
-
-    // Runs the commands, then frames until the server has answered (the waiting box is gone).
-    static void Answered(StartedGame game, params string[] lines)
-    {
-        game.Do(lines);
-        game.Do("wait 0.3");
-        game.WaitFor(() => GameObject.Find("LoadingBox(Clone)") == null, 10f, "the server's answer");
     }
 
     [Fact]
@@ -67,7 +47,7 @@ public class ActivityTests
             GameManager.S._leftTime = 0.1f;
             game.WaitFor(() => Object.FindObjectOfType<RewardBox>()?.GetComponent<Animator>().GetBool("fall") == true, 15f, "the box");
             game.Do("event box_102(Clone) FallGround", "event box_102(Clone) FinishFall", "click box/click", "wait 4");
-            Answered(game, "click Button_Next");
+            game.Answered("click Button_Next");
 
             // The lobby opens the sign-in before its coins fly: today's card falls, then Get shows; the other days
             // wait face down, the seventh with its box.
@@ -81,7 +61,7 @@ public class ActivityTests
 
             // Get claims day 1 (activity 2): its coins reach the player, and the lobby counts up the guide's and the
             // day's.
-            Answered(game, "click Button_Get");
+            game.Answered("click Button_Get");
             string lobby = game.Do("wait 3", "screen");
             Assert.DoesNotContain("SignInPanel", lobby);
             Assert.Contains("topLeft/coin/txt: 1200", lobby);
@@ -93,7 +73,7 @@ public class ActivityTests
             double now = RecordDatas.S.GetUintTime(RecordDatas.S.GetCurrentTime());
             RecordDatas.S.SetKeyValue(new KeyValue { id = 2, value = 1, startTime = (uint)(now - 86400) });
             game.Do("click Button_PVP", "wait 2", "drag 1002 217 175 667 495", "wait 0.5", "drag 1004 217 175 917 495", "wait 0.5");
-            Answered(game, "click Button_Back");
+            game.Answered("click Button_Back");
             panel = game.Do("wait 1.5", "screen");
             Assert.Equal(Vector3.one, Object.FindObjectOfType<SignInCtrl>().transform.Find("root").localScale);
             Assert.Contains(Days + "day1/coin/txt: x100", panel);
@@ -117,13 +97,6 @@ public class ActivityTests
         }
     }
 
-    // The battle end GameOverCtrl sends after a won match of that mode.
-    static void Won(StartedGame game, GameMode mode)
-    {
-        ProtoManager.Instance.Send3002(1, true, 1, 1, 0, (int)mode, 0, 3, 0, 0, false, null);
-        Answered(game);
-    }
-
     // A box's click animation, then its opening in the box panel, as their clip events end them: the reward.
     static string Opened(StartedGame game, string box, string id)
     {
@@ -138,7 +111,7 @@ public class ActivityTests
     {
         using (var game = Lobby(2))
         {
-            for (int i = 0; i < 3; i++) Won(game, GameMode.PVP);
+            for (int i = 0; i < 3; i++) game.Won(GameMode.PVP, 1);
             string tasks = game.Do("click Button_Task", "wait 1.5", "screen");
             Assert.Contains("[click] TotalTaskPanel(Clone)/tasks/task0/reward", tasks);
             Assert.Contains("task1/doing/description: Defeat 10 fighters", tasks);
@@ -153,12 +126,12 @@ public class ActivityTests
             string reward = Opened(game, "task0/reward/box", "101");
             Assert.Contains("RewardPanel(Clone)/items/RewardCoin(Clone)/num: x50", reward);
             Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
-            Answered(game, "click Button_Next");
+            game.Answered("click Button_Next");
             tasks = game.Do("wait 1", "screen");
             Assert.Matches(@"task0/finish/timer: \d+H \d+Min", tasks);
 
             // A refresh after its interstitial (0x3009) turns the slot to a new task; the day's refresh is then used.
-            Answered(game, "click task2/doing/Button_Refresh");
+            game.Answered("click task2/doing/Button_Refresh");
             tasks = game.Do("wait 1", "screen");
             Assert.Contains("task2/doing/description: Win a battle with 2 fighters standing", tasks);
             Assert.Contains("task2/doing/progress: 0/2", tasks);
@@ -179,9 +152,9 @@ public class ActivityTests
     {
         using (var game = Lobby(2))
         {
-            for (int i = 0; i < 3; i++) Won(game, GameMode.PVP);
+            for (int i = 0; i < 3; i++) game.Won(GameMode.PVP, 1);
             ProtoManager.Instance.Send3016(100);
-            Answered(game, "click Button_Task");
+            game.Answered("click Button_Task");
             string refused = game.Do("wait 1.5", "click task1/doing/Button_Refresh", "wait 0.5", "screen");
             Assert.Contains("box/content: You have watched all of today's videos!", refused);
             Assert.Contains("task1/doing/description: Defeat 10 fighters", refused);
@@ -210,7 +183,7 @@ public class ActivityTests
     {
         using (var game = SawLobby(0))
         {
-            Answered(game, "click Button_Train");
+            game.Answered("click Button_Train");
             string saw = game.Do("wait 1.5", "screen");
             Assert.Contains(Saw + "up/reward: image reward_normal", saw);
             Assert.Contains(Saw + "up/reward/title: 1 win Box", saw);
@@ -275,12 +248,12 @@ public class ActivityTests
         using (var game = SawLobby(1))
         {
             // The first gift (odd id) opens after an interstitial (0x3023); box 101 is not doubled.
-            Answered(game, "click Button_Train");
+            game.Answered("click Button_Train");
             game.Do("wait 1.5", "click up/reward");
             string reward = Opened(game, "up/reward/box", "101");
             Assert.Contains("RewardPanel(Clone)/items/RewardCoin(Clone)/num: x50", reward);
             Assert.DoesNotContain("Button_Ads", reward);
-            Answered(game, "click Button_Next");
+            game.Answered("click Button_Next");
             string saw = game.Do("wait 3", "screen");
             Assert.Contains(Saw + "gold/txt: 1250", saw);
             Assert.Contains(Saw + "up/reward/title: 3 win Box", saw);
@@ -289,8 +262,8 @@ public class ActivityTests
 
             // Two more wins reach the second gift (even id), behind a rewarded ad. That ad fails: nothing is claimed
             // and the box takes a tap again.
-            Won(game, GameMode.DianJu);
-            Won(game, GameMode.DianJu);
+            game.Won(GameMode.DianJu, 1);
+            game.Won(GameMode.DianJu, 1);
             game.Do("click Button_Back", "wait 1", "click Button_Train", "wait 1.5");
             UnityEngine.Advertisements.Advertisement.FailNextShowForTest();
             game.Do("click up/reward", "event up/reward/box/box_102(Clone) FinishClick", "wait 1");
@@ -302,9 +275,9 @@ public class ActivityTests
             Assert.Contains("RewardPanel(Clone)/items/RewardCoin(Clone)/num: x100", reward);
 
             // The reward's ad claims it three times over (0x3024); Next then returns to the saw panel.
-            Answered(game, "click Button_Ads");
+            game.Answered("click Button_Ads");
             Assert.Contains("RewardPanel(Clone)/items/RewardCoin(Clone)/num: x300", game.Do("wait 2", "screen"));
-            Answered(game, "click Button_Next");
+            game.Answered("click Button_Next");
             Assert.Contains(Saw + "gold/txt: 1550", game.Do("wait 3", "screen"));
             Assert.Equal(3, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
         }

@@ -66,7 +66,8 @@ public class BattleTests
         {
             foreach (int id in new[] { 1001, 1002, 1003, 1004, 1005, 1006, 1007, 1008, 1009, 1010, 1011, 1012 })
             {
-                StartMatch(game, id);
+                game.Match(id);
+                game.Do("wait 1");
                 BasePlayer fighter = GameManager.S._player;
                 Assert.Equal(Path.GetFileName(DataManager._playerPropertyList[id].prefabPath), fighter.GetType().Name);
                 string weapon = Path.GetFileName(DataManager._weaponPropertyList[DataManager._playerPropertyList[id].weaponId].prefabPath);
@@ -85,7 +86,8 @@ public class BattleTests
     {
         using (var game = LoggedIn())
         {
-            StartMatch(game, 1001);
+            game.Match(1001);
+            game.Do("wait 1");
             BasePlayer ai = GameManager.S._playerAI;
             int damage = GameManager.S._player._selfProp.curDmg, hp = ai._selfProp.curHp;
             foreach (string part in new[] { "leg", "body", "head" })
@@ -100,7 +102,8 @@ public class BattleTests
             }
 
             EndMatch();
-            StartMatch(game, 1001);
+            game.Match(1001);
+            game.Do("wait 1");
             ai = GameManager.S._playerAI;
             WeaponKnife3D back = Throw(game);
             Contact(back, "edge", ai.GetComponentsInChildren<Transform>().First(t => t.CompareTag("body")));
@@ -121,7 +124,8 @@ public class BattleTests
     {
         using (var game = LoggedIn())
         {
-            StartMatch(game, 1001, 1002, 1003);
+            game.Match(1001, 1002, 1003);
+            game.Do("wait 1");
             GameManager manager = GameManager.S;
             BasePlayer me = manager._player, ai = manager._playerAI;
             int myHp = me._selfProp.curHp, aiHp = ai._selfProp.curHp;
@@ -141,7 +145,8 @@ public class BattleTests
             EndMatch();
 
             // The player has more: a win, the AI goes.
-            StartMatch(game, 1001, 1002, 1003);
+            game.Match(1001, 1002, 1003);
+            game.Do("wait 1");
             manager._playerAIID.Clear();
             manager._leftTime = 0.1f;
             game.Do("wait 0.5");
@@ -151,7 +156,8 @@ public class BattleTests
             EndMatch();
 
             // The AI has more: a loss, the player goes.
-            StartMatch(game, 1001);
+            game.Match(1001);
+            game.Do("wait 1");
             manager._leftTime = 0.1f;
             game.Do("wait 0.5");
             Assert.Equal("fail", manager.gameOverState);
@@ -183,17 +189,6 @@ public class BattleTests
     {
         game.WaitFor(() => GameObject.Find("Button_Start") != null, 15f, "the start button");
         game.Do("click Button_Start");
-    }
-
-    // A PvP match as the lineup starts it: the loading panel with the player's fighters, and an AI team for the cups.
-    static void StartMatch(StartedGame game, params int[] mine)
-    {
-        GameManager.S.gamemode = GameMode.PVP;
-        var loading = (PanelLoadingView)UIManager.S.PushPanel(UIPanelType.LoadingPanel, true, false);
-        loading._ctrl.ResetPlayerID(false, new List<int>(mine));
-        loading._ctrl.GenerateAI();
-        game.WaitFor(() => GameObject.Find("LoadingPanel(Clone)") == null && GameManager.S._isStartAttack, 15f, "the fight starts");
-        game.Do("wait 1");
     }
 
     // Where the game over panel leads: back to the menu, the match's panels closed.

@@ -17,13 +17,13 @@ public class GameOverTests
     [Fact]
     public void AWonMatchSendsTheBattleEndItsReplyMovesTheCupsAndTasksAndItsBoxOpensIntoTheRewardThatNextClaims()
     {
-        using (var game = Lobby())
+        using (var game = StartedGame.Lobby(1, 2))
         {
             // Nine fragments of the first locked role: the next box's fragment completes it, so it gives the role.
             RecordDatas.S.RequireAddItem(1003, 9);
-            Answered(game);
+            game.Answered();
             // The knife's coin bursts earned four coins of combo gold.
-            Play(game, 1001, 1002);
+            game.Match(1001, 1002);
             GameManager.S.AddComboGolds(4);
             TimeOut(true);
             GameObject box = End(game, "box_101(Clone)");
@@ -60,7 +60,7 @@ public class GameOverTests
             Assert.DoesNotContain("Button_Ads", reward);
 
             int coins = RecordDatas.S.GetGoldNum();
-            Answered(game, "click Button_Next");
+            game.Answered("click Button_Next");
             Assert.Equal(coins + 54, RecordDatas.S.GetGoldNum());
             Assert.Equal(2, RecordDatas.S.GetItemCount(1001));
             Assert.True(RecordDatas.S.HasRole(1003));
@@ -72,14 +72,14 @@ public class GameOverTests
     [Fact]
     public void TheThirdWinInARowGivesBox102WhoseAdClaimsItTimesThreeAndCountsTheAd()
     {
-        using (var game = Lobby())
+        using (var game = StartedGame.Lobby(1, 2))
         {
             for (int i = 0; i < 2; i++)
             {
                 ProtoManager.Instance.Send3002(1, true, 1, 0, 0, (int)GameMode.PVP, 0, 3, 0, 0, false, null);
-                Answered(game);
+                game.Answered();
             }
-            Play(game, 1001, 1002);
+            game.Match(1001, 1002);
             TimeOut(true);
             End(game, "box_102(Clone)");
             game.Do("event box_102(Clone) FallGround", "event box_102(Clone) FinishFall", "click box/click", "event box_102(Clone) FinishClick",
@@ -91,7 +91,7 @@ public class GameOverTests
 
             // The rewarded ad plays to its end: the ad is counted, the claim goes with coefficient 3 and the counts roll up.
             int coins = RecordDatas.S.GetGoldNum(), fragments = RecordDatas.S.GetItemCount(1001);
-            Answered(game, "click Button_Ads");
+            game.Answered("click Button_Ads");
             Assert.Equal("Design:ga_click_double_ad_3v3_jiesuanshuangbei", GameAnalytics.events.Last());
             Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
             Assert.Equal(coins + 300, RecordDatas.S.GetGoldNum());
@@ -111,11 +111,11 @@ public class GameOverTests
     [Fact]
     public void ADrawEndsBothStreaksAndItsBoxOpensAfterTheInterstitialAndAKnockoutLossSendsNoFighterLeft()
     {
-        using (var game = Lobby())
+        using (var game = StartedGame.Lobby(1, 2))
         {
             ProtoManager.Instance.Send3002(1, true, 1, 0, 0, (int)GameMode.PVP, 0, 3, 0, 0, false, null);
-            Answered(game);
-            Play(game, 1001, 1002, 1003);
+            game.Answered();
+            game.Match(1001, 1002, 1003);
             TimeOut(false);
             End(game, "box_101(Clone)");
             string over = game.Do("screen");
@@ -129,10 +129,10 @@ public class GameOverTests
             game.WaitFor(() => GameObject.Find("RewardPanel(Clone)") != null, 2f, "the reward after the interstitial");
             Assert.Null(GameObject.Find("BoxPanel(Clone)"));
             Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
-            Answered(game, "wait 4", "click Button_Next");
+            game.Answered("wait 4", "click Button_Next");
 
             // The player's only fighter is knocked out: a loss with none left.
-            Play(game, 1001);
+            game.Match(1001);
             BasePlayer me = GameManager.S._player;
             me._selfProp.curHp = 0;
             me.SetState(ObjState.STATE_DEAD);
@@ -172,38 +172,11 @@ public class GameOverTests
             // The analytics' once-ever and once-a-day counts are kept in PlayerPrefs for the next run.
             int today = GameAnalytics.events.Count(e => e == "Design:ga_enter_game_today");
             game.Launch();
-            Login(game);
+            game.Login();
             Assert.False(GameManager.S.needGuide);
             Assert.Equal(1, PPManager.GetInt("ga_guide_result_draw"));
             Assert.Equal(today, GameAnalytics.events.Count(e => e == "Design:ga_enter_game_today"));
         }
-    }
-
-    // A player who has done the guide and signed in today, in the lobby.
-    static StartedGame Lobby()
-    {
-        var game = new StartedGame();
-        game.server.Claimed.AddRange(new uint[] { 1, 2 });
-        Login(game);
-        return game;
-    }
-
-    static void Login(StartedGame game)
-    {
-        game.WaitFor(() => GameObject.Find("Button_Start") != null, 20f, "the start button");
-        game.Do("click Button_Start");
-        game.WaitFor(() => Object.FindObjectOfType<PanelPvpCtrl>() != null, 10f, "the lobby");
-        game.Do("wait 1");
-    }
-
-    // A PvP match of these fighters against an AI team of three, as the lineup starts it.
-    static void Play(StartedGame game, params int[] mine)
-    {
-        GameManager.S.gamemode = GameMode.PVP;
-        var loading = (PanelLoadingView)UIManager.S.PushPanel(UIPanelType.LoadingPanel, true, false);
-        loading._ctrl.ResetPlayerID(false, new List<int>(mine));
-        loading._ctrl.GenerateAI();
-        game.WaitFor(() => GameObject.Find("LoadingPanel(Clone)") == null && GameManager.S._isStartAttack, 15f, "the fight starts");
     }
 
     // The clock runs out: with the AI's waiting fighters gone the player has more left and wins.
@@ -221,13 +194,5 @@ public class GameOverTests
         game.WaitFor(() => (animator = Object.FindObjectOfType<RewardBox>()?.GetComponent<Animator>()) != null && animator.GetBool("fall"), 15f, "the box falls");
         Assert.Equal(box, animator.name);
         return animator.gameObject;
-    }
-
-    // Runs the commands, then frames until the server has answered (the waiting box is gone).
-    static void Answered(StartedGame game, params string[] lines)
-    {
-        game.Do(lines);
-        game.Do("wait 0.3");
-        game.WaitFor(() => GameObject.Find("LoadingBox(Clone)") == null, 10f, "the server's answer");
     }
 }

@@ -10,48 +10,16 @@ public class LobbyTests
 {
     const string Detail = "UpgradeRolePanel(Clone)/detail/";
 
-    static StartedGame Lobby()
-    {
-        var game = new StartedGame();
-        game.server.Claimed.AddRange(new uint[] { 1, 2 });
-        Login(game);
-        return game;
-    }
-
-    // Boot, Start, and the lobby once it has slid in.
-    static void Login(StartedGame game)
-    {
-        game.WaitFor(() => GameObject.Find("Button_Start") != null, 20f, "the start button");
-        game.Do("click Button_Start");
-        game.WaitFor(() => Object.FindObjectOfType<PanelPvpCtrl>() != null, 10f, "the lobby");
-        game.Do("wait 1");
-    }
-
-    // Runs the commands, then frames until the server has answered (the waiting box is gone).
-    static void Answered(StartedGame game, params string[] lines)
-    {
-        game.Do(lines);
-        game.Do("wait 0.3");
-        game.WaitFor(() => GameObject.Find("LoadingBox(Clone)") == null, 10f, "the server's answer");
-    }
-
     // The screen once the counters have scrolled to their new values.
     static string Counted(StartedGame game)
     {
         return game.Do("wait 1.5", "screen");
     }
 
-    // The battle end GameOverCtrl sends after a won PvP match.
-    static void Won(StartedGame game, int kills)
-    {
-        ProtoManager.Instance.Send3002(1, true, 1, kills, 0, (int)GameMode.PVP, 0, 3, 0, 0, false, null);
-        Answered(game);
-    }
-
     [Fact]
     public void TheLobbyShowsTheServersCountsPagesByDragAndClaimsTheKillTaskBoxOnlyAtItsGoal()
     {
-        using (var game = Lobby())
+        using (var game = StartedGame.Lobby(1, 2))
         {
             // No kills yet: the box shows its progress and takes no click.
             string lobby = game.Do("screen");
@@ -63,9 +31,9 @@ public class LobbyTests
             Assert.Equal("nothing to click at reward/box", game.Do("click reward/box"));
 
             // Three won matches reach the goal, finish the first task and bring the role that 30 cups unlock.
-            for (int i = 0; i < 3; i++) Won(game, 1);
+            for (int i = 0; i < 3; i++) game.Won(GameMode.PVP, 1);
             game.Launch();
-            Login(game);
+            game.Login();
             lobby = game.Do("screen");
             Assert.Contains("topLeft/cup/txt: 30", lobby);
             Assert.Contains("Button_Task/tip/txt: 1", lobby);
@@ -87,7 +55,7 @@ public class LobbyTests
     [Fact]
     public void TheLineupSeatsThreeRolesByDragSavesThemAndStartsTheMatchWithTheSecondGuideThenGoesBack()
     {
-        using (var game = Lobby())
+        using (var game = StartedGame.Lobby(1, 2))
         {
             // The guide match's team: one role seated, the other two in the list, the second guide's hand moving.
             string lineup = game.Do("click Button_PVP", "wait 2", "screen");
@@ -120,10 +88,10 @@ public class LobbyTests
 
             // The next run finds the lineup and the guide step on the server; back saves and returns to the lobby.
             game.Launch();
-            Login(game);
+            game.Login();
             Assert.Contains("up/slot2/1001", game.Do("click Button_PVP", "wait 2", "screen"));
             Assert.False(Object.FindObjectOfType<GuideSecondTip>().hand.gameObject.activeSelf);
-            Answered(game, "click Button_Back");
+            game.Answered("click Button_Back");
             Assert.StartsWith("== PvpSelectPanel(Clone)", game.Do("wait 1", "screen"));
         }
     }
@@ -131,11 +99,11 @@ public class LobbyTests
     [Fact]
     public void UpgradingShowsTheRolesStatsAndGainsSpendsTheCoinsOnTheServerAndTheAdButtonGivesGold()
     {
-        using (var game = Lobby())
+        using (var game = StartedGame.Lobby(1, 2))
         {
             RecordDatas.S.RequireAddRole(1005);
             game.WaitFor(() => RecordDatas.S.HasRole(1005), 5f, "the added role");
-            Answered(game, "click Button_Role", "wait 3");
+            game.Answered("click Button_Role", "wait 3");
             string roles = game.Do("screen");
             Assert.Contains(Detail + "name: Dog", roles);
             Assert.Contains(Detail + "level: 1", roles);
@@ -159,7 +127,7 @@ public class LobbyTests
             Assert.Contains(Detail + "Button_Upgrade/price: Upgrade / 100", confirm);
             Assert.Contains(Detail + "attackUp: + 2", confirm);
             Assert.Contains(Detail + "healthUp: + 10", confirm);
-            Answered(game, "click Button_Upgrade");
+            game.Answered("click Button_Upgrade");
             string upgraded = Counted(game);
             Assert.Contains(Detail + "level: 2", upgraded);
             Assert.Contains(Detail + "attack: 22", upgraded);
@@ -170,7 +138,7 @@ public class LobbyTests
             Assert.Equal(2, RecordDatas.S.GetRoleLevel(1002));
 
             // A locked role that ads unlock offers the ad button; its rewarded ad brings gold.
-            Answered(game, "click 1009", "click Button_Ads");
+            game.Answered("click 1009", "click Button_Ads");
             Assert.Contains("gold/txt: 1200", Counted(game));
         }
     }
@@ -178,21 +146,21 @@ public class LobbyTests
     [Fact]
     public void TooFewCoinsOfferAnAdForGoldUntilTheDailyCapAndARefusalFromTheServerShowsTheErrorBox()
     {
-        using (var game = Lobby())
+        using (var game = StartedGame.Lobby(1, 2))
         {
             // Fragments enough for the dog's level-ups; four of them leave 200 coins against the next price, 500.
             RecordDatas.S.RequireAddItem(1002, 40);
-            Answered(game, "click Button_Role", "wait 3");
-            for (int i = 0; i < 4; i++) Answered(game, "click Button_Upgrade", "click Button_Upgrade");
+            game.Answered("click Button_Role", "wait 3");
+            for (int i = 0; i < 4; i++) game.Answered("click Button_Upgrade", "click Button_Upgrade");
             string refused = game.Do("click Button_Upgrade", "click Button_Upgrade", "wait 0.5", "screen");
             Assert.Contains("box/content: Watch a video to get coins and role cards?", refused);
-            Answered(game, "click Button_Yes");
+            game.Answered("click Button_Yes");
             Assert.Contains("gold/txt: 300", Counted(game));
 
             // Four more gold ads reach the day's five; after the next level-up the shortfall shows the cap.
             game.Do("click 1009");
-            for (int i = 0; i < 4; i++) Answered(game, "click Button_Ads");
-            Answered(game, "click 1002", "click Button_Upgrade", "click Button_Upgrade");
+            for (int i = 0; i < 4; i++) game.Answered("click Button_Ads");
+            game.Answered("click 1002", "click Button_Upgrade", "click Button_Upgrade");
             Assert.Contains("gold/txt: 200", Counted(game));
             refused = game.Do("click Button_Upgrade", "click Button_Upgrade", "wait 0.5", "screen");
             Assert.Contains("box/content: You have watched all of today's videos!", refused);

@@ -1,8 +1,10 @@
 extern alias server;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using ValmeVia.Framework.EnumSet;
 using Xunit;
 
 // The game as the start runs it (Scenes and Commands), each a fresh process of the game: the engine and the game's
@@ -37,6 +39,49 @@ public class StartedGame : IDisposable
         string output = "";
         foreach (string line in lines) output = _commands.Run(line);
         return output;
+    }
+
+    // A player who has done the guide and whatever else claimed lists (Activity ids), logged into the lobby.
+    public static StartedGame Lobby(params uint[] claimed)
+    {
+        var game = new StartedGame();
+        game.server.Claimed.AddRange(claimed);
+        game.Login();
+        return game;
+    }
+
+    // Boot, Start, and the lobby once it has slid in.
+    public void Login()
+    {
+        WaitFor(() => GameObject.Find("Button_Start") != null, 20f, "the start button");
+        Do("click Button_Start");
+        WaitFor(() => UnityEngine.Object.FindObjectOfType<PanelPvpCtrl>() != null, 10f, "the lobby");
+        Do("wait 1");
+    }
+
+    // Runs the commands, then frames until the server has answered (the waiting box is gone).
+    public void Answered(params string[] lines)
+    {
+        Do(lines);
+        Do("wait 0.3");
+        WaitFor(() => GameObject.Find("LoadingBox(Clone)") == null, 10f, "the server's answer");
+    }
+
+    // A match of the player's fighters as the lineup starts it: the loading panel, and an AI team for the cups.
+    public void Match(params int[] mine)
+    {
+        GameManager.S.gamemode = GameMode.PVP;
+        var loading = (PanelLoadingView)UIManager.S.PushPanel(UIPanelType.LoadingPanel, true, false);
+        loading._ctrl.ResetPlayerID(false, new List<int>(mine));
+        loading._ctrl.GenerateAI();
+        WaitFor(() => GameObject.Find("LoadingPanel(Clone)") == null && GameManager.S._isStartAttack, 15f, "the fight starts");
+    }
+
+    // The battle end GameOverCtrl sends after a won match of that mode.
+    public void Won(GameMode mode, int kills)
+    {
+        ProtoManager.Instance.Send3002(1, true, 1, kills, 0, (int)mode, 0, 3, 0, 0, false, null);
+        Answered();
     }
 
     // Runs frames until done holds, at most seconds of game time.
