@@ -154,19 +154,9 @@ public class Commands
         var image = t.GetComponent<Image>();
         if (image != null && image.enabled && image.type == Image.Type.Filled) s.Append("  ").Append(path).Append(": fill ").Append(image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture)).Append('\n');
         else if (image != null && image.enabled && image.sprite != null) s.Append("  ").Append(path).Append(": image ").Append(image.sprite.name).Append('\n');
-        if (t.GetComponent<IPointerClickHandler>() != null && Reachable(t)) s.Append("  [click] ").Append(path).Append('\n');
+        if (t.GetComponent<IPointerClickHandler>() != null && Host.Reachable(t.gameObject)) s.Append("  [click] ").Append(path).Append('\n');
         foreach (Transform child in t)
             if (child.gameObject.activeSelf) Show(child, path + "/" + child.name, s);
-    }
-
-    static bool Reachable(Transform t)
-    {
-        for (; t != null; t = t.parent)
-        {
-            var group = t.GetComponent<CanvasGroup>();
-            if (group != null && group.enabled && !group.blocksRaycasts) return false;
-        }
-        return true;
     }
 
     // The active object with that name, or whose path ends with it; of several, the last (drawn on top) that a pointer
@@ -181,7 +171,7 @@ public class Commands
 
     static void Find(Transform t, string path, string name, ref GameObject found)
     {
-        if ((t.name == name || path == name || path.EndsWith("/" + name)) && (found == null || Reachable(t) || !Reachable(found.transform)))
+        if ((t.name == name || path == name || path.EndsWith("/" + name)) && (found == null || Host.Reachable(t.gameObject) || !Host.Reachable(found)))
             found = t.gameObject;
         foreach (Transform child in t)
             if (child.gameObject.activeSelf) Find(child, path + "/" + child.name, name, ref found);

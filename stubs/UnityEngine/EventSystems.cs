@@ -80,7 +80,8 @@ namespace UnityEngine
             return true;
         }
 
-        static bool Reachable(GameObject target)
+        // Whether a pointer can reach target: active, and under no CanvasGroup that lets pointers through.
+        public static bool Reachable(GameObject target)
         {
             if (target == null || !target.activeInHierarchy) return false;
             for (Transform t = target.transform; t != null; t = t.parent)
