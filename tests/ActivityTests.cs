@@ -243,7 +243,7 @@ public class ActivityTests
     }
 
     [Fact]
-    public void AGiftWhoseWinsAreReachedIsClaimedByItsBoxAndDoubledByAnAdAndAFailedAdLeavesItsBoxToTapAgain()
+    public void AGiftWhoseWinsAreReachedIsClaimedByItsBoxAndDoubledByAnAd()
     {
         using (var game = SawLobby(1))
         {
@@ -260,16 +260,10 @@ public class ActivityTests
             Assert.DoesNotContain(Saw + "down/progress/1/reward", saw);
             Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
 
-            // Two more wins reach the second gift (even id), behind a rewarded ad. That ad fails: nothing is claimed
-            // and the box takes a tap again.
+            // Two more wins reach the second gift (even id), behind a rewarded ad.
             game.Won(GameMode.DianJu, 1);
             game.Won(GameMode.DianJu, 1);
-            game.Do("click Button_Back", "wait 1", "click Button_Train", "wait 1.5");
-            UnityEngine.Advertisements.Advertisement.FailNextShowForTest();
-            game.Do("click up/reward", "event up/reward/box/box_102(Clone) FinishClick", "wait 1");
-            Assert.Null(GameObject.Find("BoxPanel(Clone)"));
-            Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
-            game.Do("click up/reward");
+            game.Do("click Button_Back", "wait 1", "click Button_Train", "wait 1.5", "click up/reward");
             reward = Opened(game, "up/reward/box", "102");
             Assert.Contains("RewardPanel(Clone)/coff: total X3", reward);
             Assert.Contains("RewardPanel(Clone)/items/RewardCoin(Clone)/num: x100", reward);

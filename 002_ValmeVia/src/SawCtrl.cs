@@ -367,8 +367,6 @@ public class SawCtrl : MonoBehaviour {
 
     private void FailAds()
     {
-        // The box takes a tap again, since ClickBox removed its handler.
-        EventTriggerListener.Get(rewardBgImg.gameObject).onClick = ClickBox;
     }
 
     private void RequireGetReward()

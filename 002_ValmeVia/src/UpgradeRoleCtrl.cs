@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using ValmeVia.Framework;
+using RecordDataManager = ValmeVia.Framework.RecordDatas;
 using ValmeVia.Framework.PropertySet;
 using DG.Tweening;
 using ValmeVia.Framework.EnumSet;
@@ -155,7 +155,7 @@ public class UpgradeRoleCtrl : MonoBehaviour
     /// </summary>
     private void InitUI()
     {
-        UpdateGold(RecordDatas.S.GetGoldNum(), false);
+        UpdateGold(RecordDataManager.S.GetGoldNum(), false);
     }
 
     /// <summary>
@@ -478,9 +478,9 @@ public class UpgradeRoleCtrl : MonoBehaviour
 
         roleNameTxt.text = p.name;
         int selectRoleId = roleCard.GetRoleId();
-        if (RecordDatas.S.HasRole(selectRoleId))
+        if (RecordDataManager.S.HasRole(selectRoleId))
         {
-            int selectRoleLv = RecordDatas.S.GetRoleLevel(selectRoleId);
+            int selectRoleLv = RecordDataManager.S.GetRoleLevel(selectRoleId);
             PlayerLvAdd match = DataManager.S.GetMatchAddProperty(selectRoleId, selectRoleLv);
             attackTxt.text = (p.dmg + match.atkAdd).ToString();
             healthTxt.text = (p.maxHp + match.hpAdd).ToString();
@@ -490,8 +490,8 @@ public class UpgradeRoleCtrl : MonoBehaviour
             // Level 10 is the cap; at or above it the upgrade button stays hidden.
             if (selectRoleLv < 10)
             {
-                upgradePriceTxt.text = RecordDatas.S.GetRoleLevelUpCoin(roleCard.GetRoleId()).ToString();
-                int[] pro = RecordDatas.S.GetRoleLevelUpProgress(roleCard.GetRoleId());
+                upgradePriceTxt.text = RecordDataManager.S.GetRoleLevelUpCoin(roleCard.GetRoleId()).ToString();
+                int[] pro = RecordDataManager.S.GetRoleLevelUpProgress(roleCard.GetRoleId());
                 // The button appears only once the card progress (pro[0]) reaches the amount
                 // needed (pro[1]).
                 if (pro[0] >= pro[1])
@@ -586,11 +586,11 @@ public class UpgradeRoleCtrl : MonoBehaviour
         }
         else
         {
-            int needCoin = RecordDatas.S.GetRoleLevelUpCoin(currentSelectedRoleCard.GetRoleId());
-            if(needCoin > RecordDatas.S.GetGoldNum())
+            int needCoin = RecordDataManager.S.GetRoleLevelUpCoin(currentSelectedRoleCard.GetRoleId());
+            if(needCoin > RecordDataManager.S.GetGoldNum())
             {
                 //赢得更多金币,每日限五次
-                if(RecordDatas.S.GetValueByKey(Key.KEY_ADVE_NUM_LIMIT_FOR_GET_GOLD) >= 5)
+                if(RecordDataManager.S.GetValueByKey(Key.KEY_ADVE_NUM_LIMIT_FOR_GET_GOLD) >= 5)
                 {
                     //今日影片已观看五次！
                     MessageBox ms = new MessageBox();
@@ -622,7 +622,7 @@ public class UpgradeRoleCtrl : MonoBehaviour
 
                         // After reconnecting, the same handler runs again; hasClickUpgradeBtn is
                         // still true, so it goes straight to the spend branch.
-                        ProtoManager.Instance.Reconnect((sc) => { RecordDatas.S.OnLoginSuccess(sc);UpgradeRole(btn);});
+                        ProtoManager.Instance.Reconnect((sc) => { RecordDataManager.S.OnLoginSuccess(sc);UpgradeRole(btn);});
                     }
                 }
                 else
@@ -634,10 +634,10 @@ public class UpgradeRoleCtrl : MonoBehaviour
                     sc.roleID = (uint)currentSelectedRoleCard.GetRoleId();
                     // Computed from the stored level before UpgradeRoleSuccess writes it, e.g.
                     // level 3 gives a reply with level 4.
-                    sc.level = (uint)(RecordDatas.S.GetRoleLevel(currentSelectedRoleCard.GetRoleId()) + 1);
+                    sc.level = (uint)(RecordDataManager.S.GetRoleLevel(currentSelectedRoleCard.GetRoleId()) + 1);
                     Item item = new Item();
                     item.itemID = 10001;
-                    item.count = (uint)RecordDatas.S.GetRoleLevelUpCoin(currentSelectedRoleCard.GetRoleId());
+                    item.count = (uint)RecordDataManager.S.GetRoleLevelUpCoin(currentSelectedRoleCard.GetRoleId());
                     sc.delItems.Add(item);
                     UpgradeRoleSuccess(sc);
                 }
@@ -661,7 +661,7 @@ public class UpgradeRoleCtrl : MonoBehaviour
             upgradeBtn.transform.localPosition = new Vector3(upgradeBtn.transform.localPosition.x, -38f, 0);
             upgradeBtn.GetComponent<RectTransform>().sizeDelta = new Vector2(226, 104);
             int roleId = currentSelectedRoleCard.GetRoleId();
-            int roleLv = RecordDatas.S.GetRoleLevel(roleId);
+            int roleLv = RecordDataManager.S.GetRoleLevel(roleId);
             // The shown gain is the difference between the next level's bonus and the current one,
             // e.g. atkAdd 12 at the next level and 8 now shows "+ 4".
             PlayerLvAdd lvUpMatch = DataManager.S.GetMatchAddProperty(roleId, roleLv + 1);
@@ -694,8 +694,8 @@ public class UpgradeRoleCtrl : MonoBehaviour
         AudioManager.S.PlayAudio("audio_UI_heroUp");
         // Level is written before the items are deleted and before Refresh, so the redrawn stats,
         // price and gold all reflect the new level.
-        RecordDatas.S.SetRoleLevel((int)sc.roleID, (int)sc.level);
-        RecordDatas.S.DeleteItems(sc.delItems);
+        RecordDataManager.S.SetRoleLevel((int)sc.roleID, (int)sc.level);
+        RecordDataManager.S.DeleteItems(sc.delItems);
 
         hasClickUpgradeBtn = false;
         SetUpgradeBtnState(false);
@@ -730,7 +730,7 @@ public class UpgradeRoleCtrl : MonoBehaviour
     {
         SetCurrentSelectRole(currentSelectedRoleCard);
         currentSelectedRoleCard.UpdateCardInfo(currentSelectedRoleCard.GetRoleId());
-        UpdateGold(RecordDatas.S.GetGoldNum(), true);
+        UpdateGold(RecordDataManager.S.GetGoldNum(), true);
     }
 
     private void ResetAnimation()
@@ -764,7 +764,7 @@ public class UpgradeRoleCtrl : MonoBehaviour
     {
         AudioManager.S.PlayAudio("audio_UI_click");
         // Unlock-by-ad views are capped at 20 per the stored key.
-        if(RecordDatas.S.GetValueByKey(Key.KEY_ADVE_NUM_FOR_UNLOCK_PLAYER) >= 20)
+        if(RecordDataManager.S.GetValueByKey(Key.KEY_ADVE_NUM_FOR_UNLOCK_PLAYER) >= 20)
         {
             MessageBox ms = new MessageBox();
             //今日影片已观看20次
@@ -788,12 +788,12 @@ public class UpgradeRoleCtrl : MonoBehaviour
     {
         // Counted before the reward request, so a failed request still uses up one of the limited
         // views.
-        RecordDatas.S.SetKeyValue(Key.KEY_ADVE_NUM_LIMIT_FOR_GET_GOLD, RecordDatas.S.GetValueByKey(Key.KEY_ADVE_NUM_LIMIT_FOR_GET_GOLD) + 1);
+        RecordDataManager.S.SetKeyValue(Key.KEY_ADVE_NUM_LIMIT_FOR_GET_GOLD, RecordDataManager.S.GetValueByKey(Key.KEY_ADVE_NUM_LIMIT_FOR_GET_GOLD) + 1);
         ProtoManager.Instance.Send3018((sc) => {
             List<Item> tmpItems = new List<Item>();
             tmpItems.Add(sc.golds);
-            RecordDatas.S.AddItemAndRoles(tmpItems,null);
-            UpdateGold(RecordDatas.S.GetGoldNum(), true);
+            RecordDataManager.S.AddItemAndRoles(tmpItems,null);
+            UpdateGold(RecordDataManager.S.GetGoldNum(), true);
         });
     }
 

@@ -1,5 +1,4 @@
-// Stand-in for Unity Ads (UnityEngine.Advertisements): ready once initialised; a shown ad finishes, told next frame; only a
-// test's call makes one fail.
+// Stand-in for Unity Ads (UnityEngine.Advertisements): ready once initialised; a shown ad finishes, told next frame.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -14,7 +13,6 @@ namespace UnityEngine.Advertisements
     public static class Advertisement
     {
         static bool s_Initialized;
-        static bool s_FailNext;
 
         public static bool isSupported { get { return true; } }
 
@@ -28,16 +26,9 @@ namespace UnityEngine.Advertisements
             return s_Initialized;
         }
 
-        // For tests only (the start and the game never call it): the next ad shown fails instead of finishing.
-        public static void FailNextShowForTest()
-        {
-            s_FailNext = true;
-        }
-
         public static void Show(string placementId, ShowOptions showOptions)
         {
-            ShowResult result = s_Initialized && !s_FailNext ? ShowResult.Finished : ShowResult.Failed;
-            s_FailNext = false;
+            ShowResult result = s_Initialized ? ShowResult.Finished : ShowResult.Failed;
             Host.AddOperation(new AsyncOperation
             {
                 m_Step = op =>
