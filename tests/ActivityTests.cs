@@ -278,23 +278,22 @@ public class ActivityTests
     }
 
     [Fact]
-    public void TheNoAdsPurchaseIsRefusedByTheStoreAndAdsKeepShowing()
+    public void TheLobbyOffersTheNoAdsPurchaseWhichTheStoreRefusesAndAdsKeepShowing()
     {
         using (var game = Lobby(2))
         {
-            // The lobby hides its ads button whatever the ads state (PanelPvpCtrl.cs:209); shown here, its tap asks the
-            // store for the no-ads product, which the store refuses.
-            GameObject ads = Object.FindObjectOfType<PanelPvpCtrl>().transform.Find("topRight/Button_Ads").gameObject;
-            Assert.False(ads.activeSelf);
+            // While ads are on, the lobby offers the no-ads purchase; its tap asks the store for the no-ads product,
+            // which the store refuses.
+            Assert.Contains("[click] PvpSelectPanel(Clone)/topRight/Button_Ads", game.Do("screen"));
+            Transform ads = GameObject.Find("Button_Ads").transform;
             string failed = null;
             Debug.logger.logEnabled = true;
             Application.logMessageReceived += (message, stack, type) => { if (message.StartsWith("OnPurchaseFailed")) failed = message; };
-            ads.SetActive(true);
             game.Do("click Button_Ads", "wait 1");
             Assert.Equal("OnPurchaseFailed: FAIL. Product: 'com.ac.knife.noads', PurchaseFailureReason: PaymentDeclined", failed);
             Assert.True(GameManager.S.needShowAds);
             Assert.Equal(0, RecordDatas.S.GetValueByKey(Key.KEY_PLAYER_NO_ADS));
-            Assert.Equal(Vector3.zero, ads.transform.localPosition);
+            Assert.Equal(Vector3.zero, ads.localPosition);
         }
     }
 }

@@ -205,8 +205,6 @@ public class PanelPvpCtrl : MonoBehaviour {
 		if (!GameManager.S.needShowAds) {
             _btnAds.gameObject.SetActive (false);
 		}
-		// This line hides the ads button regardless of the needShowAds check above it.
-		_btnAds.gameObject.SetActive(false);
 		// cloud
 		txt_dianju_need_cup.text = ConfigManager.DianJuNeedCup.ToString();
 		// The cloud stays hidden only when the cup threshold is met and the unlock has already
