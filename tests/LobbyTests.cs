@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using KnifeKeyProto;
 using UnityEngine;
 using ValmeVia.Framework;
@@ -53,7 +54,7 @@ public class LobbyTests
     }
 
     [Fact]
-    public void TheLineupSeatsThreeRolesByDragSavesThemAndStartsTheMatchWithTheSecondGuideThenGoesBack()
+    public void TheLineupSeatsThreeRolesByDragSavesThemAndStartsTheMatchWithTheSecondGuideThenGoesBackAndListsEachRoleOnce()
     {
         using (var game = StartedGame.Lobby(1, 2))
         {
@@ -89,15 +90,19 @@ public class LobbyTests
             // The next run finds the lineup and the guide step on the server; back saves and returns to the lobby.
             game.Launch();
             game.Login();
+            RecordDatas.S.RequireAddRole(1005);
+            game.WaitFor(() => RecordDatas.S.HasRole(1005), 5f, "the added role");
             Assert.Contains("up/slot2/1001", game.Do("click Button_PVP", "wait 2", "screen"));
             Assert.False(Object.FindObjectOfType<GuideSecondTip>().hand.gameObject.activeSelf);
             game.Answered("click Button_Back");
             Assert.StartsWith("== PvpSelectPanel(Clone)", game.Do("wait 1", "screen"));
+            // Opened again, the lineup lists the fourth role once.
+            Assert.Single(Regex.Matches(game.Do("click Button_PVP", "wait 2", "screen"), "/1005/head"));
         }
     }
 
     [Fact]
-    public void UpgradingShowsTheRolesStatsAndGainsSpendsTheCoinsOnTheServerAndTheAdButtonGivesGold()
+    public void UpgradingShowsTheRolesStatsAndGainsSpendsTheCoinsOnTheServerAndTheAdButtonUnlocksItsRole()
     {
         using (var game = StartedGame.Lobby(1, 2))
         {
@@ -137,9 +142,21 @@ public class LobbyTests
             Assert.Contains("gold/txt: 1100", upgraded);
             Assert.Equal(2, RecordDatas.S.GetRoleLevel(1002));
 
-            // A locked role that ads unlock offers the ad button; its rewarded ad brings gold.
-            game.Answered("click 1009", "click Button_Ads");
-            Assert.Contains("gold/txt: 1200", Counted(game));
+            // A locked role that ads unlock offers the ad button; each ad watched counts towards the unlock (0x3017),
+            // and the twentieth unlocks it.
+            string unlocking = game.Do("click 1009", "click Button_Ads", "wait 1", "screen");
+            Assert.Contains(Detail + "progress/txt: 1/20", unlocking);
+            Assert.Contains("gold/txt: 1100", unlocking);
+            for (int i = 0; i < 19; i++) game.Do("click Button_Ads", "wait 0.5");
+            game.WaitFor(() => RecordDatas.S.HasRole(1009), 5f, "the unlocked role");
+            string unlocked = game.Do("wait 1", "screen");
+            Assert.Contains("content/1009/level/txt: 1", unlocked);
+            Assert.DoesNotContain("Button_Ads", unlocked);
+
+            // Opened again, the screen lists each role once, at its level.
+            string again = game.Do("click Button_Back", "wait 1", "click Button_Role", "wait 3", "screen");
+            Assert.Equal(12, Regex.Matches(again, "content/[0-9]+/head").Count);
+            Assert.Single(Regex.Matches(again, "content/1002/level/txt: 2"));
         }
     }
 
@@ -149,7 +166,7 @@ public class LobbyTests
         using (var game = StartedGame.Lobby(1, 2))
         {
             // Fragments enough for the dog's level-ups; four of them leave 200 coins against the next price, 500.
-            RecordDatas.S.RequireAddItem(1002, 40);
+            RecordDatas.S.RequireAddItem(1002, 42);
             game.Answered("click Button_Role", "wait 3");
             for (int i = 0; i < 4; i++) game.Answered("click Button_Upgrade", "click Button_Upgrade");
             string refused = game.Do("click Button_Upgrade", "click Button_Upgrade", "wait 0.5", "screen");
@@ -157,11 +174,11 @@ public class LobbyTests
             game.Answered("click Button_Yes");
             Assert.Contains("gold/txt: 300", Counted(game));
 
-            // Four more gold ads reach the day's five; after the next level-up the shortfall shows the cap.
-            game.Do("click 1009");
-            for (int i = 0; i < 4; i++) game.Answered("click Button_Ads");
-            game.Answered("click 1002", "click Button_Upgrade", "click Button_Upgrade");
+            // Two more ads make up the price, the third round's level-up spends it, and two more ads reach the day's
+            // five; the next shortfall shows the cap.
+            for (int i = 0; i < 5; i++) game.Answered("click bg", "click Button_Upgrade", "click Button_Upgrade", "click Button_Yes");
             Assert.Contains("gold/txt: 200", Counted(game));
+            Assert.Equal(6, RecordDatas.S.GetRoleLevel(1002));
             refused = game.Do("click Button_Upgrade", "click Button_Upgrade", "wait 0.5", "screen");
             Assert.Contains("box/content: You have watched all of today's videos!", refused);
             Assert.DoesNotContain("Button_No", refused);

@@ -453,7 +453,7 @@ public class SelectRoleCtrl : MonoBehaviour
     {                  
         scrollRect.StopMovement();
         
-        RoleCardGroup[] cardGroups = scrollRect.content.GetComponentsInChildren<RoleCardGroup>();
+        RoleCardGroup[] cardGroups = scrollRect.content.GetComponentsInChildren<RoleCardGroup>(true);
         for (int i = 0; i < cardGroups.Length; i++)
         {
             Destroy(cardGroups[i].gameObject);

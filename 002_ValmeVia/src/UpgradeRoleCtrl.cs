@@ -535,7 +535,7 @@ public class UpgradeRoleCtrl : MonoBehaviour
     private void ResetScrollRect()
     {
         scrollRect.StopMovement();
-        RoleCardInUpgrade[] roleCardUpgrades = content.GetComponentsInChildren<RoleCardInUpgrade>();
+        RoleCardInUpgrade[] roleCardUpgrades = content.GetComponentsInChildren<RoleCardInUpgrade>(true);
         for (int i = 0; i < roleCardUpgrades.Length; i++)
         {
             if (roleCardUpgrades[i].GetBasePlayer() != null)
@@ -772,7 +772,7 @@ public class UpgradeRoleCtrl : MonoBehaviour
         }
         else
         {
-            UnityAdsManager.Instance.ShowRewardedAd(ADType.renwushuaxin, FinishAds, SkipAds, FailAds);
+            UnityAdsManager.Instance.ShowRewardedAd(ADType.renwushuaxin, () => ProtoManager.Instance.Send3017(currentSelectedRoleCard.GetRoleId()), null, FailAds);
         }
     }
 
