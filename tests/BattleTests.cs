@@ -14,7 +14,7 @@ public class BattleTests
     const string Mole = "AIRoot/PlayerMoles(Clone)/model/girl/mole";
 
     [Fact]
-    public void TheGuideMatchShowsBothSidesThenAThrowHitsBuildsTheComboAndAKnockoutBringsTheNextFighter()
+    public void TheGuideMatchShowsBothSidesThenHitsBuildTheComboTheMoleLivesThroughTwoAndAKnockoutBringsTheNextFighter()
     {
         using (var game = new StartedGame())
         {
@@ -41,16 +41,22 @@ public class BattleTests
 
             BasePlayer mole = GameManager.S._playerAI;
             game.Do("hit " + Knife + " edge " + Mole + "/head");
-            Assert.Equal(40, mole._selfProp.curHp);
-            Assert.Contains("GameRunPanel(Clone)/top/hpAI/hp: fill 0.40", game.Do("screen"));
+            Assert.Equal(90, mole._selfProp.curHp);
+            Assert.Contains("GameRunPanel(Clone)/top/hpAI/hp: fill 0.60", game.Do("screen"));
             Assert.Equal(1, GameManager.S._player.ComboNum);
 
             // The mole ducks into another hole (the guide counts the hit) while the next knife rises.
             game.Do("event " + Mole + " AnimEvent 16", "wait 1.2");
             Assert.Equal(0f, next.localPosition.y);
             game.Do("swipe 300 300 380 300", "wait 0.6", "hit " + Knife + " edge " + Mole + "/head");
-            Assert.Equal(0, mole._selfProp.curHp);
+            Assert.Equal(30, mole._selfProp.curHp);
             Assert.Equal(2, GameManager.S._player.ComboNum);
+
+            // It lives through the second hit and ducks again: both hits counted, the guide shows no bubble.
+            Assert.DoesNotContain("guide/say", game.Do("event " + Mole + " AnimEvent 16", "wait 1.5", "screen"));
+            Assert.True(Object.FindObjectOfType<GuideTip>().secondHitMole);
+            game.Do("swipe 300 300 380 300", "wait 0.6", "hit " + Knife + " edge " + Mole + "/head");
+            Assert.Equal(0, mole._selfProp.curHp);
 
             game.Do("event " + Mole + " ExitDead");
             game.WaitFor(() => GameManager.S._playerAI is PlayerShorts, 8f, "the next AI fighter comes in");
