@@ -88,6 +88,37 @@ public class BattleTests
     }
 
     [Fact]
+    public void AKnockedOutGhostSplitsIntoCopiesThatShowTheirHitsAndDie()
+    {
+        using (var game = LoggedIn())
+        {
+            // The AI's next fighter is the ghost; head hits knock out the first, then the ghost.
+            game.Match(1001);
+            game.Do("wait 1");
+            GameManager.S._playerAIID[0] = 1011;
+            KnockOut(game);
+            game.WaitFor(() => GameManager.S._playerAI is PlayerGhosts, 8f, "the ghost comes in");
+            var ghost = (PlayerGhosts)GameManager.S._playerAI;
+            game.Do("wait 1");
+            KnockOut(game);
+            game.WaitFor(() => ghost._threeChilds.Count == 3, 3f, "the copies");
+
+            // A body hit on a copy shows its number and empties its bar; the end of its death clip takes it away.
+            PlayerGhosts copy = ghost._threeChilds[0];
+            game.Do("wait 1.5");
+            Contact(Throw(game), "edge", copy.GetComponentsInChildren<Transform>().First(t => t.CompareTag("body")));
+            string hit = game.Do("screen");
+            Assert.Contains("GameRunPanel(Clone)/blood(Clone)/bg/critTxt: ", hit);
+            Assert.Contains("GameRunPanel(Clone)/top/hpSpecialAI/hp2/hp: fill 0.00", hit);
+            Assert.Equal(ObjState.STATE_DEAD, copy.objS);
+            Host.SendEvent(copy.GetComponentInChildren<ChildPlayer>().gameObject, "ExitDead", null);
+            game.Do("wait 2");
+            Assert.True(copy == null);
+            Assert.Equal(2, ghost._threeChilds.Count);
+        }
+    }
+
+    [Fact]
     public void AnEdgeHitDealsTheAttackersDamageTimesThePartsCritAndTheBackBouncesOff()
     {
         using (var game = LoggedIn())
@@ -203,6 +234,18 @@ public class BattleTests
         GameManager.S.BackToMenu();
         foreach (string panel in new[] { "GameOverPanel(Clone)", "GameRunPanel(Clone)", "LoadingPanel(Clone)" })
             if (GameObject.Find(panel) != null) UIManager.S.PopPanel();
+    }
+
+    // Head hits until the AI's fighter is down, then the end of its death clip.
+    static void KnockOut(StartedGame game)
+    {
+        BasePlayer ai = GameManager.S._playerAI;
+        while (ai._selfProp.curHp > 0)
+        {
+            Contact(Throw(game), "edge", ai.GetComponentsInChildren<Transform>().First(t => t.CompareTag("head")));
+            game.Do("wait 1");
+        }
+        Host.SendEvent(ai.GetComponentInChildren<ChildPlayer>().gameObject, "ExitDead", null);
     }
 
     // The player's throw, in flight.

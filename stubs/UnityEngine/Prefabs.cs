@@ -21,7 +21,13 @@ namespace UnityEngine
                 GameObject root = Node(doc.RootElement, null, filled);
                 Func<string, Type, Object> resolve = (value, type) => Resolve(root, value, type);
                 foreach (KeyValuePair<Component, JsonElement> pair in filled)
+                {
+                    // A list or array the layout leaves out is empty, as Unity gives it.
+                    foreach (FieldInfo f in Serialization.SerializedFields(pair.Key.GetType()))
+                        if (f.GetValue(pair.Key) == null && (f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
+                            f.SetValue(pair.Key, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
                     Serialization.Fill(pair.Key, pair.Value, resolve);
+                }
                 return root;
             }
         }
