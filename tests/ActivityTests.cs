@@ -117,7 +117,7 @@ public class ActivityTests
             Assert.Contains("task1/doing/description: Defeat 10 fighters", tasks);
             Assert.Contains("task1/doing/progress: 3/10", tasks);
             Assert.Contains("task2/doing/description: Land 5 headshots", tasks);
-            Assert.Contains("task2/doing/progress: 3/5", tasks);
+            Assert.Contains("task2/doing/progress: 0/5", tasks);
             Assert.NotNull(Object.FindObjectOfType<TotalTaskCtrl>().transform.Find("tasks/task2/doing/box/box_102(Clone)"));
             Assert.Equal("nothing to click at task1/reward", game.Do("click task1/reward"));
 
@@ -152,12 +152,15 @@ public class ActivityTests
     {
         using (var game = Lobby(2))
         {
-            for (int i = 0; i < 3; i++) game.Won(GameMode.PVP, 1);
+            // Three wins, the first with three fighters defeated and six headshots: the headshot task is done too.
+            game.Won(GameMode.PVP, 3, 6);
+            for (int i = 0; i < 2; i++) game.Won(GameMode.PVP, 0);
             ProtoManager.Instance.Send3016(100);
             game.Answered("click Button_Task");
-            string refused = game.Do("wait 1.5", "click task1/doing/Button_Refresh", "wait 0.5", "screen");
+            string refused = game.Do("wait 1.5", "click task2/doing/Button_Refresh", "wait 0.5", "screen");
             Assert.Contains("box/content: You have watched all of today's videos!", refused);
-            Assert.Contains("task1/doing/description: Defeat 10 fighters", refused);
+            Assert.Contains("[click] TotalTaskPanel(Clone)/tasks/task1/reward", refused);
+            Assert.Contains("task2/doing/progress: 3/10", refused);
             Assert.Equal(0, RecordDatas.S.GetValueByKey(Key.KEY_RESET_ACTIVITY_NUM));
 
             game.Do("click Button_Yes", "click task0/reward", "event task0/reward/box/box_101(Clone) FinishClick", "wait 0.5");

@@ -78,9 +78,9 @@ public class StartedGame : IDisposable
     }
 
     // The battle end GameOverCtrl sends after a won match of that mode.
-    public void Won(GameMode mode, int kills)
+    public void Won(GameMode mode, int kills, int headshots = 0)
     {
-        ProtoManager.Instance.Send3002(1, true, 1, kills, 0, (int)mode, 0, 3, 0, 0, false, null);
+        ProtoManager.Instance.Send3002(1, true, 1, kills, headshots, (int)mode, 0, 3, 0, 0, false, null);
         Answered();
     }
 

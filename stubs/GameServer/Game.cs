@@ -354,13 +354,18 @@ namespace GameServer
         /// <summary>
         /// PVP moves the cups and streaks (win +10 cups, loss -5, a draw ends both streaks) and shows a
         /// box: 103 from the fifth win in a row, 102 from the third, else 101, with the match's combo
-        /// gold; kills count for the kill task, a win advances each open task, and cups unlock the
-        /// Unlock table's roles. The special mode only counts its wins.
+        /// gold; kills count for the kill task, and cups unlock the Unlock table's roles. The special
+        /// mode only counts its wins. Both advance the timed tasks: wins, fighters defeated, headshots,
+        /// wins with fighters standing, and (PVP only) cup wins with fighters standing.
         /// </summary>
         private void BattleEnd(Player p, CSBattleEnd_0x3002 r)
         {
             SCLoginTown_0x3000 d = p.data;
             SCBattleEnd_0x3002 sc = new SCBattleEnd_0x3002 { boxType = 101 };
+            Advance(p, 1, r.win ? 1u : 0u, 0);
+            Advance(p, 2, r.killRoleNum, 0);
+            Advance(p, 3, r.headShot, 0);
+            Advance(p, 9, r.win ? 1u : 0u, r.aliveRoleNum);
             if (r.gameMode == 2)
             {
                 if (r.win)
@@ -391,18 +396,7 @@ namespace GameServer
 
                 if (r.killRoleNum > 0 && Value(p, (uint)Key.KEY_KILL_PLAYER_TASK_KILL_STATE) < KillGoals.Length)
                     Add(p, (uint)Key.KEY_KILL_PLAYER_TASK_KILL_NUM, r.killRoleNum);
-                if (r.win)
-                {
-                    foreach (RandActivity task in d.activity)
-                    {
-                        int[] mission;
-                        if (task.downTime == 0 && _tables.missions.TryGetValue((int)task.id, out mission) && task.value < mission[0])
-                        {
-                            task.value++;
-                            _tasks.Add(task);
-                        }
-                    }
-                }
+                Advance(p, 10, r.win ? 1u : 0u, r.aliveRoleNum);
                 foreach (int[] unlock in _tables.unlocks)
                 {
                     if (d.capNum >= unlock[0] && _tables.roles.ContainsKey(unlock[1]) && d.roles.Find(o => o.roleID == unlock[1]) == null)
@@ -413,6 +407,22 @@ namespace GameServer
             sc.conWins = d.conWins;
             sc.conFails = d.conFails;
             _out.Add(sc);
+        }
+
+        // Advances each open task of that Mission eventType by count, up to its targetCount, where the client
+        // shows it done; a task of fighters standing (9, 10) only when at least its eventCount stood.
+        private void Advance(Player p, int eventType, uint count, uint standing)
+        {
+            foreach (RandActivity task in p.data.activity)
+            {
+                int[] mission;
+                if (count > 0 && task.downTime == 0 && _tables.missions.TryGetValue((int)task.id, out mission) && mission[2] == eventType
+                    && task.value < mission[0] && (eventType < 9 || standing >= mission[3]))
+                {
+                    task.value = Math.Min(task.value + count, (uint)mission[0]);
+                    _tasks.Add(task);
+                }
+            }
         }
 
         // An activity is claimed once: its key turns 1 and its Activity row is paid (the paid items are
@@ -541,7 +551,10 @@ namespace GameServer
             foreach (Role role in p.pendingRoles[claim])
             {
                 if (p.data.roles.Find(o => o.roleID == role.roleID) == null)
+                {
                     roles.Add(AddRole(p, role.roleID, false));
+                    Advance(p, 7, 1, 0);
+                }
             }
             List<Item> paid = Copy(items, Math.Max(coeff, 1));
             AddItems(p, paid);
@@ -562,7 +575,10 @@ namespace GameServer
             foreach (int[] role in _tables.roles.Values)
             {
                 if (role[1] > 0 && Count(p, (uint)role[0]) >= role[1] && p.data.roles.Find(o => o.roleID == role[0]) == null)
+                {
                     AddRole(p, (uint)role[0], true);
+                    Advance(p, 7, 1, 0);
+                }
             }
         }
 

@@ -18,7 +18,7 @@ namespace GameServer
         public readonly Dictionary<string, Dictionary<int, int>> levelUp = new Dictionary<string, Dictionary<int, int>>();
         // Activity id -> reward items.
         public readonly Dictionary<int, Dictionary<int, int>> activity = new Dictionary<int, Dictionary<int, int>>();
-        // Mission id -> { targetCount, rewardBoxId }.
+        // Mission id -> { targetCount, rewardBoxId, eventType, eventCount }.
         public readonly SortedDictionary<int, int[]> missions = new SortedDictionary<int, int[]>();
         // { targetCup, unlockRole } in file order.
         public readonly List<int[]> unlocks = new List<int[]>();
@@ -32,7 +32,7 @@ namespace GameServer
             });
             Read(dir, "LevelUp", true, c => levelUp[int.Parse(c[1]) + "_" + int.Parse(c[2])] = Pairs(c[3], c[4]));
             Read(dir, "Activity", true, c => activity[int.Parse(c[0])] = Pairs(c[4], c[5]));
-            Read(dir, "Mission", true, c => missions[int.Parse(c[0])] = new int[] { int.Parse(c[5]), int.Parse(c[6]) });
+            Read(dir, "Mission", true, c => missions[int.Parse(c[0])] = new int[] { int.Parse(c[5]), int.Parse(c[6]), int.Parse(c[3]), int.Parse(c[4]) });
             Read(dir, "Unlock", true, c => unlocks.Add(new int[] { int.Parse(c[1]), int.Parse(c[2]) }));
         }
 
