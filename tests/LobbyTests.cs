@@ -167,12 +167,12 @@ public class LobbyTests
             Assert.DoesNotContain("Button_No", refused);
             game.Do("click Button_Yes");
 
-            // Tapped three times before the reply, the upgrade goes twice; the server refuses the second.
+            // Tapped three times before the reply, the upgrade goes twice; the server refuses the second for its coins.
             game.Do("click 1004", "wait 0.5");
             GameObject upgrade = GameObject.Find("Button_Upgrade");
             for (int i = 0; i < 3; i++) Host.Click(upgrade);
             game.WaitFor(() => GameObject.Find("MessageBox(Clone)") != null, 5f, "the error box");
-            Assert.Contains("MessageBox(Clone)/box/title: Error", game.Do("wait 0.5", "screen"));
+            Assert.Contains("MessageBox(Clone)/box/content: Not enough coins.", game.Do("wait 0.5", "screen"));
             Assert.Equal(2, RecordDatas.S.GetRoleLevel(1004));
         }
     }

@@ -45,6 +45,12 @@ namespace GameServer
         private const uint GoldByAdve = 100;
         private const uint GoldByAdveLimit = 5;
         private static readonly uint[] KillGoals = { 3, 6, 12, 18 };
+        // A refusal's reason, the language id of the text the client shows.
+        private const uint NotValid = 501;
+        private const uint NoCoins = 502;
+        private const uint NoFragments = 503;
+        private const uint TopLevel = 504;
+        private const uint Claimed = 505;
         // { id, boxId, winTimes } of each special mode's gifts; a gift's key is 10300 + 10 * mode + id.
         private static readonly uint[][] ModeGifts = { new uint[] { 1, 101, 1 }, new uint[] { 2, 102, 3 }, new uint[] { 3, 103, 5 } };
         private static readonly Key[] DailyKeys = { Key.KEY_ADVE_NUM_LIMIT_FOR_GET_GOLD, Key.KEY_RESET_ACTIVITY_NUM,
@@ -115,9 +121,11 @@ namespace GameServer
                     Dictionary<int, int> cost = null;
                     if (role != null && role.level < MaxLevel)
                         _tables.levelUp.TryGetValue(r.roleID + "_" + (role.level + 1), out cost);
-                    if (cost == null || cost.Any(kv => Count(p, (uint)kv.Key) < kv.Value))
+                    // The first item short of the price, the coins before the fragments.
+                    KeyValuePair<int, int> lacking = cost == null ? default : cost.FirstOrDefault(kv => Count(p, (uint)kv.Key) < kv.Value);
+                    if (cost == null || lacking.Value > 0)
                     {
-                        Error(0x3001);
+                        Error(0x3001, role != null && role.level >= MaxLevel ? TopLevel : cost == null ? NotValid : lacking.Key == Coin ? NoCoins : NoFragments);
                         break;
                     }
                     role.level++;
@@ -193,7 +201,7 @@ namespace GameServer
                     RandActivity task = d.activity.Find(o => o.pos == r.pos);
                     if (task == null)
                     {
-                        Error(0x3009);
+                        Error(0x3009, NotValid);
                         break;
                     }
                     task.id = NextMission(p, task.id);
@@ -212,7 +220,7 @@ namespace GameServer
                         _tables.missions.TryGetValue((int)task.id, out mission);
                     if (mission == null || task.downTime != 0 || task.value < mission[0])
                     {
-                        Error(0x3010);
+                        Error(0x3010, mission != null && task.downTime != 0 ? Claimed : NotValid);
                         break;
                     }
                     task.downTime = p.dayEnd > now ? p.dayEnd : now + 86400;
@@ -278,7 +286,7 @@ namespace GameServer
                     uint state = Value(p, (uint)Key.KEY_KILL_PLAYER_TASK_KILL_STATE);
                     if (state >= KillGoals.Length || Value(p, (uint)Key.KEY_KILL_PLAYER_TASK_KILL_NUM) < KillGoals[state])
                     {
-                        Error(0x3021);
+                        Error(0x3021, state >= KillGoals.Length ? Claimed : NotValid);
                         break;
                     }
                     SCGetKillPlayerTaskReward_0x3021 sc = new SCGetKillPlayerTaskReward_0x3021();
@@ -307,7 +315,7 @@ namespace GameServer
                     SpecailModeGift gift = p.gifts.TryGetValue(r.modeId, out mode) ? mode.gifts.Find(o => o.id == r.id) : null;
                     if (gift == null || Value(p, (uint)Key.KEY_ELECTRIC_SAW_WIN_TIMES) < gift.winTimes || Value(p, gift.keyId) != 0)
                     {
-                        Error(0x3023);
+                        Error(0x3023, gift != null && Value(p, gift.keyId) != 0 ? Claimed : NotValid);
                         break;
                     }
                     SCGetSpecailModeReward_0x3023 sc = new SCGetSpecailModeReward_0x3023();
@@ -623,9 +631,9 @@ namespace GameServer
             Set(p, key, Value(p, key) + count, (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
         }
 
-        private void Error(uint cmd)
+        private void Error(uint cmd, uint reason)
         {
-            _out.Add(new SCErrorNotify_0x3006 { cmd = cmd, dwErrorCode = 1 });
+            _out.Add(new SCErrorNotify_0x3006 { cmd = cmd, dwErrorCode = reason });
         }
 
         private static DateTime Date(uint time)
