@@ -272,11 +272,6 @@ namespace GameServer
                     AddItems(p, new List<Item> { gold });
                     break;
                 }
-                case CSDeleteDeviceBindPlayer_0x3019 r:
-                    // The account gets a new player at its next login.
-                    _players.Remove(r.account);
-                    _out.Add(new SCDeleteDeviceBindPlayer_0x3019());
-                    break;
                 case CSClientSetKeyValue_0x3020 r:
                     Set(p, r.key, r.value, now);
                     break;
