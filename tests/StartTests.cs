@@ -3,6 +3,7 @@ using Observers;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using ValmeVia.Framework;
+using ValmeVia.Framework.EnumSet;
 using Xunit;
 
 // The first jobs from the start, against the server stand-in: boot, login, the version check and the connection's
@@ -74,6 +75,26 @@ public class StartTests
             game.WaitFor(() => Object.FindObjectOfType<PanelPvpCtrl>() != null, 5f, "the lobby");
             Assert.Equal(nick, again);
             Assert.False(GameManager.S.needGuide);
+        }
+    }
+
+    [Fact]
+    public void TheServerKeepsItsPlayersInItsFileSoTheNextStartOfBothLogsTheSamePlayerIntoTheLobby()
+    {
+        using (var game = StartedGame.Lobby(1, 2))
+        {
+            // A won match's cups and claimed box, and a lineup of three; then the server and the game start again.
+            game.Won(GameMode.PVP, 1);
+            RecordDatas.S.SetBattledRoles(1, new[] { 1002, 1004, 1001 }, true, null);
+            ProtoManager.Instance.Send3005(1, null);
+            game.Answered();
+            game.Restart();
+            game.Launch();
+            game.Login();
+            string lobby = game.Do("screen");
+            Assert.Contains("topLeft/coin/txt: 1250", lobby);
+            Assert.Contains("topLeft/cup/txt: 10", lobby);
+            Assert.Equal(new[] { 1002, 1004, 1001 }, RecordDatas.S.GetBattledRoles(1));
         }
     }
 

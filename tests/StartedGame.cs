@@ -9,19 +9,32 @@ using Xunit;
 
 // The game as the start runs it (Scenes and Commands), each a fresh process of the game: the engine and the game's
 // static state start anew, PlayerPrefs are kept in dataPath. The server stand-in listens on the login port the
-// client dials (6666) and on a free town port.
+// client dials (6666) and on a free town port, its players kept in dataPath too.
 public class StartedGame : IDisposable
 {
-    public readonly server::GameServer.Server server;
+    public server::GameServer.Server server;
     public readonly string dataPath;
     Commands _commands;
 
     public StartedGame(bool serverUp = true)
     {
         dataPath = Path.Combine(Path.GetTempPath(), "valmevia-start-" + Guid.NewGuid().ToString("N"));
-        server = new server::GameServer.Server(6666, 0, Path.Combine(AppContext.BaseDirectory, "Resources", "ConfigFile"));
+        server = Server();
         if (serverUp) server.Start();
         Launch();
+    }
+
+    server::GameServer.Server Server()
+    {
+        return new server::GameServer.Server(6666, 0, Path.Combine(AppContext.BaseDirectory, "Resources", "ConfigFile"), Path.Combine(dataPath, "players.json"));
+    }
+
+    // The server stand-in stops and starts again from its players' file, as on the start's next run.
+    public void Restart()
+    {
+        server.Stop();
+        server = Server();
+        server.Start();
     }
 
     // Ends the game and starts it again, as a second run on the same device.

@@ -1,7 +1,10 @@
-// Stand-in for the game servers: each account's player in memory and the answer to each request.
+// Stand-in for the game servers: each account's player, kept in a file, and the answer to each request.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Serialization;
 using ProtoBuf;
 using KnifeClientProto;
 using KnifeCommonProto;
@@ -29,6 +32,13 @@ namespace GameServer
         public uint battleBox;
         // The special mode gifts by mode id.
         public Dictionary<uint, SCGetSpecailModeGift_0x3022> gifts = new Dictionary<uint, SCGetSpecailModeGift_0x3022>();
+    }
+
+    // What the players' file keeps: each account's player and the next user id.
+    public class Players
+    {
+        public Dictionary<string, Player> accounts = new Dictionary<string, Player>();
+        public uint nextUserID = 10001;
     }
 
     /// <summary>
@@ -59,20 +69,38 @@ namespace GameServer
         // dianJuTime, dianJuPercentDmg, dianJuBaseDmg, dianJuUnlockCups).
         private static readonly uint[] Configs = { 0, 150, 60, 10, 10, 10, 90, 10, 10, 50 };
 
+        private static readonly JsonSerializerOptions Json = new JsonSerializerOptions { IncludeFields = true, PreferredObjectCreationHandling = JsonObjectCreationHandling.Populate };
+
         private readonly Server _server;
         private readonly Tables _tables;
-        private readonly Dictionary<string, Player> _players = new Dictionary<string, Player>();
-        private uint _nextUserID = 10001;
+        private readonly string _file;
+        private readonly Players _players = new Players();
+        private string _saved;
 
         private List<IExtensible> _out;
         private readonly List<KeyValue> _keys = new List<KeyValue>();
         private readonly List<RandActivity> _tasks = new List<RandActivity>();
         private readonly List<Role> _roles = new List<Role>();
 
-        public Game(Server server, Tables tables)
+        // The players are read from file, when there is one, and written back to it by Save.
+        public Game(Server server, Tables tables, string file)
         {
             _server = server;
             _tables = tables;
+            _file = file;
+            if (File.Exists(file))
+                _players = JsonSerializer.Deserialize<Players>(File.ReadAllText(file), Json);
+        }
+
+        // Writes the players to the file when a request has changed them.
+        public void Save()
+        {
+            if (_file == null)
+                return;
+            string json = JsonSerializer.Serialize(_players, Json);
+            if (json != _saved)
+                File.WriteAllText(_file, json);
+            _saved = json;
         }
 
         public List<IExtensible> Handle(Session session, IExtensible request)
@@ -88,7 +116,7 @@ namespace GameServer
             {
                 case CSGetUserIDByAccount_0x0201 r:
                     Player player;
-                    if (!_players.TryGetValue(r.account, out player))
+                    if (!_players.accounts.TryGetValue(r.account, out player))
                         player = NewPlayer(r.account);
                     _out.Add(new SCGetUserIDByAccount_0x0201 { userID = player.userID });
                     return _out;
@@ -99,7 +127,7 @@ namespace GameServer
                     _out.Add(new SCGetClinetVersion_0x203 { version = _server.Version, needUpdate = _server.ForceUpdate ? 1u : 0u, address = _server.UpdateAddress, serverTime = now });
                     return _out;
                 case CSLoginTown_0x3000 r:
-                    if (!_players.TryGetValue(r.account, out p))
+                    if (!_players.accounts.TryGetValue(r.account, out p))
                         p = NewPlayer(r.account);
                     session.player = p;
                     DayRoll(p, r.dayEndTime, now);
@@ -455,7 +483,7 @@ namespace GameServer
         // have claimed (Server.Claimed).
         private Player NewPlayer(string account)
         {
-            Player p = new Player { account = account, userID = _nextUserID++ };
+            Player p = new Player { account = account, userID = _players.nextUserID++ };
             p.data.nick = "player" + p.userID;
             p.data.items.Add(new Item { itemID = Coin, count = StartCoins });
             uint index = 0;
@@ -469,7 +497,7 @@ namespace GameServer
                 p.data.activity.Add(new RandActivity { id = (uint)id, pos = ++pos });
             foreach (uint id in _server.Claimed)
                 SetActivity(p, id, (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
-            _players[account] = p;
+            _players.accounts[account] = p;
             return p;
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the game's login and game (town) servers: the command line.
 using System;
+using System.IO;
 using System.Threading;
 
 namespace GameServer
@@ -25,7 +26,7 @@ namespace GameServer
                     force = true;
             }
 
-            Server server = new Server(loginPort, townPort);
+            Server server = new Server(loginPort, townPort, null, Path.Combine(AppContext.BaseDirectory, "players.json"));
             server.Version = version ?? server.Version;
             server.ForceUpdate = force;
             server.Start();

@@ -43,11 +43,12 @@ namespace GameServer
         /// <summary>When above 0, every write is sent in two parts: its first SplitAt bytes, then the rest 100 ms later.</summary>
         public int SplitAt;
 
-        public Server(int loginPort = 6666, int townPort = 6667, string configDir = null)
+        /// <summary>The players are kept in playersFile, read here and written after each request that changes them; with none, only in memory.</summary>
+        public Server(int loginPort = 6666, int townPort = 6667, string configDir = null, string playersFile = null)
         {
             LoginPort = loginPort;
             TownPort = townPort;
-            _game = new Game(this, new Tables(configDir ?? Path.Combine(AppContext.BaseDirectory, "ConfigFile")));
+            _game = new Game(this, new Tables(configDir ?? Path.Combine(AppContext.BaseDirectory, "ConfigFile")), playersFile);
             foreach (Type type in typeof(KnifeClientProto.CSLoginTown_0x3000).Assembly.GetTypes())
             {
                 if ((type.Namespace == "KnifeLogin" || type.Namespace == "KnifeClientProto") && type.Name.StartsWith("CS"))
@@ -129,7 +130,10 @@ namespace GameServer
                         IExtensible request = (IExtensible)Serializer.NonGeneric.Deserialize(type, new MemoryStream(body));
                         byte[] reply;
                         lock (_game)
+                        {
                             reply = Frames(_game.Handle(session, request));
+                            _game.Save();
+                        }
                         await Write(net, reply);
                     }
                 }
