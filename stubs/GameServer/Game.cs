@@ -1,7 +1,10 @@
-// Stand-in for the game servers: each account's player in memory and the answer to each request.
+// Stand-in for the game servers: each account's player, kept in a file, and the answer to each request.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Serialization;
 using ProtoBuf;
 using KnifeClientProto;
 using KnifeCommonProto;
@@ -31,6 +34,13 @@ namespace GameServer
         public Dictionary<uint, SCGetSpecailModeGift_0x3022> gifts = new Dictionary<uint, SCGetSpecailModeGift_0x3022>();
     }
 
+    // What the players' file keeps: each account's player and the next user id.
+    public class Players
+    {
+        public Dictionary<string, Player> accounts = new Dictionary<string, Player>();
+        public uint nextUserID = 10001;
+    }
+
     /// <summary>
     /// The rules. Each request gets its reply first, then the pushes of what else changed: 0x3009 per
     /// changed task slot, 0x3011 with roles unlocked, 0x3007 with changed keys.
@@ -45,6 +55,12 @@ namespace GameServer
         private const uint GoldByAdve = 100;
         private const uint GoldByAdveLimit = 5;
         private static readonly uint[] KillGoals = { 3, 6, 12, 18 };
+        // A refusal's reason, the language id of the text the client shows.
+        private const uint NotValid = 501;
+        private const uint NoCoins = 502;
+        private const uint NoFragments = 503;
+        private const uint TopLevel = 504;
+        private const uint Claimed = 505;
         // { id, boxId, winTimes } of each special mode's gifts; a gift's key is 10300 + 10 * mode + id.
         private static readonly uint[][] ModeGifts = { new uint[] { 1, 101, 1 }, new uint[] { 2, 102, 3 }, new uint[] { 3, 103, 5 } };
         private static readonly Key[] DailyKeys = { Key.KEY_ADVE_NUM_LIMIT_FOR_GET_GOLD, Key.KEY_RESET_ACTIVITY_NUM,
@@ -53,20 +69,38 @@ namespace GameServer
         // dianJuTime, dianJuPercentDmg, dianJuBaseDmg, dianJuUnlockCups).
         private static readonly uint[] Configs = { 0, 150, 60, 10, 10, 10, 90, 10, 10, 50 };
 
+        private static readonly JsonSerializerOptions Json = new JsonSerializerOptions { IncludeFields = true, PreferredObjectCreationHandling = JsonObjectCreationHandling.Populate };
+
         private readonly Server _server;
         private readonly Tables _tables;
-        private readonly Dictionary<string, Player> _players = new Dictionary<string, Player>();
-        private uint _nextUserID = 10001;
+        private readonly string _file;
+        private readonly Players _players = new Players();
+        private string _saved;
 
         private List<IExtensible> _out;
         private readonly List<KeyValue> _keys = new List<KeyValue>();
         private readonly List<RandActivity> _tasks = new List<RandActivity>();
         private readonly List<Role> _roles = new List<Role>();
 
-        public Game(Server server, Tables tables)
+        // The players are read from file, when there is one, and written back to it by Save.
+        public Game(Server server, Tables tables, string file)
         {
             _server = server;
             _tables = tables;
+            _file = file;
+            if (File.Exists(file))
+                _players = JsonSerializer.Deserialize<Players>(File.ReadAllText(file), Json);
+        }
+
+        // Writes the players to the file when a request has changed them.
+        public void Save()
+        {
+            if (_file == null)
+                return;
+            string json = JsonSerializer.Serialize(_players, Json);
+            if (json != _saved)
+                File.WriteAllText(_file, json);
+            _saved = json;
         }
 
         public List<IExtensible> Handle(Session session, IExtensible request)
@@ -82,7 +116,7 @@ namespace GameServer
             {
                 case CSGetUserIDByAccount_0x0201 r:
                     Player player;
-                    if (!_players.TryGetValue(r.account, out player))
+                    if (!_players.accounts.TryGetValue(r.account, out player))
                         player = NewPlayer(r.account);
                     _out.Add(new SCGetUserIDByAccount_0x0201 { userID = player.userID });
                     return _out;
@@ -93,7 +127,7 @@ namespace GameServer
                     _out.Add(new SCGetClinetVersion_0x203 { version = _server.Version, needUpdate = _server.ForceUpdate ? 1u : 0u, address = _server.UpdateAddress, serverTime = now });
                     return _out;
                 case CSLoginTown_0x3000 r:
-                    if (!_players.TryGetValue(r.account, out p))
+                    if (!_players.accounts.TryGetValue(r.account, out p))
                         p = NewPlayer(r.account);
                     session.player = p;
                     DayRoll(p, r.dayEndTime, now);
@@ -115,9 +149,11 @@ namespace GameServer
                     Dictionary<int, int> cost = null;
                     if (role != null && role.level < MaxLevel)
                         _tables.levelUp.TryGetValue(r.roleID + "_" + (role.level + 1), out cost);
-                    if (cost == null || cost.Any(kv => Count(p, (uint)kv.Key) < kv.Value))
+                    // The first item short of the price, the coins before the fragments.
+                    KeyValuePair<int, int> lacking = cost == null ? default : cost.FirstOrDefault(kv => Count(p, (uint)kv.Key) < kv.Value);
+                    if (cost == null || lacking.Value > 0)
                     {
-                        Error(0x3001);
+                        Error(0x3001, role != null && role.level >= MaxLevel ? TopLevel : cost == null ? NotValid : lacking.Key == Coin ? NoCoins : NoFragments);
                         break;
                     }
                     role.level++;
@@ -193,7 +229,7 @@ namespace GameServer
                     RandActivity task = d.activity.Find(o => o.pos == r.pos);
                     if (task == null)
                     {
-                        Error(0x3009);
+                        Error(0x3009, NotValid);
                         break;
                     }
                     task.id = NextMission(p, task.id);
@@ -212,7 +248,7 @@ namespace GameServer
                         _tables.missions.TryGetValue((int)task.id, out mission);
                     if (mission == null || task.downTime != 0 || task.value < mission[0])
                     {
-                        Error(0x3010);
+                        Error(0x3010, mission != null && task.downTime != 0 ? Claimed : NotValid);
                         break;
                     }
                     task.downTime = p.dayEnd > now ? p.dayEnd : now + 86400;
@@ -264,11 +300,6 @@ namespace GameServer
                     AddItems(p, new List<Item> { gold });
                     break;
                 }
-                case CSDeleteDeviceBindPlayer_0x3019 r:
-                    // The account gets a new player at its next login.
-                    _players.Remove(r.account);
-                    _out.Add(new SCDeleteDeviceBindPlayer_0x3019());
-                    break;
                 case CSClientSetKeyValue_0x3020 r:
                     Set(p, r.key, r.value, now);
                     break;
@@ -278,7 +309,7 @@ namespace GameServer
                     uint state = Value(p, (uint)Key.KEY_KILL_PLAYER_TASK_KILL_STATE);
                     if (state >= KillGoals.Length || Value(p, (uint)Key.KEY_KILL_PLAYER_TASK_KILL_NUM) < KillGoals[state])
                     {
-                        Error(0x3021);
+                        Error(0x3021, state >= KillGoals.Length ? Claimed : NotValid);
                         break;
                     }
                     SCGetKillPlayerTaskReward_0x3021 sc = new SCGetKillPlayerTaskReward_0x3021();
@@ -307,7 +338,7 @@ namespace GameServer
                     SpecailModeGift gift = p.gifts.TryGetValue(r.modeId, out mode) ? mode.gifts.Find(o => o.id == r.id) : null;
                     if (gift == null || Value(p, (uint)Key.KEY_ELECTRIC_SAW_WIN_TIMES) < gift.winTimes || Value(p, gift.keyId) != 0)
                     {
-                        Error(0x3023);
+                        Error(0x3023, gift != null && Value(p, gift.keyId) != 0 ? Claimed : NotValid);
                         break;
                     }
                     SCGetSpecailModeReward_0x3023 sc = new SCGetSpecailModeReward_0x3023();
@@ -354,13 +385,18 @@ namespace GameServer
         /// <summary>
         /// PVP moves the cups and streaks (win +10 cups, loss -5, a draw ends both streaks) and shows a
         /// box: 103 from the fifth win in a row, 102 from the third, else 101, with the match's combo
-        /// gold; kills count for the kill task, a win advances each open task, and cups unlock the
-        /// Unlock table's roles. The special mode only counts its wins.
+        /// gold; kills count for the kill task, and cups unlock the Unlock table's roles. The special
+        /// mode only counts its wins. Both advance the timed tasks: wins, fighters defeated, headshots,
+        /// wins with fighters standing, and (PVP only) cup wins with fighters standing.
         /// </summary>
         private void BattleEnd(Player p, CSBattleEnd_0x3002 r)
         {
             SCLoginTown_0x3000 d = p.data;
             SCBattleEnd_0x3002 sc = new SCBattleEnd_0x3002 { boxType = 101 };
+            Advance(p, 1, r.win ? 1u : 0u, 0);
+            Advance(p, 2, r.killRoleNum, 0);
+            Advance(p, 3, r.headShot, 0);
+            Advance(p, 9, r.win ? 1u : 0u, r.aliveRoleNum);
             if (r.gameMode == 2)
             {
                 if (r.win)
@@ -391,18 +427,7 @@ namespace GameServer
 
                 if (r.killRoleNum > 0 && Value(p, (uint)Key.KEY_KILL_PLAYER_TASK_KILL_STATE) < KillGoals.Length)
                     Add(p, (uint)Key.KEY_KILL_PLAYER_TASK_KILL_NUM, r.killRoleNum);
-                if (r.win)
-                {
-                    foreach (RandActivity task in d.activity)
-                    {
-                        int[] mission;
-                        if (task.downTime == 0 && _tables.missions.TryGetValue((int)task.id, out mission) && task.value < mission[0])
-                        {
-                            task.value++;
-                            _tasks.Add(task);
-                        }
-                    }
-                }
+                Advance(p, 10, r.win ? 1u : 0u, r.aliveRoleNum);
                 foreach (int[] unlock in _tables.unlocks)
                 {
                     if (d.capNum >= unlock[0] && _tables.roles.ContainsKey(unlock[1]) && d.roles.Find(o => o.roleID == unlock[1]) == null)
@@ -413,6 +438,22 @@ namespace GameServer
             sc.conWins = d.conWins;
             sc.conFails = d.conFails;
             _out.Add(sc);
+        }
+
+        // Advances each open task of that Mission eventType by count, up to its targetCount, where the client
+        // shows it done; a task of fighters standing (9, 10) only when at least its eventCount stood.
+        private void Advance(Player p, int eventType, uint count, uint standing)
+        {
+            foreach (RandActivity task in p.data.activity)
+            {
+                int[] mission;
+                if (count > 0 && task.downTime == 0 && _tables.missions.TryGetValue((int)task.id, out mission) && mission[2] == eventType
+                    && task.value < mission[0] && (eventType < 9 || standing >= mission[3]))
+                {
+                    task.value = Math.Min(task.value + count, (uint)mission[0]);
+                    _tasks.Add(task);
+                }
+            }
         }
 
         // An activity is claimed once: its key turns 1 and its Activity row is paid (the paid items are
@@ -442,7 +483,7 @@ namespace GameServer
         // have claimed (Server.Claimed).
         private Player NewPlayer(string account)
         {
-            Player p = new Player { account = account, userID = _nextUserID++ };
+            Player p = new Player { account = account, userID = _players.nextUserID++ };
             p.data.nick = "player" + p.userID;
             p.data.items.Add(new Item { itemID = Coin, count = StartCoins });
             uint index = 0;
@@ -456,7 +497,7 @@ namespace GameServer
                 p.data.activity.Add(new RandActivity { id = (uint)id, pos = ++pos });
             foreach (uint id in _server.Claimed)
                 SetActivity(p, id, (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
-            _players[account] = p;
+            _players.accounts[account] = p;
             return p;
         }
 
@@ -541,7 +582,10 @@ namespace GameServer
             foreach (Role role in p.pendingRoles[claim])
             {
                 if (p.data.roles.Find(o => o.roleID == role.roleID) == null)
+                {
                     roles.Add(AddRole(p, role.roleID, false));
+                    Advance(p, 7, 1, 0);
+                }
             }
             List<Item> paid = Copy(items, Math.Max(coeff, 1));
             AddItems(p, paid);
@@ -562,7 +606,10 @@ namespace GameServer
             foreach (int[] role in _tables.roles.Values)
             {
                 if (role[1] > 0 && Count(p, (uint)role[0]) >= role[1] && p.data.roles.Find(o => o.roleID == role[0]) == null)
+                {
                     AddRole(p, (uint)role[0], true);
+                    Advance(p, 7, 1, 0);
+                }
             }
         }
 
@@ -607,9 +654,9 @@ namespace GameServer
             Set(p, key, Value(p, key) + count, (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
         }
 
-        private void Error(uint cmd)
+        private void Error(uint cmd, uint reason)
         {
-            _out.Add(new SCErrorNotify_0x3006 { cmd = cmd, dwErrorCode = 1 });
+            _out.Add(new SCErrorNotify_0x3006 { cmd = cmd, dwErrorCode = reason });
         }
 
         private static DateTime Date(uint time)
