@@ -6,8 +6,6 @@ namespace PathologicalGames
 {
     public class SpawnPool : MonoBehaviour
     {
-        // The name it is registered under in PoolManager.Pools; the object's name when empty.
-        public string poolName = "";
         // The prefabs it serves, spawned by their names.
         public List<GameObject> prefabs = new List<GameObject>();
 
@@ -15,11 +13,8 @@ namespace PathologicalGames
         readonly List<Transform> despawned = new List<Transform>();
         readonly Dictionary<Transform, GameObject> prefabOf = new Dictionary<Transform, GameObject>();
 
-        void Awake()
-        {
-            if (string.IsNullOrEmpty(poolName)) poolName = name;
-            PoolManager.Pools.Add(this);
-        }
+        // Registered in PoolManager.Pools under its object's name.
+        void Awake() { PoolManager.Pools.Add(this); }
 
         // The despawned instances go with the pool; the spawned ones are destroyed wherever they are.
         void OnDestroy()

@@ -12,7 +12,7 @@ namespace PathologicalGames
 
         internal void Add(SpawnPool pool)
         {
-            pools[pool.poolName] = pool;
+            pools[pool.name] = pool;
         }
 
         // Destroys every pool with all its instances.

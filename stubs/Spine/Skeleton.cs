@@ -4,11 +4,9 @@ using System.Collections.Generic;
 
 namespace Spine
 {
-    // A skeleton without skeleton data: it has no bones, slots or skins of its own, and keeps the skin it is given.
+    // A skeleton without skeleton data: it has no bones, slots or skins, so a skin it is given changes nothing.
     public class Skeleton
     {
-        Skin skin;
-
         public int FindSlotIndex(string slotName)
         {
             return -1;
@@ -16,7 +14,6 @@ namespace Spine
 
         public void SetSkin(Skin newSkin)
         {
-            skin = newSkin;
         }
 
         public void SetSkin(string skinName)
