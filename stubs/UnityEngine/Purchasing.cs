@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): the store answers unpaid; only a test's call lets a purchase pass.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): the store answers unpaid, so every purchase fails.
 using System;
 using System.Collections.Generic;
 
@@ -72,24 +72,16 @@ namespace UnityEngine.Purchasing
 
     public class PurchaseEventArgs
     {
-        public Product purchasedProduct { get; internal set; }
+        public Product purchasedProduct { get; }
     }
 
     public static class UnityPurchasing
     {
-        static bool s_ApproveNext;
-
         // Initialises at once with the configured products.
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var store = new Store { m_Listener = listener, m_Products = new ProductCollection { m_Products = builder.m_Products } };
             listener.OnInitialized(store, store);
-        }
-
-        // For tests only (the start and the game never call it): the next purchase passes instead of failing.
-        public static void ApproveNextPurchaseForTest()
-        {
-            s_ApproveNext = true;
         }
 
         class Store : IStoreController, IExtensionProvider, IAppleExtensions
@@ -99,16 +91,7 @@ namespace UnityEngine.Purchasing
 
             public ProductCollection products { get { return m_Products; } }
 
-            public void InitiatePurchase(Product product)
-            {
-                if (!s_ApproveNext)
-                {
-                    m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                    return;
-                }
-                s_ApproveNext = false;
-                m_Listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
-            }
+            public void InitiatePurchase(Product product) { m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined); }
 
             public T GetExtension<T>() { return this is T extension ? extension : default(T); }
 
