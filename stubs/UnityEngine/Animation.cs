@@ -29,12 +29,10 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
-        // A clip without keyframes lasts no time.
-        internal float m_Length;
-
         internal AnimationClip() { }
 
-        public float length { get { return m_Length; } }
+        // A clip without keyframes lasts no time.
+        public float length { get { return 0f; } }
     }
 
     public class AnimationState
@@ -47,18 +45,11 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        // The default clip and all the clips this component can play, by name.
+        // The clip this component plays, by its name.
         public AnimationClip clip;
-        internal AnimationClip[] m_Clips = new AnimationClip[0];
         [NonSerialized] readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
 
-        public AnimationClip GetClip(string name)
-        {
-            if (clip != null && clip.name == name) return clip;
-            foreach (AnimationClip c in m_Clips)
-                if (c != null && c.name == name) return c;
-            return null;
-        }
+        public AnimationClip GetClip(string name) { return clip != null && clip.name == name ? clip : null; }
 
         public AnimationState this[string name]
         {

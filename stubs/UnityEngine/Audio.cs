@@ -5,12 +5,7 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        // A clip without samples lasts no time.
-        internal float m_Length;
-
         internal AudioClip() { }
-
-        public float length { get { return m_Length; } }
     }
 
     public class AudioSource : Behaviour
@@ -18,7 +13,8 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         [NonSerialized] bool m_Playing;
-        // When the clip, started after its delay, has played through (audio runs on unscaled time).
+        // When the clip, started after its delay, has played through (audio runs on unscaled time); a clip without samples
+        // lasts no time.
         [NonSerialized] float m_EndsAt;
 
         public bool isPlaying { get { return m_Playing && (loop || Time.unscaledTime < m_EndsAt); } }
@@ -28,7 +24,7 @@ namespace UnityEngine
         public void PlayDelayed(float delay)
         {
             m_Playing = clip != null;
-            if (m_Playing) m_EndsAt = Time.unscaledTime + delay + clip.length;
+            if (m_Playing) m_EndsAt = Time.unscaledTime + delay;
         }
 
         public void Pause() { m_Playing = false; }

@@ -17,10 +17,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool asset)
         {
@@ -54,8 +50,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type need in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (need != null && GetComponent(need) == null) AddComponent(need);
+                if (GetComponent(req.m_Type) == null) AddComponent(req.m_Type);
             var c = (Component)Activator.CreateInstance(type, true);
             if (c is Transform tr)
             {
@@ -82,22 +77,11 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_Components)
-                if (!c.m_Destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
-
-        public T[] GetComponents<T>() { return ToArray<T>(Collect(typeof(T), false, true, false)); }
-        public Component[] GetComponents(Type type) { return Collect(type, false, true, false).ToArray(); }
-
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { List<Component> l = Collect(typeof(T), true, includeInactive, true); return l.Count > 0 ? (T)(object)l[0] : default(T); }
-        public Component GetComponentInChildren(Type type) { List<Component> l = Collect(type, true, false, true); return l.Count > 0 ? l[0] : null; }
+        public T GetComponentInChildren<T>(bool includeInactive) { List<Component> l = Collect(typeof(T), includeInactive, true); return l.Count > 0 ? (T)(object)l[0] : default(T); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return ToArray<T>(Collect(typeof(T), true, includeInactive, false)); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Collect(type, true, includeInactive, false).ToArray(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return ToArray<T>(Collect(typeof(T), includeInactive, false)); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Collect(type, includeInactive, false).ToArray(); }
 
         public T GetComponentInParent<T>()
         {
@@ -109,35 +93,25 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        internal List<Component> Collect(Type type, bool includeInactive, bool firstOnly)
         {
             var list = new List<Component>();
-            for (Transform t = transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy)
-                    list.AddRange(t.gameObject.Collect(typeof(T), false, true, false));
-            return ToArray<T>(list);
-        }
-
-        internal List<Component> Collect(Type type, bool children, bool includeInactive, bool firstOnly)
-        {
-            var list = new List<Component>();
-            CollectInto(list, type, children, includeInactive, firstOnly);
+            CollectInto(list, type, includeInactive, firstOnly);
             return list;
         }
 
-        void CollectInto(List<Component> list, Type type, bool children, bool includeInactive, bool firstOnly)
+        void CollectInto(List<Component> list, Type type, bool includeInactive, bool firstOnly)
         {
-            if (children && !includeInactive && !activeInHierarchy) return;
+            if (!includeInactive && !activeInHierarchy) return;
             foreach (Component c in m_Components)
             {
                 if (c.m_Destroyed || !type.IsInstanceOfType(c)) continue;
                 list.Add(c);
                 if (firstOnly) return;
             }
-            if (!children) return;
             foreach (Transform child in transform.m_Children.ToArray())
             {
-                child.gameObject.CollectInto(list, type, true, includeInactive, firstOnly);
+                child.gameObject.CollectInto(list, type, includeInactive, firstOnly);
                 if (firstOnly && list.Count > 0) return;
             }
         }
@@ -149,8 +123,6 @@ namespace UnityEngine
             return a;
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -194,14 +166,6 @@ namespace UnityEngine
                 if (found != null) return found;
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)

@@ -17,10 +17,8 @@ namespace UnityEngine
         // When set, Frame() waits so that the clock does not run ahead of real time times speed.
         public static bool paced;
         public static float speed = 1f;
-        public static string version = "1.0.0";
         public static string dataPath = Path.Combine(AppContext.BaseDirectory, "PersistentData");
         public static string resourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-        public static bool quitRequested;
         public static string activeScene = "";
 
         static readonly List<GameObject> s_Roots = new List<GameObject>();
@@ -47,7 +45,7 @@ namespace UnityEngine
             public int frame;
         }
 
-        enum Phase { Fixed, Normal, EndOfFrame }
+        enum Phase { Normal, EndOfFrame }
 
         // ---- the frame ----
 
@@ -58,7 +56,7 @@ namespace UnityEngine
             Time.frameCount++;
             Time.s_Delta = frameTime;
             Time.s_Unscaled += frameTime;
-            Time.s_Time += frameTime * Time.timeScale;
+            Time.s_Time += frameTime;
             if (paced)
             {
                 double due = s_LastWall + frameTime / speed, now = s_Wall.Elapsed.TotalSeconds;
@@ -89,19 +87,12 @@ namespace UnityEngine
             }
             RunMessage(all, "FixedUpdate");
             if (s_PhysicsStep != null) s_PhysicsStep();
-            RunCoroutines(Phase.Fixed);
             RunMessage(all, "Update");
             RunCoroutines(Phase.Normal);
             RunInvokes();
             RunMessage(all, "LateUpdate");
             RunDestroys();
             RunCoroutines(Phase.EndOfFrame);
-            Input.s_Keys.Clear();
-        }
-
-        public static void Frames(int count)
-        {
-            for (int i = 0; i < count; i++) Frame();
         }
 
         public static void Advance(float seconds)
@@ -138,13 +129,9 @@ namespace UnityEngine
             Input.s_NextMouse = pressed;
         }
 
-        public static void PressKey(KeyCode key) { Input.s_Keys.Add(key); }
-
         // ---- scenes ----
 
         public static void RegisterScene(string name, Action build) { s_Scenes[name] = build; }
-
-        internal static bool HasScene(string name) { return s_Scenes.ContainsKey(name); }
 
         internal static void LoadScene(string name) { s_PendingScene = name; }
 
@@ -170,9 +157,7 @@ namespace UnityEngine
             s_Operations.Clear();
             s_PendingScene = null;
             Input.s_Mouse = Input.s_PrevMouse = Input.s_NextMouse = false;
-            Input.s_Keys.Clear();
             Application.openedURLs.Clear();
-            quitRequested = false;
         }
 
         // ---- the scene tree ----
@@ -402,7 +387,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { m_Owner = owner, m_Root = routine, m_MethodName = name };
+            var c = new Coroutine { m_Owner = owner, m_MethodName = name };
             c.m_Stack.Push(routine);
             s_Coroutines.Add(c);
             Step(c);
@@ -452,7 +437,6 @@ namespace UnityEngine
             if (c.m_Tick >= s_PhaseTick) return false;
             object w = c.m_Wait;
             if (w is WaitForEndOfFrame) return phase == Phase.EndOfFrame;
-            if (w is WaitForFixedUpdate) return phase == Phase.Fixed;
             if (phase != Phase.Normal) return false;
             if (w is Coroutine other) return other.m_Done;
             if (w is AsyncOperation op) return op.isDone;
@@ -502,11 +486,6 @@ namespace UnityEngine
         internal static void CancelInvokes(MonoBehaviour owner, string method)
         {
             s_Invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return s_Invokes.Exists(i => i.owner == (object)owner && (method == null || i.method == method));
         }
     }
 }

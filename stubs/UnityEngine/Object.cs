@@ -4,9 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
-
     public class Object
     {
         static int s_NextId;
@@ -16,15 +13,11 @@ namespace UnityEngine
         // Loaded by Resources: not part of any scene, and Destroy leaves it alone.
         internal bool m_IsAsset;
 
-        public HideFlags hideFlags { get; set; }
-
         public string name
         {
             get { return this is Component c && c.gameObject != null ? c.gameObject.name : m_Name; }
             set { if (this is Component c && c.gameObject != null) c.gameObject.name = value; else m_Name = value; }
         }
-
-        public int GetInstanceID() { return m_InstanceID; }
 
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && m_Destroyed); }
         public override int GetHashCode() { return m_InstanceID; }
@@ -41,18 +34,13 @@ namespace UnityEngine
         public static bool operator !=(Object x, Object y) { return !(x == y); }
         public static implicit operator bool(Object exists) { return !ReferenceEquals(exists, null) && !exists.m_Destroyed; }
 
-        public static Object Instantiate(Object original) { return Clone(original, null, false, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null); }
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Clone(original, parent, instantiateInWorldSpace, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, false, Tuple.Create(position, rotation)); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, false, Tuple.Create(position, rotation)); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, null); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone(original, parent, worldPositionStays, null); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, false, Tuple.Create(position, rotation)); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, false, Tuple.Create(position, rotation)); }
+        public static Object Instantiate(Object original) { return Clone(original, null, null); }
+        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, null); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, null); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, Tuple.Create(position, rotation)); }
 
-        static Object Clone(Object original, Transform parent, bool worldSpace, Tuple<Vector3, Quaternion> placement)
+        static Object Clone(Object original, Transform parent, Tuple<Vector3, Quaternion> placement)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
@@ -69,23 +57,11 @@ namespace UnityEngine
             GameObject clone = Serialization.CloneTree(source, map);
             clone.name = source.name + "(Clone)";
             Transform t = clone.transform;
+            t.SetParent(parent, false);
             if (placement != null)
             {
-                t.SetParent(parent, false);
                 t.position = placement.Item1;
                 t.rotation = placement.Item2;
-            }
-            else if (parent != null && worldSpace)
-            {
-                Vector3 p = source.transform.position;
-                Quaternion r = source.transform.rotation;
-                t.SetParent(parent, false);
-                t.position = p;
-                t.rotation = r;
-            }
-            else
-            {
-                t.SetParent(parent, false);
             }
             Host.Activate(clone);
             return original is GameObject ? clone : map[original];

@@ -1,17 +1,8 @@
-// Stand-in for Unity's ParticleSystem: it keeps whether it plays; no particles are made.
+// Stand-in for Unity's ParticleSystem: no particles are made, so playing one changes nothing.
 namespace UnityEngine
 {
     public class ParticleSystem : Component
     {
-        [System.NonSerialized] bool m_Playing;
-
-        public bool isPlaying { get { return m_Playing; } }
-
-        public void Play(bool withChildren)
-        {
-            m_Playing = true;
-            if (withChildren)
-                foreach (ParticleSystem ps in GetComponentsInChildren<ParticleSystem>()) ps.m_Playing = true;
-        }
+        public void Play(bool withChildren) { }
     }
 }

@@ -9,17 +9,15 @@ namespace UnityEngine
     {
         internal static double s_Time, s_Unscaled;
         internal static float s_Delta;
-        public static float timeScale = 1f;
         public static float time { get { return (float)s_Time; } }
         public static float unscaledTime { get { return (float)s_Unscaled; } }
-        public static float deltaTime { get { return s_Delta * timeScale; } }
-        public static float unscaledDeltaTime { get { return s_Delta; } }
+        public static float deltaTime { get { return s_Delta; } }
         public static float fixedDeltaTime { get { return Host.frameTime; } }
         public static float realtimeSinceStartup { get { return (float)s_Unscaled; } }
         public static int frameCount { get; internal set; }
     }
 
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public class Logger
     {
@@ -29,16 +27,10 @@ namespace UnityEngine
     public static class Debug
     {
         public static Logger logger { get; } = new Logger();
-        public static Logger unityLogger { get { return logger; } }
 
         public static void Log(object message) { Write(message, LogType.Log); }
-        public static void Log(object message, Object context) { Write(message, LogType.Log); }
         public static void LogWarning(object message) { Write(message, LogType.Warning); }
-        public static void LogWarning(object message, Object context) { Write(message, LogType.Warning); }
         public static void LogError(object message) { Write(message, LogType.Error); }
-        public static void LogError(object message, Object context) { Write(message, LogType.Error); }
-        public static void LogFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Log); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Error); }
 
         public static void LogException(Exception exception)
         {
@@ -51,8 +43,8 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+    public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, LinuxPlayer = 13 }
+    public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
     public static partial class Application
     {
@@ -67,14 +59,12 @@ namespace UnityEngine
 
         public static bool isPlaying { get { return true; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static string version { get { return Host.version; } }
+        public static string version { get { return "1.0.0"; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-        public static string persistentDataPath { get { return Host.dataPath; } }
         public static string streamingAssetsPath { get { return System.IO.Path.Combine(Host.dataPath, "StreamingAssets"); } }
         // The URLs the game asked to open; the host shows them.
         public static readonly List<string> openedURLs = new List<string>();
         public static void OpenURL(string url) { openedURLs.Add(url); }
-        public static void Quit() { Host.quitRequested = true; }
     }
 
     public class YieldInstruction { }
@@ -86,22 +76,12 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
 
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         // Run once a frame by the host until it reports done.
         internal Func<AsyncOperation, bool> m_Step;
     }
@@ -109,7 +89,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Root;
         internal string m_MethodName;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal object m_Wait;
@@ -118,20 +97,18 @@ namespace UnityEngine
         internal bool m_Done;
     }
 
-    public enum KeyCode { None = 0, Space = 32, A = 97, Escape = 27, Mouse0 = 323 }
+    public enum KeyCode { A = 97 }
 
     public static partial class Input
     {
         internal static bool s_Mouse, s_PrevMouse, s_NextMouse;
         internal static Vector3 s_MousePosition;
-        internal static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>();
         public static Vector3 mousePosition { get { return s_MousePosition; } }
         public static bool GetMouseButton(int button) { return button == 0 && s_Mouse; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && s_Mouse && !s_PrevMouse; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && !s_Mouse && s_PrevMouse; }
-        public static bool GetKeyDown(KeyCode key) { return s_Keys.Contains(key); }
-        public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
-        public static int touchCount { get { return 0; } }
+        // The host has no keyboard.
+        public static bool GetKeyDown(KeyCode key) { return false; }
     }
 
     public static class Screen

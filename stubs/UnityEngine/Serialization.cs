@@ -180,11 +180,5 @@ namespace UnityEngine
             using (JsonDocument doc = JsonDocument.Parse(json))
                 return Serialization.Read(doc.RootElement, type, null, null);
         }
-
-        public static void FromJsonOverwrite(string json, object target)
-        {
-            using (JsonDocument doc = JsonDocument.Parse(json))
-                Serialization.Fill(target, doc.RootElement, null);
-        }
     }
 }

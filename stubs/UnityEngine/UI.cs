@@ -52,7 +52,7 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
+        public enum Type { Simple = 0, Filled = 3 }
 
         public Sprite sprite;
         // Filled: a bar that shows fillAmount of itself.
@@ -79,11 +79,10 @@ namespace UnityEngine.UI
         public class ButtonClickedEvent : UnityEvent { }
 
         public bool interactable = true;
-        public Graphic targetGraphic;
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
 
-        // The graphic the button shows: the one it was given, else the Image on its own object.
-        public Image image { get { return targetGraphic != null ? targetGraphic as Image : GetComponent<Image>(); } }
+        // The graphic the button shows: the Image on its own object.
+        public Image image { get { return GetComponent<Image>(); } }
 
         public void OnPointerClick(PointerEventData eventData)
         {
@@ -99,7 +98,6 @@ namespace UnityEngine.UI
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         public RectTransform content;
-        public bool horizontal = true;
         public bool vertical = true;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 
@@ -130,7 +128,6 @@ namespace UnityEngine.UI
             if (!m_Dragging || !isActiveAndEnabled || !LocalPointer(eventData, out pointer)) return;
             Vector2 target = m_ContentStart + (pointer - m_PointerStart);
             Vector2 old = content.anchoredPosition;
-            if (!horizontal) target.x = old.x;
             if (!vertical) target.y = old.y;
             if (target == old) return;
             content.anchoredPosition = target;
