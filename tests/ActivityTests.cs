@@ -2,14 +2,12 @@ using System.Linq;
 using KnifeCommonProto;
 using KnifeKeyProto;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using ValmeVia.Framework;
 using ValmeVia.Framework.EnumSet;
 using Xunit;
 
 // The lobby's activities from the start, against the server stand-in: the daily sign-in, the timed tasks, the saw
-// mode and the no-ads purchase. New accounts here have done the second guide's step and, but in the sign-in's test,
-// the guide match.
+// mode and the no-ads purchase. New accounts here have done the guide match and the second guide's step.
 public class ActivityTests
 {
     const string Days = "SignInPanel(Clone)/root/days/";
@@ -35,23 +33,11 @@ public class ActivityTests
     [Fact]
     public void TheSignInOpensOnADayNotYetClaimedClaimsItAndOpensAgainSeenOnTheNextDay()
     {
-        using (var game = new StartedGame())
+        using (var game = Lobby())
         {
-            // A new player's guide match ends in a draw on the clock; its reward closes into the first lobby.
-            game.server.Claimed.Add((uint)Key.KEY_NEW_PLAYER_TASK_DONE_STEP_2);
-            game.WaitFor(() => GameObject.Find("Button_Start") != null, 20f, "the start button");
-            game.Do("click Button_Start");
-            game.WaitFor(() => GameManager.S._isGamePause && GameObject.Find("say") != null, 15f, "the guide's bubble");
-            game.Do("click say");
-            GameManager.S._playerAIID.Clear();
-            GameManager.S._leftTime = 0.1f;
-            game.WaitFor(() => Object.FindObjectOfType<RewardBox>()?.GetComponent<Animator>().GetBool("fall") == true, 15f, "the box");
-            game.Do("event box_102(Clone) FallGround", "event box_102(Clone) FinishFall", "click box/click", "wait 4");
-            game.Answered("click Button_Next");
-
             // The lobby opens the sign-in before its coins fly: today's card falls, then Get shows; the other days
             // wait face down, the seventh with its box.
-            string panel = game.Do("wait 1", "screen");
+            string panel = game.Do("screen");
             Assert.Contains("== SignInPanel(Clone)", panel);
             Assert.Contains(Days + "day1/coin/txt: x100", panel);
             Assert.Contains(Days + "day2/card/day: 2", panel);
@@ -171,16 +157,6 @@ public class ActivityTests
         }
     }
 
-    // The player's weapon in flight after a throw.
-    static WeaponKnife3D Thrown(StartedGame game)
-    {
-        WeaponKnife3D weapon = null;
-        game.Do("swipe 300 300 380 300");
-        game.WaitFor(() => (weapon = SceneManager.GetActiveScene().GetRootGameObjects().Select(go => go.GetComponent<WeaponKnife3D>())
-            .FirstOrDefault(w => w != null && w._state == KnifeState.STATE_MOVING && w._player != null && !w._player.isAi)) != null, 5f, "the throw");
-        return weapon;
-    }
-
     [Fact]
     public void TheSawModeAtItsCupsShowsItsGiftsAndGoPlaysOneFighterAgainstTheAiOnTheSawMapBackToTheSawPanel()
     {
@@ -221,7 +197,7 @@ public class ActivityTests
             for (int i = 0; i < 24 && carriage.score < 24; i++)
             {
                 int score = carriage.score;
-                game.Do("hit " + Thrown(game).name + " edge dianjufly", "wait 0.5");
+                game.Do("hit " + game.Throw().name + " edge dianjufly", "wait 0.5");
                 Assert.True(carriage.score > score);
             }
             Assert.Equal(1, ConfigManager.dianjuSide);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using KnifeKeyProto;
 using UnityEngine;
 using ValmeVia.Framework.EnumSet;
 using Xunit;
@@ -18,7 +17,7 @@ public class BattleTests
     {
         using (var game = new StartedGame())
         {
-            Login(game);
+            game.ClickStart();
             game.WaitFor(() => GameObject.Find("LoadingPanel(Clone)") != null, 5f, "the VS screen");
             var aiName = GameObject.Find("LoadingPanel(Clone)").transform.Find("ai/name").GetComponent<UnityEngine.UI.Text>();
             game.WaitFor(() => aiName.text.Length > 0, 6f, "the AI team is drawn");
@@ -34,7 +33,7 @@ public class BattleTests
             game.WaitFor(() => GameManager.S._isGamePause, 6f, "the guide's bubble");
             Assert.Contains("[click] GameRunPanel(Clone)/guide/say", game.Do("screen"));
             game.Do("click say", "swipe 300 300 380 300", "wait 0.6");
-            WeaponKnife3D thrown = Thrown().Single();
+            WeaponKnife3D thrown = StartedGame.Thrown().Single();
             Assert.True(thrown._rigidBody.velocity.x > 0f);
             Transform next = GameManager.S._weaponsPlayRoot.GetChild(0);
             Assert.True(next.localPosition.y < 0f);
@@ -78,10 +77,9 @@ public class BattleTests
                 Assert.Equal(Path.GetFileName(DataManager._playerPropertyList[id].prefabPath), fighter.GetType().Name);
                 string weapon = Path.GetFileName(DataManager._weaponPropertyList[DataManager._playerPropertyList[id].weaponId].prefabPath);
                 game.Do("swipe 300 300 380 300", "wait 0.6");
-                List<WeaponKnife3D> thrown = Thrown().Where(w => w._player.transform.IsChildOf(fighter.transform)).ToList();
+                List<WeaponKnife3D> thrown = StartedGame.Thrown().Where(w => w._player.transform.IsChildOf(fighter.transform)).ToList();
                 Assert.NotEmpty(thrown);
                 Assert.All(thrown, w => Assert.StartsWith(weapon + "(Clone)", w.name));
-                Assert.All(thrown, w => Assert.Equal(KnifeState.STATE_MOVING, w._state));
                 EndMatch();
             }
         }
@@ -106,7 +104,7 @@ public class BattleTests
             // A body hit on a copy shows its number and empties its bar; the end of its death clip takes it away.
             PlayerGhosts copy = ghost._threeChilds[0];
             game.Do("wait 1.5");
-            Contact(Throw(game), "edge", copy.GetComponentsInChildren<Transform>().First(t => t.CompareTag("body")));
+            Contact(game.Throw(), "edge", copy.GetComponentsInChildren<Transform>().First(t => t.CompareTag("body")));
             string hit = game.Do("screen");
             Assert.Contains("GameRunPanel(Clone)/blood(Clone)/bg/critTxt: ", hit);
             Assert.Contains("GameRunPanel(Clone)/top/hpSpecialAI/hp2/hp: fill 0.00", hit);
@@ -129,7 +127,7 @@ public class BattleTests
             int damage = GameManager.S._player._selfProp.curDmg, hp = ai._selfProp.curHp;
             foreach (string part in new[] { "leg", "body", "head" })
             {
-                WeaponKnife3D knife = Throw(game);
+                WeaponKnife3D knife = game.Throw();
                 Transform target = ai.GetComponentsInChildren<Transform>().First(t => t.CompareTag(part));
                 Contact(knife, "edge", target);
                 int crit = part == "head" ? ai._prop.headCrit : part == "body" ? ai._prop.bodyCrit : ai._prop.legCrit;
@@ -142,12 +140,12 @@ public class BattleTests
             game.Match(1001);
             game.Do("wait 1");
             ai = GameManager.S._playerAI;
-            WeaponKnife3D back = Throw(game);
+            WeaponKnife3D back = game.Throw();
             Contact(back, "edge", ai.GetComponentsInChildren<Transform>().First(t => t.CompareTag("body")));
             Assert.Equal(1, GameManager.S._player.ComboNum);
             hp = ai._selfProp.curHp;
             game.Do("wait 1");
-            back = Throw(game);
+            back = game.Throw();
             Contact(back, "back", ai.GetComponentsInChildren<Transform>().First(t => t.CompareTag("head")));
             game.Do("wait 1");
             Assert.Equal(hp, ai._selfProp.curHp);
@@ -202,30 +200,13 @@ public class BattleTests
         }
     }
 
-    // A player whose guide is done and who has signed in today: the next run logs into the lobby.
+    // A player whose guide is done and who has signed in today, in the lobby.
     static StartedGame LoggedIn()
     {
-        var game = new StartedGame();
-        game.server.Claimed.Add(2);
-        Login(game);
-        game.WaitFor(() => GameObject.Find("LoadingPanel(Clone)") != null, 5f, "the guide match");
-        ProtoManager.Instance.Send3008(Key.KEY_NEW_PLAYER_TASK_DONE, null);
-        game.Do("wait 1");
-        game.Launch();
-        bool configured = false;
-        Observers.Facade.Instance.RegisterObserver(KnifeClientProto.MessageID.ID_SC_GetClientGameConfig.ToString(), note => { configured = true; return true; });
-        Login(game);
-        game.WaitFor(() => configured, 5f, "the login");
-        Assert.False(GameManager.S.needGuide);
+        var game = StartedGame.Lobby(1, 2);
         // The fights need no server: their frames run as fast as they can.
         Host.paced = false;
         return game;
-    }
-
-    static void Login(StartedGame game)
-    {
-        game.WaitFor(() => GameObject.Find("Button_Start") != null, 15f, "the start button");
-        game.Do("click Button_Start");
     }
 
     // Where the game over panel leads: back to the menu, the match's panels closed.
@@ -242,23 +223,10 @@ public class BattleTests
         BasePlayer ai = GameManager.S._playerAI;
         while (ai._selfProp.curHp > 0)
         {
-            Contact(Throw(game), "edge", ai.GetComponentsInChildren<Transform>().First(t => t.CompareTag("head")));
+            Contact(game.Throw(), "edge", ai.GetComponentsInChildren<Transform>().First(t => t.CompareTag("head")));
             game.Do("wait 1");
         }
         Host.SendEvent(ai.GetComponentInChildren<ChildPlayer>().gameObject, "ExitDead", null);
-    }
-
-    // The player's throw, in flight.
-    static WeaponKnife3D Throw(StartedGame game)
-    {
-        game.Do("swipe 300 300 380 300", "wait 0.6");
-        return Thrown().Single(w => w._player == GameManager.S._player);
-    }
-
-    static IEnumerable<WeaponKnife3D> Thrown()
-    {
-        return UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects()
-            .Select(go => go.GetComponent<WeaponKnife3D>()).Where(w => w != null && w.gameObject.activeSelf && w._state == KnifeState.STATE_MOVING);
     }
 
     // The knife's part meets the fighter's collider.

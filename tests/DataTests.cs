@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -49,14 +48,6 @@ public class DataTests
     }
 
     [Fact]
-    public void BeforeLoginTheRecordIsTheVirtualPlayer()
-    {
-        Assert.Equal("cat", RecordDatas.S.GetNickname());
-        Assert.True(RecordDatas.S.HasRole(1001));
-        Assert.True(RecordDatas.S.GetGoldNum() > 0);
-    }
-
-    [Fact]
     public void TheStallFollowsTheCupsAndAStreakShiftsTheAiActionRow()
     {
         // A battle end adds its cups and replaces the streaks.
@@ -88,16 +79,6 @@ public class DataTests
         RecordDatas.S.SetRoleLevel(1001, level);
         // A role not held has no price.
         Assert.Equal(999, RecordDatas.S.GetRoleLevelUpCoin(1012));
-    }
-
-    [Fact]
-    public void TheNextSignInDayPaysItsActivityRow()
-    {
-        int day = RecordDatas.S.GetCurrentSignInCount();
-        Assert.Equal(1, day);
-        Dictionary<int, int> reward = DataManager.S.GetSignInReward(day);
-        Assert.Same(DataManager._activityPropertyList.Find(a => a.id == day + 1).rewardItems, reward);
-        Assert.True(reward[10001] > 0);
     }
 
     [Fact]

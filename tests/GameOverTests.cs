@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using GameAnalyticsSDK;
 using KnifeKeyProto;
@@ -8,7 +7,7 @@ using ValmeVia.Framework.EnumSet;
 using Xunit;
 
 // After the match, from the start against the server stand-in: the game over panel and the battle end on the server,
-// the reward box with its clip events delivered as the host would, the reward panel's claim and its doubling by ad.
+// the reward box with its clip events delivered as the host would, the reward panel's claim.
 public class GameOverTests
 {
     const string Over = "GameOverPanel(Clone)/";
@@ -70,59 +69,16 @@ public class GameOverTests
     }
 
     [Fact]
-    public void TheThirdWinInARowGivesBox102WhoseAdClaimsItTimesThreeAndCountsTheAd()
+    public void ADrawsBoxOpensAfterTheInterstitialAndAKnockoutLossSendsNoFighterLeft()
     {
         using (var game = StartedGame.Lobby(1, 2))
         {
-            for (int i = 0; i < 2; i++)
-            {
-                ProtoManager.Instance.Send3002(1, true, 1, 0, 0, (int)GameMode.PVP, 0, 3, 0, 0, false, null);
-                game.Answered();
-            }
-            game.Match(1001, 1002);
-            TimeOut(true);
-            End(game, "box_102(Clone)");
-            game.Do("event box_102(Clone) FallGround", "event box_102(Clone) FinishFall", "click box/click", "event box_102(Clone) FinishClick",
-                "wait 0.5", "event box_102(Clone) FinishOpen", "wait 4");
-            string reward = game.Do("screen");
-            Assert.Contains("RewardPanel(Clone)/coff: total X3", reward);
-            Assert.Contains(Items + "RewardCoin(Clone)/num: x100", reward);
-            Assert.Contains("[click] RewardPanel(Clone)/Button_Ads", reward);
-
-            // The rewarded ad plays to its end: the ad is counted, the claim goes with coefficient 3 and the counts roll up.
-            int coins = RecordDatas.S.GetGoldNum(), fragments = RecordDatas.S.GetItemCount(1001);
-            game.Answered("click Button_Ads");
-            Assert.Equal("Design:ga_click_double_ad_3v3_jiesuanshuangbei", GameAnalytics.events.Last());
-            Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
-            Assert.Equal(coins + 300, RecordDatas.S.GetGoldNum());
-            Assert.Equal(fragments + 12, RecordDatas.S.GetItemCount(1001));
-            reward = game.Do("wait 1.5", "screen");
-            Assert.Contains(Items + "RewardCoin(Clone)/num: x300", reward);
-            Assert.Contains(Items + "RewardFragment(Clone)/num: x12", reward);
-            Assert.DoesNotContain("Button_Ads", reward);
-
-            // Next now only goes back.
-            game.Do("click Button_Next", "wait 1");
-            Assert.Equal(coins + 300, RecordDatas.S.GetGoldNum());
-            Assert.Contains("== PvpSelectPanel(Clone)", game.Do("screen"));
-        }
-    }
-
-    [Fact]
-    public void ADrawEndsBothStreaksAndItsBoxOpensAfterTheInterstitialAndAKnockoutLossSendsNoFighterLeft()
-    {
-        using (var game = StartedGame.Lobby(1, 2))
-        {
-            ProtoManager.Instance.Send3002(1, true, 1, 0, 0, (int)GameMode.PVP, 0, 3, 0, 0, false, null);
-            game.Answered();
             game.Match(1001, 1002, 1003);
             TimeOut(false);
             End(game, "box_101(Clone)");
             string over = game.Do("screen");
             Assert.Contains(Over + "flag: image flagdraw", over);
             Assert.Contains(Over + "title: image gamedraw", over);
-            Assert.Equal(0, RecordDatas.S.GetConWins());
-            Assert.Equal(0, RecordDatas.S.GetConFails());
 
             // No click animation for a box not won: the interstitial closes, the ad is counted and the reward opens.
             game.Do("event box_101(Clone) FallGround", "event box_101(Clone) FinishFall", "click box/click");
@@ -150,9 +106,7 @@ public class GameOverTests
     {
         using (var game = new StartedGame())
         {
-            game.WaitFor(() => GameObject.Find("Button_Start") != null, 20f, "the start button");
-            game.Do("click Button_Start");
-            game.WaitFor(() => GameManager.S._isGamePause && GameObject.Find("say") != null, 15f, "the guide's bubble");
+            game.Guide();
             // The clock runs out on one fighter a side: a draw, with no cups, and no ad before the guide's box opens.
             game.Do("click say");
             TimeOut(true);

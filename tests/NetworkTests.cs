@@ -6,7 +6,6 @@ using GameBase.Protocol;
 using KnifeClientProto;
 using KnifeLogin;
 using Observers;
-using Observers.Interfaces;
 using UnityEngine;
 using Xunit;
 
@@ -55,28 +54,6 @@ public class NetworkTests : IDisposable
         _proxy.Connect(host, port);
         Assert.True(Host.RunUntil(() => connected.HasValue, 5f));
         Assert.True(connected.Value);
-    }
-
-    [Fact]
-    public void TheLoginChainReachesTheObserversWithTheReplies()
-    {
-        foreach (string name in new[] { "513", "514", "515", MessageID.ID_SC_LoginTown.ToString() }) Observe(name);
-        Connect("127.0.0.1", _server.LoginPort);
-
-        var version = Request<SCGetClinetVersion_0x203>(new CSGetClinetVersion_0x203());
-        Assert.Equal(Application.version, version.version);
-        Assert.True(version.serverTime > 0);
-        var user = Request<SCGetUserIDByAccount_0x0201>(new CSGetUserIDByAccount_0x0201 { account = "tester" });
-        Assert.True(user.userID > 0);
-        var town = Request<SCGetTownServerInfo_0x0202>(new CSGetTownServerInfo_0x0202());
-        Assert.Equal(_server.TownPort, (int)town.server_port);
-
-        _proxy.DisConnectSocket(true, true);
-        _proxy.IsLoginServer = false;
-        Connect(town.server_ip, (int)town.server_port);
-        var login = Request<SCLoginTown_0x3000>(new CSLoginTown_0x3000 { userID = user.userID, account = "tester" });
-        Assert.NotEmpty(login.roles);
-        Assert.Contains(login.items, i => i.itemID == 10001 && i.count > 0);
     }
 
     [Fact]

@@ -2,6 +2,7 @@ extern alias server;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using ValmeVia.Framework.EnumSet;
@@ -63,13 +64,26 @@ public class StartedGame : IDisposable
         return game;
     }
 
-    // Boot, Start, and the lobby once it has slid in.
-    public void Login()
+    // Boot and Start, once the start button shows.
+    public void ClickStart()
     {
         WaitFor(() => GameObject.Find("Button_Start") != null, 20f, "the start button");
         Do("click Button_Start");
+    }
+
+    // Boot, Start, and the lobby once it has slid in.
+    public void Login()
+    {
+        ClickStart();
         WaitFor(() => UnityEngine.Object.FindObjectOfType<PanelPvpCtrl>() != null, 10f, "the lobby");
         Do("wait 1");
+    }
+
+    // A new player's Start: the guide match, held on its first bubble.
+    public void Guide()
+    {
+        ClickStart();
+        WaitFor(() => GameManager.S._isGamePause && GameObject.Find("say") != null, 15f, "the guide's bubble");
     }
 
     // Runs the commands, then frames until the server has answered (the waiting box is gone).
@@ -95,6 +109,22 @@ public class StartedGame : IDisposable
     {
         ProtoManager.Instance.Send3002(1, true, 1, kills, headshots, (int)mode, 0, 3, 0, 0, false, null);
         Answered();
+    }
+
+    // The player's throw, in flight.
+    public WeaponKnife3D Throw()
+    {
+        WeaponKnife3D weapon = null;
+        Do("swipe 300 300 380 300");
+        WaitFor(() => (weapon = Thrown().FirstOrDefault(w => w._player == GameManager.S._player)) != null, 5f, "the throw");
+        return weapon;
+    }
+
+    // The weapons in flight.
+    public static IEnumerable<WeaponKnife3D> Thrown()
+    {
+        return UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects()
+            .Select(go => go.GetComponent<WeaponKnife3D>()).Where(w => w != null && w.gameObject.activeSelf && w._state == KnifeState.STATE_MOVING);
     }
 
     // Runs frames until done holds, at most seconds of game time.
