@@ -70,11 +70,11 @@ public static class Scenes
         Set(manager, "_coinRoot", Child(root, "CoinRoot").transform);
     }
 
-    // The UI root: 750 x 1334 units.
+    // The UI root: the landscape screen, 1334 x 750 units.
     static GameObject Canvas()
     {
         var canvas = new GameObject("Canvas");
-        canvas.AddComponent<RectTransform>().sizeDelta = new Vector2(750f, 1334f);
+        canvas.AddComponent<RectTransform>().sizeDelta = new Vector2(1334f, 750f);
         canvas.AddComponent<Canvas>();
         return canvas;
     }

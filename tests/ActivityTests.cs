@@ -103,7 +103,7 @@ public class ActivityTests
         game.Do("event " + box + "/box_" + id + "(Clone) FinishClick");
         game.WaitFor(() => GameObject.Find("BoxPanel(Clone)") != null, 5f, "the box panel");
         game.Do("event BoxPanel(Clone)/box/box_" + id + "(Clone) FinishOpen");
-        return game.Do("wait 4", "screen");
+        return game.Do("wait 5", "screen");
     }
 
     [Fact]

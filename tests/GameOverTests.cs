@@ -40,6 +40,9 @@ public class GameOverTests
             Assert.Equal(1, RecordDatas.S.GetConWins());
             Assert.Equal("Design:ga_gameover_3v3_win", GameAnalytics.events.Last());
             Assert.Equal("nothing to click at box/click", game.Do("click box/click"));
+            // The coin bag waits above the screen and Next at scale 0: a player can touch neither.
+            Assert.DoesNotContain("Button_Next", over);
+            Assert.Equal("nothing to click at goldBag", game.Do("click goldBag"));
 
             // The box lands and takes the click; the combo gold counts off towards it.
             Assert.Contains(Over + "combo/count: 4", game.Do("event box_101(Clone) FallGround", "event box_101(Clone) FinishFall", "screen"));
@@ -49,7 +52,7 @@ public class GameOverTests
 
             // It opens on the box panel, then the reward lists the server's box: the role, the coins with the combo
             // gold and two fragments of the weakest role held; no ad doubles box 101.
-            string reward = game.Do("event box_101(Clone) FinishOpen", "wait 4", "screen");
+            string reward = game.Do("event box_101(Clone) FinishOpen", "wait 5", "screen");
             Assert.Contains("RewardPanel(Clone)/coff: total X1", reward);
             Assert.Contains(Items + "RewardRole(Clone)/num: x1", reward);
             Assert.NotNull(Object.FindObjectOfType<RewardRole>().transform.Find("role/PlayerBean(Clone)"));
@@ -83,7 +86,7 @@ public class GameOverTests
             TimeOut(true);
             End(game, "box_102(Clone)");
             game.Do("event box_102(Clone) FallGround", "event box_102(Clone) FinishFall", "click box/click", "event box_102(Clone) FinishClick",
-                "wait 0.5", "event box_102(Clone) FinishOpen", "wait 4");
+                "wait 0.5", "event box_102(Clone) FinishOpen", "wait 5");
             string reward = game.Do("screen");
             Assert.Contains("RewardPanel(Clone)/coff: total X3", reward);
             Assert.Contains(Items + "RewardCoin(Clone)/num: x100", reward);

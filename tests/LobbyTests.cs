@@ -138,7 +138,7 @@ public class LobbyTests
             Assert.Equal(2, RecordDatas.S.GetRoleLevel(1002));
 
             // A locked role that ads unlock offers the ad button; its rewarded ad brings gold.
-            game.Answered("click 1009", "click Button_Ads");
+            game.Answered("drag 1002 600 247 100 247", "click 1009", "click Button_Ads");
             Assert.Contains("gold/txt: 1200", Counted(game));
         }
     }
@@ -158,9 +158,9 @@ public class LobbyTests
             Assert.Contains("gold/txt: 300", Counted(game));
 
             // Four more gold ads reach the day's five; after the next level-up the shortfall shows the cap.
-            game.Do("click 1009");
+            game.Do("drag 1002 600 247 100 247", "click 1009");
             for (int i = 0; i < 4; i++) game.Answered("click Button_Ads");
-            game.Answered("click 1002", "click Button_Upgrade", "click Button_Upgrade");
+            game.Answered("drag 1009 100 247 600 247", "click 1002", "click Button_Upgrade", "click Button_Upgrade");
             Assert.Contains("gold/txt: 200", Counted(game));
             refused = game.Do("click Button_Upgrade", "click Button_Upgrade", "wait 0.5", "screen");
             Assert.Contains("box/content: You have watched all of today's videos!", refused);

@@ -107,7 +107,7 @@ public class StartTests
             game.WaitFor(() => GameObject.Find("MessageBox(Clone)") != null, 12f, "the timeout box");
             Assert.Contains("box/content: The connection timed out. Please try again.", game.Do("screen"));
             game.server.Start();
-            game.Do("click Button_Yes");
+            game.Do("wait 0.3", "click Button_Yes");
             game.WaitFor(Started, 8f, "the start button");
             game.Do("click Button_Start");
             game.WaitFor(() => Object.FindObjectOfType<PanelLoadingCtrl>() != null, 5f, "the login");

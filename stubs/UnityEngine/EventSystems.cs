@@ -34,7 +34,7 @@ namespace UnityEngine
         const float k_DragThreshold = 10f;
 
         // A tap on target at the mouse position: pointer down, up, then click. False if the pointer cannot reach it
-        // (inactive, or under a CanvasGroup that does not block raycasts).
+        // (see Reachable).
         public static bool Click(GameObject target)
         {
             if (!Reachable(target)) return false;
@@ -80,7 +80,8 @@ namespace UnityEngine
             return true;
         }
 
-        // Whether a pointer can reach target: active, and under no CanvasGroup that lets pointers through.
+        // Whether a pointer can reach target: active, under no CanvasGroup that lets pointers through, at no scale 0
+        // (itself or a parent), and not wholly off its canvas.
         public static bool Reachable(GameObject target)
         {
             if (target == null || !target.activeInHierarchy) return false;
@@ -88,8 +89,23 @@ namespace UnityEngine
             {
                 var group = t.GetComponent<CanvasGroup>();
                 if (group != null && group.enabled && !group.blocksRaycasts) return false;
+                if (t.localScale.x == 0f || t.localScale.y == 0f) return false;
             }
-            return true;
+            return OnCanvas(target.transform);
+        }
+
+        // Whether some of t's rect (its point, where it has no size) lies on the rect of the canvas it is under.
+        static bool OnCanvas(Transform t)
+        {
+            var canvas = t.GetComponentInParent<Canvas>();
+            var area = canvas == null ? null : canvas.transform as RectTransform;
+            if (area == null) return true;
+            Rect r = t is RectTransform rt ? rt.rect : new Rect();
+            Vector3 a = area.InverseTransformPoint(t.TransformPoint(new Vector3(r.xMin, r.yMin, 0f)));
+            Vector3 b = area.InverseTransformPoint(t.TransformPoint(new Vector3(r.xMax, r.yMax, 0f)));
+            Rect screen = area.rect;
+            return Math.Max(a.x, b.x) >= screen.xMin && Math.Min(a.x, b.x) <= screen.xMax
+                && Math.Max(a.y, b.y) >= screen.yMin && Math.Min(a.y, b.y) <= screen.yMax;
         }
 
         static PointerEventData Press(GameObject target, Vector2 position)
