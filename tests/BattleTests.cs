@@ -33,7 +33,8 @@ public class BattleTests
             // The fight holds on the guide's first bubble until it is clicked.
             game.WaitFor(() => GameManager.S._isGamePause, 6f, "the guide's bubble");
             Assert.Contains("[click] GameRunPanel(Clone)/guide/say", game.Do("screen"));
-            game.Do("click say", "swipe 300 300 380 300", "wait 0.6");
+            Assert.Contains("GameRunPanel(Clone)/guide/hand: image hand", game.Do("click say", "screen"));
+            game.Do("swipe 300 300 380 300", "wait 0.6");
             WeaponKnife3D thrown = Thrown().Single();
             Assert.True(thrown._rigidBody.velocity.x > 0f);
             Transform next = GameManager.S._weaponsPlayRoot.GetChild(0);
