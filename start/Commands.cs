@@ -14,7 +14,7 @@ public class Commands
     // Frames that a drag or a swipe takes from press to release.
     const int k_Steps = 10;
 
-    int _urls;
+    int _urls, _seen;
 
     // Game time is paced in real time, or with fast five times quicker: still slow enough that a reply from a
     // server on this machine arrives within the frames it would.
@@ -62,7 +62,7 @@ public class Commands
                 result = "unknown command " + a[0];
                 break;
         }
-        return (result + Urls()).Trim('\n');
+        return (result + Urls() + Seen()).Trim('\n');
     }
 
     // A tap: pointer down, up and click on the object, inside one frame.
@@ -182,6 +182,14 @@ public class Commands
     {
         var s = new StringBuilder();
         for (; _urls < Application.openedURLs.Count; _urls++) s.Append("\nopen URL: ").Append(Application.openedURLs[_urls]);
+        return s.ToString();
+    }
+
+    // What the ads and analytics did since the last command, a line each.
+    string Seen()
+    {
+        var s = new StringBuilder();
+        for (; _seen < Host.servicesSeen.Count; _seen++) s.Append('\n').Append(Host.servicesSeen[_seen]);
         return s.ToString();
     }
 

@@ -94,8 +94,10 @@ public class GameOverTests
 
             // The rewarded ad plays to its end: the ad is counted, the claim goes with coefficient 3 and the counts roll up.
             int coins = RecordDatas.S.GetGoldNum(), fragments = RecordDatas.S.GetItemCount(1001);
-            game.Answered("click Button_Ads");
-            Assert.Equal("Design:ga_click_double_ad_3v3_jiesuanshuangbei", GameAnalytics.events.Last());
+            string ad = game.Do("click Button_Ads");
+            Assert.Contains("ad: rewarded jiesuanshuangbei finished", ad);
+            Assert.Contains("analytics: ga_click_double_ad_3v3_jiesuanshuangbei", ad);
+            game.Answered();
             Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));
             Assert.Equal(coins + 300, RecordDatas.S.GetGoldNum());
             Assert.Equal(fragments + 12, RecordDatas.S.GetItemCount(1001));
@@ -128,7 +130,7 @@ public class GameOverTests
             Assert.Equal(0, RecordDatas.S.GetConFails());
 
             // No click animation for a box not won: the interstitial closes, the ad is counted and the reward opens.
-            game.Do("event box_101(Clone) FallGround", "event box_101(Clone) FinishFall", "click box/click");
+            Assert.Contains("interstitial shown", game.Do("event box_101(Clone) FallGround", "event box_101(Clone) FinishFall", "click box/click"));
             game.WaitFor(() => GameObject.Find("RewardPanel(Clone)") != null, 2f, "the reward after the interstitial");
             Assert.Null(GameObject.Find("BoxPanel(Clone)"));
             Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));

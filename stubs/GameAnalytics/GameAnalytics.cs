@@ -1,4 +1,5 @@
-// Stand-in for the GameAnalytics SDK's GameAnalytics class: it sends nothing and records the events it is given.
+// Stand-in for the GameAnalytics SDK's GameAnalytics class: it sends nothing and records the events it is given, each
+// also a line for the host to show.
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -11,17 +12,24 @@ namespace GameAnalyticsSDK
 
         public static void NewDesignEvent(string eventName)
         {
-            events.Add("Design:" + eventName);
+            Record("Design:", eventName);
         }
 
         public static void NewDesignEvent(string eventName, float eventValue)
         {
-            events.Add("Design:" + eventName + ":" + eventValue.ToString(CultureInfo.InvariantCulture));
+            Record("Design:", eventName + ":" + eventValue.ToString(CultureInfo.InvariantCulture));
         }
 
         public static void NewProgressionEvent(GAProgressionStatus progressionStatus, string progression01)
         {
-            events.Add("Progression:" + progressionStatus + ":" + progression01);
+            Record("Progression:" + progressionStatus + ":", progression01);
+        }
+
+        // Each event is also shown to the host, without its kind.
+        static void Record(string kind, string what)
+        {
+            events.Add(kind + what);
+            UnityEngine.Host.servicesSeen.Add("analytics: " + what);
         }
     }
 }

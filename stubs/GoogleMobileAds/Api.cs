@@ -1,4 +1,5 @@
 // Stand-in for the Google Mobile Ads plugin (GoogleMobileAds.Api): ads load once initialised; interstitials show and close.
+// Each interstitial shown, and each banner shown or hidden, is a line for the host to show.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -74,6 +75,7 @@ namespace GoogleMobileAds.Api
         {
             if (!loaded) return;
             loaded = false;
+            UnityEngine.Host.servicesSeen.Add("interstitial shown");
             if (OnAdOpening != null) OnAdOpening(this, EventArgs.Empty);
             if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
         }
@@ -94,11 +96,18 @@ namespace GoogleMobileAds.Api
         public BannerView(string adUnitId, AdSize adSize, AdPosition position) { }
 
         // A banner shows as soon as it has loaded.
-        public void LoadAd(AdRequest request) { shown = loaded = MobileAds.Load(this, OnAdLoaded, OnAdFailedToLoad); }
+        public void LoadAd(AdRequest request) { loaded = MobileAds.Load(this, OnAdLoaded, OnAdFailedToLoad); Show(); }
 
-        public void Show() { shown = loaded; }
+        public void Show() { Shown(loaded); }
 
-        public void Hide() { shown = false; }
+        public void Hide() { Shown(false); }
+
+        // The host is told each time the banner comes up or goes.
+        void Shown(bool now)
+        {
+            if (now != shown) UnityEngine.Host.servicesSeen.Add(now ? "banner shown" : "banner hidden");
+            shown = now;
+        }
     }
 
     public class RewardBasedVideoAd

@@ -42,6 +42,7 @@ namespace UnityEngine.Advertisements
             {
                 m_Step = op =>
                 {
+                    Host.servicesSeen.Add("ad: rewarded " + placementId + " " + result.ToString().ToLowerInvariant());
                     if (showOptions != null && showOptions.resultCallback != null) showOptions.resultCallback(result);
                     return true;
                 }

@@ -21,6 +21,9 @@ namespace UnityEngine
         public static string dataPath = Path.Combine(AppContext.BaseDirectory, "PersistentData");
         public static string resourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static bool quitRequested;
+        // What the stand-ins of the outside services did where a player would see it (an ad shown, an analytics event
+        // recorded), a line each; the host shows them.
+        public static readonly List<string> servicesSeen = new List<string>();
         public static string activeScene = "";
 
         static readonly List<GameObject> s_Roots = new List<GameObject>();
@@ -172,6 +175,7 @@ namespace UnityEngine
             Input.s_Mouse = Input.s_PrevMouse = Input.s_NextMouse = false;
             Input.s_Keys.Clear();
             Application.openedURLs.Clear();
+            servicesSeen.Clear();
             quitRequested = false;
         }
 
