@@ -121,6 +121,32 @@ public class BattleTests
     }
 
     [Fact]
+    public void AnAisGunFiresItsThreeBulletsAtTheFighterBelowItsBarrelAndABulletsEdgeTakesItsDamage()
+    {
+        using (var game = LoggedIn())
+        {
+            game.Match(new[] { 1002 }, 1001);
+            BasePlayer me = GameManager.S._player, dog = GameManager.S._playerAI;
+            game.WaitFor(() => dog.objS == ObjState.STATE_ATTACK_STANDBY, 5f, "the dog's attack");
+            // Its attack clip ends and it throws; the gun is held over the player's fighter, barrel down, and its roll
+            // lets it fire.
+            dog._selfProp.injuryExtra = 100;
+            game.Do("event AIRoot/PlayerDog(Clone)/model AnimEvent 7");
+            WeaponGun gun = Roots().Select(go => go.GetComponent<WeaponGun>()).Single(w => w != null && w._player == dog);
+            gun._rigidBody.isKinematic = true;
+            gun.transform.position = me.transform.position + Vector3.up * 30f;
+            gun.transform.rotation = Quaternion.identity;
+            Host.SendEvent(gun.gameObject, "SeparateEmission", null);
+            game.Do("wait 0.2");
+            Assert.Equal(3, Roots().Count(go => go.activeSelf && go.GetComponent<WeaponBullet>() != null));
+
+            int hp = me._selfProp.curHp;
+            game.Do("hit WeaponBullet(Clone)(Clone) edge PlayerRoot/PlayerShorts(Clone)/model/body");
+            Assert.Equal(hp - dog._selfProp.curDmg * me._prop.bodyCrit, me._selfProp.curHp);
+        }
+    }
+
+    [Fact]
     public void AfterTheRampageTimeBothLoseAShareOfTheirHpEachSecondAndTimeOutCountsTheFightersLeft()
     {
         using (var game = LoggedIn())
@@ -209,9 +235,10 @@ public class BattleTests
 
     static IEnumerable<WeaponKnife3D> Thrown()
     {
-        return UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects()
-            .Select(go => go.GetComponent<WeaponKnife3D>()).Where(w => w != null && w.gameObject.activeSelf && w._state == KnifeState.STATE_MOVING);
+        return Roots().Select(go => go.GetComponent<WeaponKnife3D>()).Where(w => w != null && w.gameObject.activeSelf && w._state == KnifeState.STATE_MOVING);
     }
+
+    static GameObject[] Roots() { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects(); }
 
     // The knife's part meets the fighter's collider.
     static void Contact(WeaponKnife3D knife, string part, Transform target)

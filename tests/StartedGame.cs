@@ -68,12 +68,20 @@ public class StartedGame : IDisposable
     }
 
     // A match of the player's fighters as the lineup starts it: the loading panel, and an AI team for the cups.
-    public void Match(params int[] mine)
+    public void Match(params int[] mine) { Match(null, mine); }
+
+    // The same against the AI team given, if one is.
+    public void Match(int[] ai, params int[] mine)
     {
         GameManager.S.gamemode = GameMode.PVP;
         var loading = (PanelLoadingView)UIManager.S.PushPanel(UIPanelType.LoadingPanel, true, false);
         loading._ctrl.ResetPlayerID(false, new List<int>(mine));
         loading._ctrl.GenerateAI();
+        if (ai != null)
+        {
+            typeof(PanelLoadingCtrl).GetField("_playerIds", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(loading._ctrl, new List<int>(ai));
+            loading._ctrl.ResetPlayerID(true, new List<int>(ai));
+        }
         WaitFor(() => GameObject.Find("LoadingPanel(Clone)") == null && GameManager.S._isStartAttack, 15f, "the fight starts");
     }
 

@@ -1,5 +1,6 @@
 // Stand-in for Unity's physics: a Rigidbody moves by its velocity, gravity and forces each fixed step; nothing detects
-// contacts (a test delivers them with Host.SendEvent and a Collision) and Physics.Raycast finds nothing.
+// contacts (a test delivers them with Host.SendEvent and a Collision); Physics.Raycast meets the colliders, each taken
+// as a ball round its position.
 using System;
 using System.Collections.Generic;
 
@@ -12,11 +13,27 @@ namespace UnityEngine
     {
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
-        // There is no collision world, so a ray never hits.
+        // Colliders keep no shape here: each is a ball of this radius round its position (a fighter's head, body and
+        // leg are 3 to 4 apart).
+        const float k_ColliderRadius = 1.5f;
+
+        // The nearest active collider on the mask's layers whose ball the ray passes through within maxDistance.
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default(RaycastHit);
-            return false;
+            Vector3 ray = direction.normalized;
+            float nearest = maxDistance;
+            foreach (GameObject root in Host.Roots())
+                foreach (Collider c in root.GetComponentsInChildren<Collider>())
+                {
+                    Vector3 to = c.transform.position - origin;
+                    float along = Vector3.Dot(to, ray);
+                    if ((layerMask & 1 << c.gameObject.layer) == 0 || along < 0f || along > nearest) continue;
+                    if ((to - ray * along).magnitude > k_ColliderRadius) continue;
+                    nearest = along;
+                    hitInfo.m_Collider = c;
+                }
+            return hitInfo.m_Collider != null;
         }
     }
 
