@@ -8,4 +8,6 @@ dotnet build stubs/GameServer/GameServer.csproj -nologo -v q > /dev/null
 dotnet run --no-build --project stubs/GameServer -- $SERVER_ARGS &
 server=$!
 trap 'kill $server 2> /dev/null' EXIT
+# The game starts once the server takes connections on the login port the game dials.
+until (: < /dev/tcp/127.0.0.1/6666) 2> /dev/null; do kill -0 $server; sleep 0.2; done
 dotnet run --no-build --project start -- "$@"
