@@ -89,7 +89,7 @@ public class ActivityTests
         game.Do("event " + box + "/box_" + id + "(Clone) FinishClick");
         game.WaitFor(() => GameObject.Find("BoxPanel(Clone)") != null, 5f, "the box panel");
         game.Do("event BoxPanel(Clone)/box/box_" + id + "(Clone) FinishOpen");
-        return game.Do("wait 4", "screen");
+        return game.Do("wait 5", "screen");
     }
 
     [Fact]
@@ -183,14 +183,14 @@ public class ActivityTests
             // The fight needs no server: its frames run as fast as they can.
             Host.paced = false;
 
-            // The saw meeting the player takes a share of its hp each second.
+            // The saw meeting the player takes a share of its hp and a base each second.
             BasePlayer me = GameManager.S._player;
             Collider body = me.GetComponentsInChildren<Collider>().First();
             Host.SendEvent(carriage.gameObject, "OnTriggerEnter", body);
             game.WaitFor(() => me._selfProp.curHp < me._selfProp.curMaxHp, 1.5f, "the saw's cut");
             Host.SendEvent(carriage.gameObject, "OnTriggerExit", body);
             game.Do("wait 1");
-            Assert.Equal(me._selfProp.curMaxHp - 20, me._selfProp.curHp);
+            Assert.Equal(me._selfProp.curMaxHp * 9 / 10 - 10, me._selfProp.curHp);
 
             // Each weapon that meets the saw pushes it towards the AI; the second camera shows it past the middle, and
             // at the end its fire burns the AI each second.
@@ -248,7 +248,10 @@ public class ActivityTests
             Assert.Contains("RewardPanel(Clone)/items/RewardCoin(Clone)/num: x100", reward);
 
             // The reward's ad claims it three times over (0x3024); Next then returns to the saw panel.
-            game.Answered("click Button_Ads");
+            string ad = game.Do("click Button_Ads");
+            Assert.Contains("ad: rewarded jiesuanshuangbei finished", ad);
+            Assert.Contains("analytics: ga_click_double_ad_dianju_jiesuanshuangbei", ad);
+            game.Answered();
             Assert.Contains("RewardPanel(Clone)/items/RewardCoin(Clone)/num: x300", game.Do("wait 2", "screen"));
             game.Answered("click Button_Next");
             Assert.Contains(Saw + "gold/txt: 1550", game.Do("wait 3", "screen"));

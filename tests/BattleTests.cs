@@ -32,7 +32,8 @@ public class BattleTests
             // The fight holds on the guide's first bubble until it is clicked.
             game.WaitFor(() => GameManager.S._isGamePause, 6f, "the guide's bubble");
             Assert.Contains("[click] GameRunPanel(Clone)/guide/say", game.Do("screen"));
-            game.Do("click say", "swipe 300 300 380 300", "wait 0.6");
+            Assert.Contains("GameRunPanel(Clone)/guide/hand: image hand", game.Do("click say", "screen"));
+            game.Do("swipe 300 300 380 300", "wait 0.6");
             WeaponKnife3D thrown = StartedGame.Thrown().Single();
             Assert.True(thrown._rigidBody.velocity.x > 0f);
             Transform next = GameManager.S._weaponsPlayRoot.GetChild(0);
@@ -155,6 +156,32 @@ public class BattleTests
     }
 
     [Fact]
+    public void AnAisGunFiresItsThreeBulletsAtTheFighterBelowItsBarrelAndABulletsEdgeTakesItsDamage()
+    {
+        using (var game = LoggedIn())
+        {
+            game.Match(new[] { 1002 }, 1001);
+            BasePlayer me = GameManager.S._player, dog = GameManager.S._playerAI;
+            game.WaitFor(() => dog.objS == ObjState.STATE_ATTACK_STANDBY, 5f, "the dog's attack");
+            // Its attack clip ends and it throws; the gun is held over the player's fighter, barrel down, and its roll
+            // lets it fire.
+            dog._selfProp.injuryExtra = 100;
+            game.Do("event AIRoot/PlayerDog(Clone)/model AnimEvent 7");
+            WeaponGun gun = Roots().Select(go => go.GetComponent<WeaponGun>()).Single(w => w != null && w._player == dog);
+            gun._rigidBody.isKinematic = true;
+            gun.transform.position = me.transform.position + Vector3.up * 30f;
+            gun.transform.rotation = Quaternion.identity;
+            Host.SendEvent(gun.gameObject, "SeparateEmission", null);
+            game.Do("wait 0.2");
+            Assert.Equal(3, Roots().Count(go => go.activeSelf && go.GetComponent<WeaponBullet>() != null));
+
+            int hp = me._selfProp.curHp;
+            game.Do("hit WeaponBullet(Clone)(Clone) edge PlayerRoot/PlayerShorts(Clone)/model/body");
+            Assert.Equal(hp - dog._selfProp.curDmg * me._prop.bodyCrit, me._selfProp.curHp);
+        }
+    }
+
+    [Fact]
     public void AfterTheRampageTimeBothLoseAShareOfTheirHpEachSecondAndTimeOutCountsTheFightersLeft()
     {
         using (var game = LoggedIn())
@@ -228,6 +255,8 @@ public class BattleTests
         }
         Host.SendEvent(ai.GetComponentInChildren<ChildPlayer>().gameObject, "ExitDead", null);
     }
+
+    static GameObject[] Roots() { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects(); }
 
     // The knife's part meets the fighter's collider.
     static void Contact(WeaponKnife3D knife, string part, Transform target)

@@ -39,6 +39,9 @@ public class GameOverTests
             Assert.Equal(1, RecordDatas.S.GetConWins());
             Assert.Equal("Design:ga_gameover_3v3_win", GameAnalytics.events.Last());
             Assert.Equal("nothing to click at box/click", game.Do("click box/click"));
+            // The coin bag waits above the screen and Next at scale 0: a player can touch neither.
+            Assert.DoesNotContain("Button_Next", over);
+            Assert.Equal("nothing to click at goldBag", game.Do("click goldBag"));
 
             // The box lands and takes the click; the combo gold counts off towards it.
             Assert.Contains(Over + "combo/count: 4", game.Do("event box_101(Clone) FallGround", "event box_101(Clone) FinishFall", "screen"));
@@ -48,7 +51,7 @@ public class GameOverTests
 
             // It opens on the box panel, then the reward lists the server's box: the role, the coins with the combo
             // gold and two fragments of the weakest role held; no ad doubles box 101.
-            string reward = game.Do("event box_101(Clone) FinishOpen", "wait 4", "screen");
+            string reward = game.Do("event box_101(Clone) FinishOpen", "wait 5", "screen");
             Assert.Contains("RewardPanel(Clone)/coff: total X1", reward);
             Assert.Contains(Items + "RewardRole(Clone)/num: x1", reward);
             Assert.NotNull(Object.FindObjectOfType<RewardRole>().transform.Find("role/PlayerBean(Clone)"));
@@ -81,7 +84,7 @@ public class GameOverTests
             Assert.Contains(Over + "title: image gamedraw", over);
 
             // No click animation for a box not won: the interstitial closes, the ad is counted and the reward opens.
-            game.Do("event box_101(Clone) FallGround", "event box_101(Clone) FinishFall", "click box/click");
+            Assert.Contains("interstitial shown", game.Do("event box_101(Clone) FallGround", "event box_101(Clone) FinishFall", "click box/click"));
             game.WaitFor(() => GameObject.Find("RewardPanel(Clone)") != null, 2f, "the reward after the interstitial");
             Assert.Null(GameObject.Find("BoxPanel(Clone)"));
             Assert.Equal(1, RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM));

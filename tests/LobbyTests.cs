@@ -144,7 +144,7 @@ public class LobbyTests
 
             // A locked role that ads unlock offers the ad button; each ad watched counts towards the unlock (0x3017),
             // and the twentieth unlocks it.
-            string unlocking = game.Do("click 1009", "click Button_Ads", "wait 1", "screen");
+            string unlocking = game.Do("drag 1002 600 247 100 247", "click 1009", "click Button_Ads", "wait 1", "screen");
             Assert.Contains(Detail + "progress/txt: 1/20", unlocking);
             Assert.Contains("gold/txt: 1100", unlocking);
             for (int i = 0; i < 19; i++) game.Do("click Button_Ads", "wait 0.5");

@@ -19,6 +19,9 @@ namespace UnityEngine
         public static float speed = 1f;
         public static string dataPath = Path.Combine(AppContext.BaseDirectory, "PersistentData");
         public static string resourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+        // What the stand-ins of the outside services did where a player would see it (an ad shown, an analytics event
+        // recorded), a line each; the host shows them.
+        public static readonly List<string> servicesSeen = new List<string>();
         public static string activeScene = "";
 
         static readonly List<GameObject> s_Roots = new List<GameObject>();
@@ -158,6 +161,7 @@ namespace UnityEngine
             s_PendingScene = null;
             Input.s_Mouse = Input.s_PrevMouse = Input.s_NextMouse = false;
             Application.openedURLs.Clear();
+            servicesSeen.Clear();
         }
 
         // ---- the scene tree ----
