@@ -167,13 +167,13 @@ public class BattleTests
             // lets it fire.
             dog._selfProp.injuryExtra = 100;
             game.Do("event AIRoot/PlayerDog(Clone)/model AnimEvent 7");
-            WeaponGun gun = Roots().Select(go => go.GetComponent<WeaponGun>()).Single(w => w != null && w._player == dog);
+            WeaponGun gun = StartedGame.Roots().Select(go => go.GetComponent<WeaponGun>()).Single(w => w != null && w._player == dog);
             gun._rigidBody.isKinematic = true;
             gun.transform.position = me.transform.position + Vector3.up * 30f;
             gun.transform.rotation = Quaternion.identity;
             Host.SendEvent(gun.gameObject, "SeparateEmission", null);
             game.Do("wait 0.2");
-            Assert.Equal(3, Roots().Count(go => go.activeSelf && go.GetComponent<WeaponBullet>() != null));
+            Assert.Equal(3, StartedGame.Roots().Count(go => go.activeSelf && go.GetComponent<WeaponBullet>() != null));
 
             int hp = me._selfProp.curHp;
             game.Do("hit WeaponBullet(Clone)(Clone) edge PlayerRoot/PlayerShorts(Clone)/model/body");
@@ -255,8 +255,6 @@ public class BattleTests
         }
         Host.SendEvent(ai.GetComponentInChildren<ChildPlayer>().gameObject, "ExitDead", null);
     }
-
-    static GameObject[] Roots() { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects(); }
 
     // The knife's part meets the fighter's collider.
     static void Contact(WeaponKnife3D knife, string part, Transform target)

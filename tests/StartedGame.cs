@@ -131,9 +131,11 @@ public class StartedGame : IDisposable
     // The weapons in flight.
     public static IEnumerable<WeaponKnife3D> Thrown()
     {
-        return UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects()
-            .Select(go => go.GetComponent<WeaponKnife3D>()).Where(w => w != null && w.gameObject.activeSelf && w._state == KnifeState.STATE_MOVING);
+        return Roots().Select(go => go.GetComponent<WeaponKnife3D>()).Where(w => w != null && w.gameObject.activeSelf && w._state == KnifeState.STATE_MOVING);
     }
+
+    // The objects at the root of the open scene.
+    public static GameObject[] Roots() { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects(); }
 
     // Runs frames until done holds, at most seconds of game time.
     public void WaitFor(Func<bool> done, float seconds, string what)
