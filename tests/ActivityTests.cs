@@ -142,6 +142,7 @@ public class ActivityTests
             game.Won(GameMode.PVP, 3, 6);
             for (int i = 0; i < 2; i++) game.Won(GameMode.PVP, 0);
             ProtoManager.Instance.Send3016(100);
+            game.WaitFor(() => RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM) == 100, 5f, "the ads counted");
             game.Answered("click Button_Task");
             string refused = game.Do("wait 1.5", "click task2/doing/Button_Refresh", "wait 0.5", "screen");
             Assert.Contains("box/content: You have watched all of today's videos!", refused);

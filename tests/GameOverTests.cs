@@ -20,7 +20,7 @@ public class GameOverTests
         {
             // Nine fragments of the first locked role: the next box's fragment completes it, so it gives the role.
             RecordDatas.S.RequireAddItem(1003, 9);
-            game.Answered();
+            game.WaitFor(() => RecordDatas.S.GetItemCount(1003) == 9, 5f, "the fragments");
             // The knife's coin bursts earned four coins of combo gold.
             game.Match(1001, 1002);
             GameManager.S.AddComboGolds(4);

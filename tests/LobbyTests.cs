@@ -144,7 +144,9 @@ public class LobbyTests
 
             // A locked role that ads unlock offers the ad button; each ad watched counts towards the unlock (0x3017),
             // and the twentieth unlocks it.
-            string unlocking = game.Do("drag 1002 600 247 100 247", "click 1009", "click Button_Ads", "wait 1", "screen");
+            game.Do("drag 1002 600 247 100 247", "click 1009", "click Button_Ads");
+            game.WaitFor(() => RecordDatas.S.GetValueByKey(DataManager._playerPropertyList[1009].adKey) == 1, 5f, "the ad counted");
+            string unlocking = game.Do("screen");
             Assert.Contains(Detail + "progress/txt: 1/20", unlocking);
             Assert.Contains("gold/txt: 1100", unlocking);
             for (int i = 0; i < 19; i++) game.Do("click Button_Ads", "wait 0.5");
@@ -167,6 +169,7 @@ public class LobbyTests
         {
             // Fragments enough for the dog's level-ups; four of them leave 200 coins against the next price, 500.
             RecordDatas.S.RequireAddItem(1002, 42);
+            game.WaitFor(() => RecordDatas.S.GetItemCount(1002) >= 42, 5f, "the fragments");
             game.Answered("click Button_Role", "wait 3");
             for (int i = 0; i < 4; i++) game.Answered("click Button_Upgrade", "click Button_Upgrade");
             string refused = game.Do("click Button_Upgrade", "click Button_Upgrade", "wait 0.5", "screen");

@@ -53,20 +53,24 @@ public class StartTests
         using (var game = new StartedGame())
         {
             int heartbeats = 0, configs = 0;
+            float login = 0f;
             Facade.Instance.RegisterObserver(MessageID.ID_SC_GetClientGameConfig.ToString(), note => { configs++; return true; });
+            Facade.Instance.RegisterObserver(MessageID.ID_SC_LoginTown.ToString(), note => { login = Time.time; return true; });
             game.WaitFor(Started, 12f, "the start button");
             ProtoManager.Instance.onResult3015 += sc => heartbeats++;
             game.Do("click Button_Start");
             game.WaitFor(() => Object.FindObjectOfType<PanelLoadingCtrl>() != null, 5f, "the guide match's loading");
             Assert.True(GameManager.S.needGuide);
             Assert.Equal(1, configs);
-            game.Do("wait 31");
+            // The login's heartbeat, then the next 30 seconds on.
+            game.WaitFor(() => heartbeats >= 2, 45f, "the second heartbeat's reply");
             Assert.Equal(2, heartbeats);
+            Assert.True(Time.time - login >= 30f);
 
             // The guide is done on the server; the next run logs the same device into the same player.
             string nick = RecordDatas.S.GetPlayerNick();
             ProtoManager.Instance.Send3008(KnifeKeyProto.Key.KEY_NEW_PLAYER_TASK_DONE, null);
-            game.Do("wait 1");
+            game.Answered();
             game.Launch();
             string again = null;
             Facade.Instance.RegisterObserver(MessageID.ID_SC_LoginTown.ToString(), note => { again = ((SCLoginTown_0x3000)note.Body).nick; return true; });
@@ -86,6 +90,7 @@ public class StartTests
             // A won match's cups and claimed box, and a lineup of three; then the server and the game start again.
             game.Won(GameMode.PVP, 1);
             RecordDatas.S.SetBattledRoles(1, new[] { 1002, 1004, 1001 }, true, null);
+            game.Answered();
             ProtoManager.Instance.Send3005(1, null);
             game.Answered();
             game.Restart();
