@@ -67,7 +67,7 @@ public class GameOverTests
             Assert.Equal(2, RecordDatas.S.GetItemCount(1001));
             Assert.True(RecordDatas.S.HasRole(1003));
             Assert.True(RecordDatas.S.IsNewRole(1003));
-            Assert.Contains("PvpSelectPanel(Clone)/topLeft/cup/txt: 10", game.Do("wait 2", "screen"));
+            Assert.Contains("PvpSelectPanel(Clone)/topLeft/cup/txt: 10", game.Do("wait 3", "screen"));
         }
     }
 

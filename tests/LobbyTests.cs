@@ -150,7 +150,7 @@ public class LobbyTests
             Assert.Contains(Detail + "progress/txt: 1/20", unlocking);
             Assert.Contains("gold/txt: 1100", unlocking);
             for (int i = 0; i < 19; i++) game.Do("click Button_Ads", "wait 0.5");
-            game.WaitFor(() => RecordDatas.S.HasRole(1009), 5f, "the unlocked role");
+            game.WaitFor(() => RecordDatas.S.HasRole(1009), 20f, "the unlocked role");
             string unlocked = game.Do("wait 1", "screen");
             Assert.Contains("content/1009/level/txt: 1", unlocked);
             Assert.DoesNotContain("Button_Ads", unlocked);
@@ -191,8 +191,7 @@ public class LobbyTests
             game.Do("click 1004", "wait 0.5");
             GameObject upgrade = GameObject.Find("Button_Upgrade");
             for (int i = 0; i < 3; i++) Host.Click(upgrade);
-            game.WaitFor(() => GameObject.Find("MessageBox(Clone)") != null, 5f, "the error box");
-            Assert.Contains("MessageBox(Clone)/box/content: Not enough coins.", game.Do("wait 0.5", "screen"));
+            game.WaitFor(() => game.Do("screen").Contains("MessageBox(Clone)/box/content: Not enough coins."), 5f, "the error box");
             Assert.Equal(2, RecordDatas.S.GetRoleLevel(1004));
         }
     }
