@@ -262,4 +262,23 @@ public class BattleTests
         Collider own = knife.transform.Find(part).GetComponent<Collider>();
         Host.SendEvent(knife.gameObject, "OnCollisionEnter", new Collision(target.GetComponent<Collider>(), new ContactPoint(own.transform.position, own)));
     }
+
+    [Fact]
+    public void TheBackCardTakesTheFrontCardsPlaceOnASwitchAndIsBackInItsOwnForTheNextMatch()
+    {
+        using (var game = LoggedIn())
+        {
+            game.Match(new[] { 1001, 1002, 1003 }, 1001);
+            game.Do("wait 1");
+            // The front card sits higher than the back one.
+            Transform cards = GameObject.Find("GameRunPanel(Clone)").transform.Find("iconsAI/root");
+            Transform front = cards.Find("ani1"), back = cards.Find("ani2");
+            Vector3 home = back.localPosition;
+            front.localPosition = home + Vector3.up * 40f;
+            KnockOut(game);
+            game.WaitFor(() => back.localPosition == front.localPosition, 5f, "the switch");
+            EndMatch();
+            Assert.Equal(home, back.localPosition);
+        }
+    }
 }

@@ -26,7 +26,13 @@ public class AnimCardItem : MonoBehaviour
     CardState _cardS = CardState.Null;
     public bool _isAi;
     private bool isLastOne;
+    private Vector3 _ani2Pos;
     public Action<bool> CreatePlayerLogic;
+
+    void Awake()
+    {
+        _ani2Pos = _ani2.transform.localPosition;
+    }
 
     /// <summary>
     /// Stops every tween on the root, icons, frames and skeletons before resetting them. A leftover
@@ -43,6 +49,7 @@ public class AnimCardItem : MonoBehaviour
         imgParent2.DOKill();
         _ani1.DOKill();
         _ani2.DOKill();
+        _ani2.transform.DOKill();
         _root.localPosition = Vector3.zero;
         _ani1.gameObject.SetActive(false);
         _ani2.gameObject.SetActive(false);
@@ -54,8 +61,9 @@ public class AnimCardItem : MonoBehaviour
             _ani1.state.SetAnimation(0, "WeiZhi01", false);
         if (_ani2.state != null)
             _ani2.state.SetAnimation(0, "WeiZhi01", false);
-        // Restores the tilted back-card pose (scale 100, 19 degrees). The switch step tweens it to
-        // scale 100 and zero rotation.
+        // Restores the tilted back-card pose (its own place, scale 100, 19 degrees). The switch step
+        // tweens it to the front card's height, scale 100 and zero rotation.
+        _ani2.transform.localPosition = _ani2Pos;
         _ani2.transform.localScale = Vector3.one * 100;
         _ani2.transform.localRotation = Quaternion.Euler(0, 0, 19);
         _icon1.color = Color.white;
