@@ -46,9 +46,10 @@ public class GameOverComboGolds : MonoBehaviour
 
     void OnDisable()
     {
-        // Stops the named scroll so no ticks run while the panel is hidden. The panel is also
-        // parked at y = -450, off-view, for the next show.
+        // Stops the slide and the named scroll so no ticks run while the panel is hidden. The panel
+        // is also parked at y = -450, off-view, for the next show.
         GameTools.S.EndNumberScroll("AddComboGold");
+        this.transform.DOKill();
         this.transform.localPosition = new Vector3(this.transform.localPosition.x, -450, this.transform.localPosition.z);
     }
 
