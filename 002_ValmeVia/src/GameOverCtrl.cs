@@ -104,7 +104,7 @@ public class GameOverCtrl : MonoBehaviour {
             RandActivity totalTask = RecordDatas.S.GetTotalTaskByPosition(i + 1);
             MissionProperty missionProperty = null;
             DataManager._missionPropertyList.TryGetValue((int)totalTask.id, out missionProperty);
-            if (totalTask.id != 0 && missionProperty != null && activity.value < missionProperty.targetCount) {
+            if (totalTask.id != 0 && missionProperty != null && totalTask.value < missionProperty.targetCount) {
                 activity.id = totalTask.id;
                 activity.value = totalTask.value;
                 randActivityList.Add(activity);
