@@ -10,6 +10,7 @@ public class GameOverView : BasePanel
 {
     public override void OnEnter()
     {
+        cvGroup.DOKill();
         cvGroup.alpha = 1;
         cvGroup.blocksRaycasts = true;
         gameObject.SetActive(true);
