@@ -270,8 +270,8 @@ public class GameRunCtrl : MonoBehaviour
         yield return null;
     }
     /// <summary>
-    /// Everything is parked at -100 off screen and returned to the pre-match state. This uses the
-    /// loaded effects.
+    /// Everything is parked at -100 off screen and returned to the pre-match state. The effects are
+    /// hidden once LoadEffectParticle has created them.
     /// </summary>
     public void Reset()
     {
@@ -295,9 +295,12 @@ public class GameRunCtrl : MonoBehaviour
         for (int i = 0; i < _cbKnifes.Length; ++i)
             _cbKnifes[i].SetActive(false);
         _readyGo.gameObject.SetActive(false);
-        _playerEnterEff.gameObject.SetActive(false);
-        _playerAIEnterEff.gameObject.SetActive(false);
-        _flipEff.gameObject.SetActive(false);
+        if (_playerEnterEff != null)
+            _playerEnterEff.gameObject.SetActive(false);
+        if (_playerAIEnterEff != null)
+            _playerAIEnterEff.gameObject.SetActive(false);
+        if (_flipEff != null)
+            _flipEff.gameObject.SetActive(false);
         timetip.Reset();
         _tipEff.gameObject.SetActive(false);
         ResetHp();
