@@ -37,7 +37,7 @@ public class RewardFragment : MonoBehaviour
     {
         // The shown number counts up from count to count*coff over 1 s; for example, x3 with coff
         // 2 ends at x6.
-        GameTools.S.StartNumberScroll_Time("RewardFragment " + fragmentId + "," + numTxt.text,count, count*coff, 1f, 0.05f, (value) =>
+        GameTools.S.StartNumberScroll_Time("RewardFragment " + fragmentId + "," + count,count, count*coff, 1f, 0.05f, (value) =>
         {
             numTxt.text ="x"+ value;
         },onFinish);
@@ -47,6 +47,6 @@ public class RewardFragment : MonoBehaviour
 
     private void OnDisable()
     {
-        GameTools.S.EndNumberScroll("RewardFragment " + fragmentId + "," + numTxt.text);
+        GameTools.S.EndNumberScroll("RewardFragment " + fragmentId + "," + count);
     }
 }
