@@ -723,13 +723,16 @@ public class UpgradeRoleCtrl : MonoBehaviour
     }
 
     /// <summary>
-    /// Requires currentSelectedRoleCard to be set; the server notifications only reach this while
-    /// the panel is enabled.
+    /// The server notifications only reach this while the panel is enabled. Until the cards have
+    /// loaded no card is selected, and only the gold is refreshed.
     /// </summary>
     private void Refresh()
     {
-        SetCurrentSelectRole(currentSelectedRoleCard);
-        currentSelectedRoleCard.UpdateCardInfo(currentSelectedRoleCard.GetRoleId());
+        if (currentSelectedRoleCard != null)
+        {
+            SetCurrentSelectRole(currentSelectedRoleCard);
+            currentSelectedRoleCard.UpdateCardInfo(currentSelectedRoleCard.GetRoleId());
+        }
         UpdateGold(RecordDataManager.S.GetGoldNum(), true);
     }
 
