@@ -279,4 +279,16 @@ public class ActivityTests
             Assert.Equal(Vector3.zero, ads.localPosition);
         }
     }
+
+    [Fact]
+    public void ARewardedVideoAskedOfGoogleAdsLoads()
+    {
+        using (var game = new StartedGame())
+        {
+            game.WaitFor(() => GoogleAdsManager.Instance != null, 10f, "the ads");
+            game.Do("wait 0.5");
+            GoogleAdsManager.Instance.RequestRewardedVideo();
+            Assert.True(GoogleMobileAds.Api.RewardBasedVideoAd.Instance.IsLoaded());
+        }
+    }
 }

@@ -30,6 +30,7 @@ public class GoogleAdsManager : MonoBehaviour
         string appId = "YOUR_ADMOB_APP_ID";
         appId = "YOUR_ADMOB_APP_ID";
         MobileAds.Initialize(appId);
+        this.rewardBasedVideo = RewardBasedVideoAd.Instance;
 
         RequestInterstitial();
     }

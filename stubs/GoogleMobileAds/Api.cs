@@ -112,6 +112,8 @@ namespace GoogleMobileAds.Api
 
     public class RewardBasedVideoAd
     {
+        public static readonly RewardBasedVideoAd Instance = new RewardBasedVideoAd();
+
         bool loaded;
 
         public void LoadAd(AdRequest request, string adUnitId) { loaded = MobileAds.initialized; }
