@@ -125,6 +125,7 @@ public class GoogleAdsManager : MonoBehaviour
         if (bannerView != null)
         {
             bannerView.Hide();
+            bannerView.Destroy();
             bannerView = null;
         }
     }

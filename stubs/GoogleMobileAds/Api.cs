@@ -102,6 +102,8 @@ namespace GoogleMobileAds.Api
 
         public void Hide() { Shown(false); }
 
+        public void Destroy() { Shown(false); loaded = false; }
+
         // The host is told each time the banner comes up or goes.
         void Shown(bool now)
         {
