@@ -44,6 +44,9 @@ public class UnityAdsManager : MonoBehaviour {
 			ShowOptions options = new ShowOptions {
 				resultCallback = HandleShowResult
 			};
+			onFinished = _onFinished;
+			onSkipped = _onSkipped;
+			onFailed = _onFailed;
 			Advertisement.Show (unity_ads[(int)adtype], options);
 			Debug.Log ("ad Show");
 		} else {
@@ -53,10 +56,6 @@ public class UnityAdsManager : MonoBehaviour {
 				return;
 			}
 		}
-		onFinished = _onFinished;
-		onSkipped = _onSkipped;
-		onFailed = _onFailed;
-
 	}
 
 	private void HandleShowResult(ShowResult result) {
