@@ -416,6 +416,10 @@ public class ProtoManager : MonoBehaviour
 
     public bool res3006(INotification note)
     {
+        StopCoroutine("CheckTimer");
+        
+        DestroyLoadingBox();
+
         SCErrorNotify_0x3006 res = note.Body as SCErrorNotify_0x3006;
         Debuger._i("error " + res.cmd + " " + res.dwErrorCode);
 
