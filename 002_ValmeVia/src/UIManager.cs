@@ -73,20 +73,20 @@ public class UIManager
     }
 
     private UnityEngine.RectTransform _canvas;
-    private float _deltaY;
+    private float? _deltaY;
     public float _deltaPosY
     {
         get
         {
-            if (_canvas == null)
+            if (_deltaY == null)
             {
                 GameObject canvasObj = GameObject.Find("Canvas");
                 _canvas = canvasObj.GetComponent<RectTransform>();
                 // Half of the canvas height above the 750 reference. For example, a height of 1334
-                // gives 292. It is computed only on the first get.
+                // gives 292. It is computed only on the first get, unless set before it.
                 _deltaY = (_canvas.sizeDelta.y - 750) / 2f;
             }
-            return _deltaY;
+            return _deltaY.Value;
         }
         set
         {
