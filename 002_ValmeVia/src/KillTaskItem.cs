@@ -52,7 +52,7 @@ public class KillTaskItem : MonoBehaviour {
 
     /// <summary>
     /// The box pulses at 1.2x scale forever until OnDisable kills the tween. Calling this again
-    /// starts another tween and only keeps a handle to the newest one.
+    /// kills the earlier tween before starting the next one.
     /// </summary>
     public void SetRewardState(int boxId, Action<int> _onClickRewardBox) {
         rewardObj.SetActive(true);
@@ -62,6 +62,7 @@ public class KillTaskItem : MonoBehaviour {
         rewardBoxImg.transform.localScale = Vector3.one;
         rewardBoxImg.sprite = Resources.Load<Sprite>("Images/RewardBoxes/box_" + boxId);
         rewardBoxImg.SetNativeSize();
+        if (rewardBoxTween != null) rewardBoxTween.Kill();
         rewardBoxTween = rewardBoxImg.transform.parent.DOScale(Vector3.one * 1.2f, 0.5f).SetLoops(-1, LoopType.Yoyo);
 
         onClickRewardBox = _onClickRewardBox;
@@ -90,6 +91,7 @@ public class KillTaskItem : MonoBehaviour {
         finishObj.SetActive(true);
         rewardObj.SetActive(false);
         taskDoingObj.SetActive(false);
+        StopCoroutine("ShowNextMissionTimer");
         StartCoroutine("ShowNextMissionTimer", nextMissionTime);
     }
 

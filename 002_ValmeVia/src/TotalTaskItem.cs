@@ -134,7 +134,8 @@ public class TotalTaskItem : MonoBehaviour {
         finishObj.SetActive(true);
         rewardObj.SetActive(false);
         taskDoingObj.SetActive(false);
-        // A second call without disabling first starts a second timer that also writes the label.
+        // A second call stops the earlier timer, so only the newest one writes the label.
+        StopCoroutine("ShowNextMissionTimer");
         StartCoroutine("ShowNextMissionTimer", nextMissionTime);
     }
 
