@@ -111,10 +111,10 @@ public class KillTaskItem : MonoBehaviour {
         DateTime targetTime = ConstantSet.ORIGINTIME.AddSeconds(nextMissionTime);
         while (true) {
             TimeSpan timeSpan = targetTime - RecordDatas.S.GetCurrentTime();
-            // Days are folded into hours, so 1 day 2 hours shows as 26. Minutes are rounded up by
-            // adding 1, so 59 can show as 60.
-            int hours = timeSpan.Days * 24 + timeSpan.Hours;
-            int minutes = timeSpan.Minutes + 1;
+            // Days are folded into hours, so 1 day 2 hours shows as 26. Minutes are rounded up,
+            // carrying into the hours, so 59m 30s shows as 01:00.
+            int hours = (int)Math.Ceiling(timeSpan.TotalMinutes) / 60;
+            int minutes = (int)Math.Ceiling(timeSpan.TotalMinutes) % 60;
             missionTimerTxt.text = string.Format("{0}:{1}", hours < 10 ? "0" + hours : hours.ToString(), minutes < 10 ? "0" + minutes : minutes.ToString());
             // Refreshes every frame while enabled and never stops on its own, including after the
             // target time has passed.

@@ -470,9 +470,10 @@ public class SawCtrl : MonoBehaviour {
             }
             else
             {
-                // Minutes are rounded up so the display never shows 0Min while time remains; e.g.
-                // 1h 0m 30s shows "1H 1Min".
-                nextCdTimeTxt.text = "Next Cd: "+string.Format("{0}H {1}Min",cTime.Days*24+cTime.Hours,cTime.Minutes+1);
+                // Minutes are rounded up, carrying into the hours; e.g. 1h 0m 30s shows "1H 1Min"
+                // and 59m 30s shows "1H 0Min".
+                int minutes = (int)Math.Ceiling(cTime.TotalMinutes);
+                nextCdTimeTxt.text = "Next Cd: "+string.Format("{0}H {1}Min",minutes/60,minutes%60);
             }
         }
     }

@@ -202,7 +202,8 @@ public class TotalTaskItem : MonoBehaviour {
             if (timeSpan.TotalSeconds < 60) {
                 missionTimerTxt.text = string.Format(" {0}Sec", Mathf.Clamp(timeSpan.Seconds, 0, 60));
             } else {
-                missionTimerTxt.text = string.Format("{0}H {1}Min", timeSpan.Days * 24 + timeSpan.Hours, timeSpan.Minutes + 1);
+                int minutes = (int)Math.Ceiling(timeSpan.TotalMinutes);
+                missionTimerTxt.text = string.Format("{0}H {1}Min", minutes / 60, minutes % 60);
             }
             yield return 0;
         }
