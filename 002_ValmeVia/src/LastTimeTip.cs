@@ -40,5 +40,6 @@ public class LastTimeTip : MonoBehaviour
         {
             txt.text = string.Empty;
         }
+        currNum = -1;
     }
 }
