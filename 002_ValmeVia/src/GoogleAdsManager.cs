@@ -30,6 +30,7 @@ public class GoogleAdsManager : MonoBehaviour
         string appId = "YOUR_ADMOB_APP_ID";
         appId = "YOUR_ADMOB_APP_ID";
         MobileAds.Initialize(appId);
+        this.rewardBasedVideo = RewardBasedVideoAd.Instance;
 
         RequestInterstitial();
     }
@@ -124,6 +125,7 @@ public class GoogleAdsManager : MonoBehaviour
         if (bannerView != null)
         {
             bannerView.Hide();
+            bannerView.Destroy();
             bannerView = null;
         }
     }

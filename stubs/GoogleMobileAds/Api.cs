@@ -102,6 +102,8 @@ namespace GoogleMobileAds.Api
 
         public void Hide() { Shown(false); }
 
+        public void Destroy() { Shown(false); loaded = false; }
+
         // The host is told each time the banner comes up or goes.
         void Shown(bool now)
         {
@@ -112,6 +114,8 @@ namespace GoogleMobileAds.Api
 
     public class RewardBasedVideoAd
     {
+        public static readonly RewardBasedVideoAd Instance = new RewardBasedVideoAd();
+
         bool loaded;
 
         public void LoadAd(AdRequest request, string adUnitId) { loaded = MobileAds.initialized; }
