@@ -1,3 +1,4 @@
+using PathologicalGames;
 using UnityEngine;
 using ValmeVia.Framework.PropertySet;
 using Xunit;
@@ -78,6 +79,51 @@ public class BattleRulesTests
         }
         finally
         {
+            Object.DestroyImmediate(go);
+        }
+    }
+
+    [Fact]
+    public void ADecorationBackInThePoolIsDespawnedOnceAndACoinsOldTimerLeavesItsNextUseAlone()
+    {
+        var pool = new GameObject("Decorate").AddComponent<SpawnPool>();
+        foreach (string name in new[] { "Coins", "Grass", "Fire" }) pool.prefabs.Add(Resources.Load<GameObject>("Prefabs/Decorate/" + name));
+        var wall = new GameObject("wall").AddComponent<Collider>();
+        var go = new GameObject("fighter");
+        go.SetActive(false);
+        var fighter = go.AddComponent<PlayerShorts>();
+        fighter._selfProp = new SelfProperty();
+        try
+        {
+            // Two hits 0.2 s apart: the first one's timer sends the coin back, and the next burst takes it again.
+            DecorateManager.BombCoin(Vector3.zero);
+            DecorateCoin coin = pool.GetComponentInChildren<DecorateCoin>();
+            Host.SendEvent(coin.gameObject, "OnCollisionEnter", new Collision(wall));
+            Host.Advance(0.2f);
+            Host.SendEvent(coin.gameObject, "OnCollisionEnter", new Collision(wall));
+            Host.Advance(0.15f);
+            Assert.False(coin.gameObject.activeSelf);
+            DecorateManager.BombCoin(Vector3.zero);
+            Host.Advance(0.2f);
+            Assert.True(coin.gameObject.activeSelf);
+            Assert.Single(coin._DespawnAct.GetInvocationList());
+
+            DecorateManager.GrassFly(Vector3.zero);
+            DecorateGrass grass = pool.GetComponentInChildren<DecorateGrass>();
+            Host.Advance(1.05f);
+            DecorateManager.GrassFly(Vector3.zero);
+            Assert.Same(grass, pool.GetComponentInChildren<DecorateGrass>());
+            Assert.Single(grass._DespawnAct.GetInvocationList());
+
+            DecorateFire fire = DecorateManager.BombFire(Vector3.zero, 5f, 10, fighter);
+            fire.SetRecircle();
+            Assert.Same(fire, DecorateManager.BombFire(Vector3.zero, 5f, 10, fighter));
+            Assert.Single(fire._DespawnAct.GetInvocationList());
+        }
+        finally
+        {
+            Object.DestroyImmediate(pool.gameObject);
+            Object.DestroyImmediate(wall.gameObject);
             Object.DestroyImmediate(go);
         }
     }

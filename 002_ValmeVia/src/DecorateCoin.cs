@@ -30,6 +30,8 @@ public class DecorateCoin : MonoBehaviour {
 	}
 
 	void SetRecircle(){		
+		// The first timer to fire despawns the coin; the ones later hits queued are dropped.
+		CancelInvoke("SetRecircle");
 		gameObject.SetActive(false);
 		if(_DespawnAct!=null){
 			_DespawnAct(this.transform);
@@ -38,6 +40,7 @@ public class DecorateCoin : MonoBehaviour {
 
 	public void Reset(Vector3 pos){
 		transform.position=pos;
+		_isCollider=false;
 		gameObject.SetActive(true);		
 		_rigid.AddForce(new Vector3(Random.Range(-10f,10f),Random.Range(25f,35f),0f),ForceMode.Impulse);
 		_rigid.AddTorque(- 60f* transform.forward, ForceMode.Impulse);

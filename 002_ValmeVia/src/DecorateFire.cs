@@ -62,6 +62,8 @@ public class DecorateFire : MonoBehaviour {
 	}
 
 	public void SetRecircle(){
+		// A fire ended by a death or a win drops its fireTime timer, which would end it again.
+		CancelInvoke("SetRecircle");
 		gameObject.SetActive(false);
 		_attach._fireEff = null;
 		if(_DespawnAct!=null)

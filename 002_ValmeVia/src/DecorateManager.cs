@@ -153,7 +153,7 @@ public class DecorateManager
 			itemTrans.gameObject.SetActive(true);
 			itemTrans.localRotation = Quaternion.identity;
 			DecorateCoin coin = itemTrans.GetComponent<DecorateCoin>();
-			coin._DespawnAct+=RecycleDecorateItem;
+			coin._DespawnAct=RecycleDecorateItem;
 			coin.Reset(pos);
 		}
 		return coinnum;
@@ -167,7 +167,7 @@ public class DecorateManager
 			itemTrans.gameObject.SetActive(true);
 			itemTrans.localRotation = Quaternion.identity;
 			DecorateGrass grass = itemTrans.GetComponent<DecorateGrass>();
-			grass._DespawnAct+=RecycleDecorateItem;
+			grass._DespawnAct=RecycleDecorateItem;
 			grass.Reset(pos);
 		}
 		return num;
@@ -183,7 +183,7 @@ public class DecorateManager
 			itemTrans.gameObject.SetActive(true);
 			itemTrans.localRotation = Quaternion.identity;
 			DecorateFire fire = itemTrans.GetComponent<DecorateFire>();
-			fire._DespawnAct+=RecycleDecorateItem;
+			fire._DespawnAct=RecycleDecorateItem;
 			fire.Reset(pos,time,dmg,attach);
 			return fire;
 		}
