@@ -152,4 +152,16 @@ public class GameOverTests
         Assert.Equal(box, animator.name);
         return animator.gameObject;
     }
+
+    // The reward items' count-ups that close early: RewardCtrl counts each onFinish to bring its buttons back.
+    [Fact]
+    public void ACountUpEndedEarlyReportsItsEndOnceAsMinusOne()
+    {
+        var finished = new System.Collections.Generic.List<float>();
+        GameTools.S.StartNumberScroll_Time("test", 0, 100, 1f, 0.05f, value => { }, finished.Add);
+        Host.Advance(0.2f);
+        GameTools.S.EndNumberScroll("test");
+        Host.Advance(0.2f);
+        Assert.Equal(new[] { -1f }, finished);
+    }
 }

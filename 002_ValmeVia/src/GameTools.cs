@@ -217,12 +217,14 @@ public class GameTools : MonoBehaviour
         if (ns != null)
         {
             // Cleared first so no further values are reported. onFinish gets -1 to mark an early
-            // end instead of the end value.
+            // end instead of the end value, and is then cleared too, so the waking coroutine
+            // does not report the end value after it.
             ns.onValueChanged = null;
             if (ns.onFinish != null)
             {
                 ns.onFinish(-1);
             }
+            ns.onFinish = null;
             ns.state = -1;
             numberScrollList.Remove(ns);
         }
