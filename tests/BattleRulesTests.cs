@@ -3,7 +3,8 @@ using UnityEngine;
 using ValmeVia.Framework.PropertySet;
 using Xunit;
 
-// Rules the battle rests on: the combo ladder behind the damage multiplier, and the launch of an AI throw.
+// Rules the battle rests on: the combo ladder behind the damage multiplier, the launch of an AI throw, the pooled
+// decorations (coins, grass, fire), and the render queue and path helpers.
 [Collection("game")]
 public class BattleRulesTests
 {
@@ -125,6 +126,27 @@ public class BattleRulesTests
             Object.DestroyImmediate(pool.gameObject);
             Object.DestroyImmediate(wall.gameObject);
             Object.DestroyImmediate(go);
+        }
+    }
+
+    [Fact]
+    public void TheRenderQueueReachesItsChildrensMaterialsAndAPathIsBuiltUnderTheRootGiven()
+    {
+        var root = new GameObject("root");
+        var child = new GameObject("child");
+        child.transform.SetParent(root.transform);
+        var renderer = child.AddComponent<MeshRenderer>();
+        root.AddComponent<RenderQueue>()._renderQueue = 3100;
+        try
+        {
+            Host.Frame();
+            Assert.Equal(3100, renderer.material.renderQueue);
+            GameObject built = Ixberex.GameObjectHelper.FindGameObject(root, "built/leaf", true, false);
+            Assert.Same(root.transform, built.transform.parent.parent);
+        }
+        finally
+        {
+            Object.DestroyImmediate(root);
         }
     }
 }

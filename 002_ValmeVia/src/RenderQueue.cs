@@ -7,7 +7,7 @@ public class RenderQueue : MonoBehaviour {
     /// The queue is reapplied every frame, so runtime edits to it take effect.
     /// </summary>
     void Start () {
-        _material = GetComponentsInChildren<Material>();
+        _material = System.Array.ConvertAll(GetComponentsInChildren<Renderer>(), r => r.material);
     }
     void Update () {
         foreach (Material material in _material) {

@@ -14,7 +14,7 @@ namespace Ixberex {
 			if (subPath == null || subPath.Length == 0) {
 				return null;
 			}
-			return FindGameObject(null, subPath, 0, build, dontDestroy);
+			return FindGameObject(root, subPath, 0, build, dontDestroy);
 		}
 		
 		static public GameObject FindGameObject (GameObject root, string[] subPath, int index, bool build, bool dontDestroy) {
