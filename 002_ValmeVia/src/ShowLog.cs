@@ -13,6 +13,10 @@ public class ShowLog : MonoBehaviour
     {
         Application.logMessageReceived += HandleLog;
     }
+    void OnDestroy()
+    {
+        Application.logMessageReceived -= HandleLog;
+    }
     void OnApplicationPause(bool pause) {
         Debug.Log("--OnApplicationPause--"+pause);
     }
