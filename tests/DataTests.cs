@@ -91,4 +91,28 @@ public class DataTests
         Assert.True(RecordDatas.S.HasRole(1011));
         Assert.True(RecordDatas.S.IsNewRole(1011));
     }
+
+    [Fact]
+    public void CupsFromTheLastStallsAreaOnMatchItAndAClonesGroupsAreItsOwn()
+    {
+        StallProperty last = DataManager._stallPropertyList[DataManager._stallPropertyList.Count];
+        Assert.Same(last, DataManager.S.GetMatchStall(last.cupArea));
+
+        // GameManager clones a ghost's table row; clearing the clone leaves the row's group ids.
+        PlayerProperty row = DataManager._playerPropertyList.Values.First(p => p.groupID.Count > 0);
+        int groups = row.groupID.Count;
+        var clone = new PlayerProperty();
+        PlayerProperty.DataClone(row, ref clone);
+        clone.DataClear();
+        Assert.Equal(groups, row.groupID.Count);
+    }
+
+    [Fact]
+    public void APlayersSavedConfigLoadsBack()
+    {
+        RecordDatas.S.SavePlayerConfig(7, 12, 3, 5);
+        int lv, award, zoneBit;
+        RecordDatas.S.GetPlayerConfig(7, out lv, out award, out zoneBit);
+        Assert.Equal(new[] { 12, 3, 5 }, new[] { lv, award, zoneBit });
+    }
 }

@@ -969,7 +969,8 @@ public class DataManager : MonoBehaviour {
             // The walk stops at the first missing id, so stalls after a gap are never reached.
             next = _stallPropertyList.ContainsKey(i);            
         }
-        return _stallPropertyList[1];
+        // Cups at or above the last stall's area match that last stall.
+        return _stallPropertyList[i - 1];
     }    
 
     public ActionProperty GetMatchAction(int roleid, int stallId, int actionDelta = 0)

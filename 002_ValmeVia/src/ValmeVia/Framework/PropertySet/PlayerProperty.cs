@@ -64,9 +64,12 @@ namespace ValmeVia.Framework.PropertySet
             cur.bodyCrit = clone.bodyCrit;
             cur.legCrit = clone.legCrit;
             cur.movementID = clone.movementID;
-            cur.groupID = clone.groupID;
+            cur.groupID = new List<int>(clone.groupID);
             cur.prefabPath = clone.prefabPath;
             cur.headImgPath = clone.headImgPath;
+            cur.fragmentUnlockNum = clone.fragmentUnlockNum;
+            cur.adUnlockNum = clone.adUnlockNum;
+            cur.adKey = clone.adKey;
             cur.actTime = clone.actTime;
             cur.actTimeOver = clone.actTimeOver;
             cur.res = clone.res;
