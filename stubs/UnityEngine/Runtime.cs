@@ -61,7 +61,7 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static string version { get { return "1.0.0"; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-        public static string streamingAssetsPath { get { return System.IO.Path.Combine(Host.dataPath, "StreamingAssets"); } }
+        public static string persistentDataPath { get { return Host.dataPath; } }
         // The URLs the game asked to open; the host shows them.
         public static readonly List<string> openedURLs = new List<string>();
         public static void OpenURL(string url) { openedURLs.Add(url); }

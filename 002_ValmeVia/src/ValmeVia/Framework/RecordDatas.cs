@@ -10,7 +10,7 @@ namespace ValmeVia.Framework
 	{
 		private static RecordDatas instance;
 		
-		private string _path = Application.streamingAssetsPath + "/game.text";
+		private string _path = Application.persistentDataPath + "/game.text";
 		
 		// player
 		private KnifeClientProto.SCLoginTown_0x3000 playerData;
@@ -1039,7 +1039,7 @@ namespace ValmeVia.Framework
 			return false;
 		}
 		
-		public void GetPlayerConfig(int playId,int lv, int award, int zoneBit)
+		public void GetPlayerConfig(int playId,out int lv, out int award, out int zoneBit)
 		{
 			string rePath = _path;
 			lv=ES2.Load<int>(rePath + "?tag=" + playId + "level");  //加载游戏数据
