@@ -30,7 +30,7 @@ public class DecorateCoin : MonoBehaviour {
 	}
 
 	void SetRecircle(){		
-		// The first timer to fire despawns the coin; the ones later hits queued are dropped.
+		// The first timer to fire despawns the coin and drops the ones that later hits queued.
 		CancelInvoke("SetRecircle");
 		gameObject.SetActive(false);
 		if(_DespawnAct!=null){
