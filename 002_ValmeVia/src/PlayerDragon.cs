@@ -45,9 +45,9 @@ public class PlayerDragon : BasePlayer
         {
             _flyingTime += Time.deltaTime;
             // Wrapping keeps the accumulated time small over long sessions.
-            if (_flyingTime > 360)
+            if (_flyingTime > Mathf.PI * 2)
             {
-                _flyingTime -= 360;
+                _flyingTime -= Mathf.PI * 2;
             }
             // y = 5 * sin(t), which ranges from -5 to 5 with one full cycle about every 6.28 s.
             // For example, at t = 1.57 y is about 5. This overwrites the body's whole local
