@@ -126,10 +126,10 @@ public class PlayerBean : BasePlayer
         if (_moveRadis > 0 && objS != ObjState.STATE_HURT && objS != ObjState.STATE_DEAD)
         {
             _flyingTime += Time.deltaTime;
-            // The angle is in radians, so wrapping at 360 is not a full turn; it only keeps the
-            // float small and causes a small jump at the wrap.
-            if (_flyingTime > 360)
-                _flyingTime -= 360;
+            // The angle is in radians, so it wraps at a full turn of 2π, which keeps the float small
+            // without a jump.
+            if (_flyingTime > Mathf.PI * 2)
+                _flyingTime -= Mathf.PI * 2;
             // Example: radius 1 and angle 0 puts yw at (0,0,1) and pp at (0,0,-1).
             Vector3 pos = new Vector3(0, _moveRadis * Mathf.Sin(_flyingTime), _moveRadis * Mathf.Cos(_flyingTime));
             _ppTrans.localPosition = -pos;
@@ -380,6 +380,7 @@ public class PlayerBean : BasePlayer
 
             if (CantChangeToHurt())
             {
+                murder.Invoke("DestroySelf", 0.45f);
                 return;
             }
             // A head hit makes pp the acting head and a body hit makes yw; other zones keep the
