@@ -181,9 +181,9 @@ public class PlayerTumbler : BasePlayer
 	private void ScaleBoom()
 	{
 		_showObj.SetActive(false);
-		// Clears tweens on the root and levels it before it is reported dead.
-		transform.DOKill();
-		transform.localRotation = Quaternion.identity;
+		// Clears the swing tweens on the model and levels it before it is reported dead.
+		_showObj.transform.DOKill();
+		_showObj.transform.localRotation = Quaternion.identity;
 		_bloodEffPart.SetActive(false);
 		GameManager.S._isStartAttack = false;
 		// Cancelling first keeps a repeated death from queuing a second report.
