@@ -218,6 +218,8 @@ public class GameManager : MonoBehaviour
         EventManager.S.removeEventListener("PlayerDeadAfterCreate", AfterEffCreatePlayer);
         EventManager.S.removeEventListener("AllDeadAfterCreate", AfterEffCreateDoublePlayer);
         EventManager.S.removeEventListener("KEY_BALLOON_POS_CHANGE", MoveWeaponPos);
+        EventManager.S.removeEventListener("open_say", OpenSay);
+        EventManager.S.removeEventListener("close_say", CloseSay);
 
         _ClickUpAction = null;
 
@@ -260,14 +262,13 @@ public class GameManager : MonoBehaviour
                     && _player != null && _player.objS != ObjState.STATE_DEAD)
                 {
                     // A resume replays the AI's attacks for the paused span. With a 5 s pause and
-                    // an atkCD of 0.5 there are 10 attacks, and the loop below runs 11 times
-                    // because it also counts zero.
+                    // an atkCD of 0.5 there are 10 attacks, and the loop below runs 10 times.
                     int attackNum = (int)(detalTime / _playerAI._prop.atkCD);
                     int attactHurt = 0;
                     int precent = _playerAI._actionProp.injuryBase + _playerAI._selfProp.injuryExtra;
                     // Each pass lands a hit when a roll from 0 to 99 falls below the AI's injury
                     // chance. Total damage is the hit count times the AI's current damage.
-                    while (attackNum >= 0)
+                    while (attackNum > 0)
                     {
                         attactHurt += UnityEngine.Random.Range(0, 100) < precent ? 1 : 0;
                         attackNum--;
