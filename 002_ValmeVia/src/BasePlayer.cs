@@ -706,7 +706,7 @@ public abstract class BasePlayer : BaseInterface {
           }
         } else {
           if (!_inj) _inj = (UnityEngine.Random.Range(0, 100) < inj);
-          if (!_inj) _hit = (UnityEngine.Random.Range(0, 100) < hit);
+          if (!_inj) _hit = _hit || (UnityEngine.Random.Range(0, 100) < hit);
           else _hit = true;
         }
         Vector3 end;
