@@ -33,7 +33,7 @@ public class PlayerUnicorn : BasePlayer
 	/// <summary>
 	/// Sign of the vertical step, +1 while rising, -1 while sinking.
 	/// </summary>
-	public int _multi = 1;
+	public int _multi = -1;
 
 	protected override void OnTheStart()
 	{
