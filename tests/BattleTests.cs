@@ -262,4 +262,27 @@ public class BattleTests
         Collider own = knife.transform.Find(part).GetComponent<Collider>();
         Host.SendEvent(knife.gameObject, "OnCollisionEnter", new Collision(target.GetComponent<Collider>(), new ContactPoint(own.transform.position, own)));
     }
+
+    [Fact]
+    public void AThrowThatHitsTheOpponentsHeadBodyOrLegIsNotCountedAsAMiss()
+    {
+        using (var game = LoggedIn())
+        {
+            game.Match(new[] { 1001 }, 1001);
+            BasePlayer me = GameManager.S._player, ai = GameManager.S._playerAI;
+            foreach (string part in new[] { "leg", "body", "head" })
+            {
+                // The AI's attack clip ends and it throws; its knife meets the player's fighter, and
+                // the AI's clip goes back to stand.
+                game.WaitFor(() => ai.objS == ObjState.STATE_ATTACK_STANDBY, 10f, "the AI's attack");
+                int misses = ai.alwaysUnHit;
+                game.Do("event AIRoot/PlayerShorts(Clone)/model AnimEvent 7");
+                WeaponKnife3D knife = null;
+                game.WaitFor(() => (knife = StartedGame.Thrown().FirstOrDefault(w => w._player == ai)) != null, 2f, "the AI's throw");
+                Contact(knife, "edge", me.GetComponentsInChildren<Transform>().First(t => t.CompareTag(part)));
+                Assert.Equal(misses, ai.alwaysUnHit);
+                game.Do("event AIRoot/PlayerShorts(Clone)/model AnimEvent 2");
+            }
+        }
+    }
 }

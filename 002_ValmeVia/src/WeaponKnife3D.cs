@@ -596,7 +596,9 @@ public class WeaponKnife3D : MonoBehaviour {
 				return;
             }
 
-            this._state = KnifeState.STATE_STOP;//停止飞行.
+            // Set past the setter: a hit is no miss, since _hurtPlayer is only known after
+            // BeAttacked; a swallowed weapon below counts as one.
+            this._selfState = KnifeState.STATE_STOP;//停止飞行.
             this._rigidBody.isKinematic = true;
             this._isTrigger = true;
             int layer = 10;
@@ -621,6 +623,7 @@ public class WeaponKnife3D : MonoBehaviour {
             {
                 this.transform.DOScale(0.7f, 0.2f);
                 hitPlayer.SetState(ObjState.STATE_EATWEAPON);
+                this._state = KnifeState.STATE_STOP;
                 
 				if (this._player != null && this.CanSendMessage(false))
 				{ 
