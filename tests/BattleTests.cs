@@ -285,4 +285,44 @@ public class BattleTests
             }
         }
     }
+
+    [Fact]
+    public void AGhostsCopiesDownOneRightAfterTheOtherLeaveItsParentArmedForTheLastCopy()
+    {
+        using (var game = LoggedIn())
+        {
+            game.Match(1001);
+            game.Do("wait 1");
+            GameManager.S._playerAIID[0] = 1011;
+            KnockOut(game);
+            game.WaitFor(() => GameManager.S._playerAI is PlayerGhosts, 8f, "the ghost comes in");
+            var ghost = (PlayerGhosts)GameManager.S._playerAI;
+            game.Do("wait 1");
+            KnockOut(game);
+            game.WaitFor(() => ghost._threeChilds.Count == 3, 3f, "the copies");
+            game.Do("wait 1.5");
+
+            // A leg hit hurts the second copy, and the parent with it; the first copy goes down, and the second
+            // before the first's death is reported.
+            PlayerGhosts first = ghost._threeChilds[0], second = ghost._threeChilds[1];
+            Contact(game.Throw(), "edge", second.GetComponentsInChildren<Transform>().First(t => t.CompareTag("leg")));
+            game.Do("wait 1");
+            Contact(game.Throw(), "edge", first.GetComponentsInChildren<Transform>().First(t => t.CompareTag("head")));
+            game.Do("wait 0.5");
+            Host.SendEvent(first.GetComponentInChildren<ChildPlayer>().gameObject, "ExitDead", null);
+            Contact(game.Throw(), "edge", second.GetComponentsInChildren<Transform>().First(t => t.CompareTag("head")));
+            game.Do("wait 1");
+            Assert.Equal(2, ghost._threeChilds.Count);
+            Assert.NotEqual(ObjState.STATE_DEAD, ghost.objS);
+            Assert.True(ghost._weapon != null || ghost._weaponNext != null);
+
+            // The last copy's fall is the ghost's: it goes and the AI's next fighter comes in.
+            Host.SendEvent(second.GetComponentInChildren<ChildPlayer>().gameObject, "ExitDead", null);
+            game.Do("wait 1.5");
+            PlayerGhosts last = ghost._threeChilds.Single();
+            Contact(game.Throw(), "edge", last.GetComponentsInChildren<Transform>().First(t => t.CompareTag("head")));
+            Host.SendEvent(last.GetComponentInChildren<ChildPlayer>().gameObject, "ExitDead", null);
+            game.WaitFor(() => ghost == null && GameManager.S._playerAI != null, 3f, "the AI's next fighter");
+        }
+    }
 }

@@ -585,13 +585,13 @@ public class PlayerGhosts : BasePlayer
     {
         base.ExitHurt();
 
-        // An unsplit character dies at 0 HP. A split parent dies only when its first child's HP is
+        // An unsplit character dies at 0 HP. A split parent dies only when its last child's HP is
         // gone as well.
         if (_selfProp.curHp <= 0)
         {
             // 若自己没有拆分，或者拆分后的最后一个只要有没血，父层将会死亡，而非保留；
             if (!this._isDeadHide ||
-                (this._threeChilds != null && this._threeChilds.Count > 0 &&
+                (this._threeChilds != null && this._threeChilds.Count == 1 &&
                  this._threeChilds[0]._selfProp.curHp <= 0))
             {
                 SetState(ObjState.STATE_DEAD);
