@@ -281,4 +281,67 @@ public class BattleTests
             Assert.Equal(home, back.localPosition);
         }
     }
+
+    [Fact]
+    public void AThrowThatHitsTheOpponentsHeadBodyOrLegIsNotCountedAsAMiss()
+    {
+        using (var game = LoggedIn())
+        {
+            game.Match(new[] { 1001 }, 1001);
+            BasePlayer me = GameManager.S._player, ai = GameManager.S._playerAI;
+            foreach (string part in new[] { "leg", "body", "head" })
+            {
+                // The AI's attack clip ends and it throws; its knife meets the player's fighter, and
+                // the AI's clip goes back to stand.
+                game.WaitFor(() => ai.objS == ObjState.STATE_ATTACK_STANDBY, 10f, "the AI's attack");
+                int misses = ai.alwaysUnHit;
+                game.Do("event AIRoot/PlayerShorts(Clone)/model AnimEvent 7");
+                WeaponKnife3D knife = null;
+                game.WaitFor(() => (knife = StartedGame.Thrown().FirstOrDefault(w => w._player == ai)) != null, 2f, "the AI's throw");
+                Contact(knife, "edge", me.GetComponentsInChildren<Transform>().First(t => t.CompareTag(part)));
+                Assert.Equal(misses, ai.alwaysUnHit);
+                game.Do("event AIRoot/PlayerShorts(Clone)/model AnimEvent 2");
+            }
+        }
+    }
+
+    [Fact]
+    public void AGhostsCopiesDownOneRightAfterTheOtherLeaveItsParentArmedForTheLastCopy()
+    {
+        using (var game = LoggedIn())
+        {
+            game.Match(1001);
+            game.Do("wait 1");
+            GameManager.S._playerAIID[0] = 1011;
+            KnockOut(game);
+            game.WaitFor(() => GameManager.S._playerAI is PlayerGhosts, 8f, "the ghost comes in");
+            var ghost = (PlayerGhosts)GameManager.S._playerAI;
+            game.Do("wait 1");
+            KnockOut(game);
+            game.WaitFor(() => ghost._threeChilds.Count == 3, 3f, "the copies");
+            game.Do("wait 1.5");
+
+            // A leg hit hurts the second copy, and the parent with it; the first copy goes down, and the second
+            // before the first's death is reported.
+            PlayerGhosts first = ghost._threeChilds[0], second = ghost._threeChilds[1];
+            Contact(game.Throw(), "edge", second.GetComponentsInChildren<Transform>().First(t => t.CompareTag("leg")));
+            game.Do("wait 1");
+            Contact(game.Throw(), "edge", first.GetComponentsInChildren<Transform>().First(t => t.CompareTag("head")));
+            game.Do("wait 0.5");
+            Host.SendEvent(first.GetComponentInChildren<ChildPlayer>().gameObject, "ExitDead", null);
+            Contact(game.Throw(), "edge", second.GetComponentsInChildren<Transform>().First(t => t.CompareTag("head")));
+            game.Do("wait 1");
+            Assert.Equal(2, ghost._threeChilds.Count);
+            Assert.NotEqual(ObjState.STATE_DEAD, ghost.objS);
+            Assert.True(ghost._weapon != null || ghost._weaponNext != null);
+
+            // The last copy's fall is the ghost's: it goes and the AI's next fighter comes in.
+            Host.SendEvent(second.GetComponentInChildren<ChildPlayer>().gameObject, "ExitDead", null);
+            game.Do("wait 1.5");
+            PlayerGhosts last = ghost._threeChilds.Single();
+            Contact(game.Throw(), "edge", last.GetComponentsInChildren<Transform>().First(t => t.CompareTag("head")));
+            Host.SendEvent(last.GetComponentInChildren<ChildPlayer>().gameObject, "ExitDead", null);
+            game.WaitFor(() => ghost == null && GameManager.S._playerAI != null, 3f, "the AI's next fighter");
+        }
+    }
 }
