@@ -466,6 +466,7 @@ public class PlayerMoles : BasePlayer
 			// part keeps the current mole.
 			if(CantChangeToHurt())
 			{
+				murder.Invoke("DestroySelf", 0.45f);
 				return;
 			}
 
