@@ -344,4 +344,37 @@ public class BattleTests
             game.WaitFor(() => ghost == null && GameManager.S._playerAI != null, 3f, "the AI's next fighter");
         }
     }
+
+    [Fact]
+    public void ABirdGroupThrowsAgainOnlyOnceEveryBirdHasItsNextShuriken()
+    {
+        using (var game = LoggedIn())
+        {
+            // The AI's up bird ends its attack clip and throws, the mid one half a second later: once the up bird has
+            // its next shuriken the group still waits for the mid one's.
+            game.Match(new[] { 1012 }, 1001);
+            var ai = (PlayerBird)GameManager.S._playerAI;
+            game.WaitFor(() => ai._upBird.objS == ObjState.STATE_ATTACK_STANDBY, 6f, "the birds' attack");
+            game.Do("event AIRoot/PlayerBird(Clone)/" + ai._upBird.name + "/move/model AnimEvent 7", "wait 0.5");
+            game.Do("event AIRoot/PlayerBird(Clone)/" + ai._midBird.name + "/move/model AnimEvent 7", "wait 0.7");
+            Assert.True(ai._upBird._selfProp.atkSwitch);
+            Assert.False(ai._selfProp.atkSwitch);
+            game.Do("wait 0.5");
+            Assert.True(ai._selfProp.atkSwitch);
+            EndMatch();
+
+            // The player's mid bird reloads in 3 s: a throw while only the other two have theirs throws nothing.
+            game.Match(1012);
+            game.Do("wait 1");
+            var birds = (PlayerBird)GameManager.S._player;
+            birds._midBird._prop.atkCD = 3;
+            System.Func<int> thrown = () => StartedGame.Roots().Count(go => go.GetComponent<WeaponKnife3D>() != null && go.GetComponent<WeaponKnife3D>()._player.transform.IsChildOf(birds.transform));
+            game.Do("swipe 300 300 380 300");
+            Assert.Equal(3, thrown());
+            game.Do("wait 1.2", "swipe 300 300 380 300");
+            Assert.Equal(0, thrown());
+            game.Do("wait 2", "swipe 300 300 380 300");
+            Assert.Equal(3, thrown());
+        }
+    }
 }

@@ -731,8 +731,6 @@ public class PlayerBird : BasePlayer {
 				// Clears the per-volley combo marker and records the new shuriken as pending on
 				// the root.
 				_parent._shurikenKeys = _parent._shurikenKeys + _weapon.GetHashCode() + "_";
-				
-				_parent._selfProp.atkSwitch = true;
 			}
 			
             _selfProp.atkSwitch = true;
@@ -930,8 +928,6 @@ public class PlayerBird : BasePlayer {
                     {
                         _parent._shurikenKeys = _parent._shurikenKeys.Replace("addAlready", string.Empty);
                         _parent._shurikenKeys = _parent._shurikenKeys + _weapon.GetHashCode() + "_";
-
-                        _parent._selfProp.atkSwitch = true;
                     }
 
                     _selfProp.atkSwitch = true;
