@@ -751,13 +751,25 @@ public class PlayerBird : BasePlayer {
 
     protected override void ExitAttackOver()
     {
-        // Uses the bare KEY_WAIT and _waitFace (the up-bird set) for any bird, and releases _faceM
-        // without a null check.
-        Material keyT = (Material)ResourceManager.S.GetNewResources(KEY_WAIT, _waitFace);
+        // Each child takes back its own wait face, picked as in InitStand. The root's bare key
+        // loads nothing.
+        string faceKey = KEY_WAIT;
+        string face = _waitFace;
+        if (_isChild && this == _parent._midBird)
+        {
+            faceKey = KEY_WAIT1;
+            face = _waitFace1;
+        }
+        else if (_isChild && this == _parent._downBird)
+        {
+            faceKey = KEY_WAIT2;
+            face = _waitFace2;
+        }
+        Material keyT = (Material)ResourceManager.S.GetNewResources(faceKey, face);
         if(keyT != null){
             ResourceManager.S.DeleteResources<Material> (_curFaceKey, _faceM.sharedMaterial,false);
 			_faceM.sharedMaterial = keyT;
-			_curFaceKey = KEY_WAIT;
+			_curFaceKey = faceKey;
 		}
 
         base.ExitAttackOver();

@@ -405,12 +405,22 @@ public class PlayerDwarf : BasePlayer {
     }
 
     protected override void ExitAttackOver() {
-        // This always uses the red wait key and face, whichever member is running it.
-        Material nM = (Material)ResourceManager.S.GetNewResources(KEY_WAIT, _waitFace);
+        // Each member takes back its own wait face, picked as in InitStand. The leader's bare key
+        // loads nothing.
+        string newKey = KEY_WAIT;
+        string newImgM = _waitFace;
+        if (_isChild && this == _parent._purpleDwarf) {
+            newKey = KEY_WAIT1;
+            newImgM = _waitFace1;
+        } else if (_isChild && this == _parent._blueDwarf) {
+            newKey = KEY_WAIT2;
+            newImgM = _waitFace2;
+        }
+        Material nM = (Material)ResourceManager.S.GetNewResources(newKey, newImgM);
         if (nM != null) {
             ResourceManager.S.DeleteResources<UnityEngine.Material>(_curFaceKey, _faceM.sharedMaterial, false);
             _faceM.sharedMaterial = nM;
-            _curFaceKey = KEY_WAIT;
+            _curFaceKey = newKey;
         }
         base.ExitAttackOver();
     }
