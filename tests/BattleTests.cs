@@ -377,4 +377,24 @@ public class BattleTests
             Assert.Equal(3, thrown());
         }
     }
+
+    [Fact]
+    public void TheAisDwarfsWaitInStandbyForTheirAttackAndAgainAfterEachThrow()
+    {
+        using (var game = LoggedIn())
+        {
+            game.Match(new[] { 1010 }, 1001);
+            var dwarfs = (PlayerDwarf)GameManager.S._playerAI;
+            // One delayed attack at a time: the leader and its members wait in standby until it comes.
+            game.WaitFor(() => dwarfs.objS == ObjState.STATE_AI_STANDBY, 2f, "the dwarfs wait to attack");
+            Assert.Equal(ObjState.STATE_AI_STANDBY, dwarfs._purpleDwarf.objS);
+            game.WaitFor(() => dwarfs.objS == ObjState.STATE_ATTACK_STANDBY, 4.5f, "the dwarfs' attack");
+
+            // The leader's clip throws and ends; once its knife is back the next attack waits in standby.
+            game.Do("event AIRoot/PlayerDwarf(Clone)/model AnimEvent 7", "wait 0.6");
+            Assert.Single(StartedGame.Thrown(), w => w._player == dwarfs);
+            game.Do("event AIRoot/PlayerDwarf(Clone)/model AnimEvent 2");
+            game.WaitFor(() => dwarfs.objS == ObjState.STATE_AI_STANDBY, 2f, "the next attack waits");
+        }
+    }
 }

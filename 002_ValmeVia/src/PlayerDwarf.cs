@@ -139,7 +139,8 @@ public class PlayerDwarf : BasePlayer {
             }
         }
         if (_selfProp.atkSwitch) {
-            if (objS == EnumSet.ObjState.STATE_STAND || objS == EnumSet.ObjState.STATE_WALK) {
+            // The leader ignores the coming-out state, so it is still NULL until its first group state.
+            if (objS == EnumSet.ObjState.STATE_STAND || objS == EnumSet.ObjState.NULL) {
                 SetState(EnumSet.ObjState.STATE_AI_STANDBY);
                 // The delay shrinks as the level rises. For example, a roll of 3 gives 3 seconds
                 // at level 1 and 1 second at level 3. A curLv of zero would make the delay
@@ -355,7 +356,7 @@ public class PlayerDwarf : BasePlayer {
         } else {
             // The leader only takes on and forwards these group-wide states. Hurt and dead states
             // are kept per child, and any other state sent to the leader is ignored.
-            if (state == EnumSet.ObjState.STATE_ATTACK_STANDBY || state == EnumSet.ObjState.STATE_ATTACK || state == EnumSet.ObjState.STATE_ATTACK_OVER || state == EnumSet.ObjState.STATE_WIN || state == EnumSet.ObjState.STATE_STAND) {
+            if (state == EnumSet.ObjState.STATE_ATTACK_STANDBY || state == EnumSet.ObjState.STATE_ATTACK || state == EnumSet.ObjState.STATE_ATTACK_OVER || state == EnumSet.ObjState.STATE_WIN || state == EnumSet.ObjState.STATE_STAND || state == EnumSet.ObjState.STATE_AI_STANDBY) {
                 base.SetState(state);
                 // Children that are already dead or already in the target state are skipped. The
                 // skip for the same state also stops the child's stand-to-leader call on line 324
