@@ -830,7 +830,7 @@ public class PlayerBird : BasePlayer {
                     {
                         isHit = UnityEngine.Random.Range(0, 100) < hitLevel;
                     }
-                    if (isHit)
+                    if (isHit && !isInjury)
                     {
                         isInjury = UnityEngine.Random.Range(0, 100) < injuryLevel;
                     }
