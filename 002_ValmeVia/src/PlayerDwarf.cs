@@ -249,15 +249,16 @@ public class PlayerDwarf : BasePlayer {
             }
         }
         base.InitAttackStandBy();
-        // The leader pushes the attack-standby face setup to every child that still exists.
+        // The leader pushes the attack-standby face setup to every living child not already in
+        // attack standby, which has run it on entering.
         if (!_isChild) {
-            if (_redDwarf != null) {
+            if (_redDwarf != null && _redDwarf.objS != EnumSet.ObjState.STATE_DEAD && _redDwarf.objS != EnumSet.ObjState.STATE_ATTACK_STANDBY) {
                 _redDwarf.InitAttackStandBy();
             }
-            if (_purpleDwarf != null) {
+            if (_purpleDwarf != null && _purpleDwarf.objS != EnumSet.ObjState.STATE_DEAD && _purpleDwarf.objS != EnumSet.ObjState.STATE_ATTACK_STANDBY) {
                 _purpleDwarf.InitAttackStandBy();
             }
-            if (_blueDwarf != null) {
+            if (_blueDwarf != null && _blueDwarf.objS != EnumSet.ObjState.STATE_DEAD && _blueDwarf.objS != EnumSet.ObjState.STATE_ATTACK_STANDBY) {
                 _blueDwarf.InitAttackStandBy();
             }
         }
