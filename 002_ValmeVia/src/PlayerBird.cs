@@ -845,7 +845,7 @@ public class PlayerBird : BasePlayer {
                     }
                     if (!isInjury)
                     {
-                        isHit = UnityEngine.Random.Range(0, 100) < hitLevel;
+                        isHit = isHit || UnityEngine.Random.Range(0, 100) < hitLevel;
                     }
                     else
                     {
