@@ -354,6 +354,8 @@ public class BattleTests
             // its next shuriken the group still waits for the mid one's.
             game.Match(new[] { 1012 }, 1001);
             var ai = (PlayerBird)GameManager.S._playerAI;
+            // One delayed attack at a time: the group waits in standby until it comes.
+            game.WaitFor(() => ai.objS == ObjState.STATE_AI_STANDBY, 2f, "the birds wait to attack");
             game.WaitFor(() => ai._upBird.objS == ObjState.STATE_ATTACK_STANDBY, 6f, "the birds' attack");
             game.Do("event AIRoot/PlayerBird(Clone)/" + ai._upBird.name + "/move/model AnimEvent 7", "wait 0.5");
             game.Do("event AIRoot/PlayerBird(Clone)/" + ai._midBird.name + "/move/model AnimEvent 7", "wait 0.7");

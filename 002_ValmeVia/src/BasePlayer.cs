@@ -448,7 +448,7 @@ public abstract class BasePlayer : BaseInterface {
       BaseHurtNext();
     }
     // The AI standby pose uses the attack animation unless the AI is currently hurt.
-    if(isAi && state == ObjState.STATE_AI_STANDBY && objS != ObjState.STATE_HURT) {
+    if(isAi && state == ObjState.STATE_AI_STANDBY && objS != ObjState.STATE_HURT && _animTor != null) {
       _animTor.SetInteger("state", (int)ObjState.STATE_ATTACK);
     }
     base.SetState(state);

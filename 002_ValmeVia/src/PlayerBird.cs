@@ -556,7 +556,7 @@ public class PlayerBird : BasePlayer {
 
 	        //自身使用部分状态,其他状态都交予子元素完成
 	        if (state == ObjState.STATE_ATTACK_STANDBY || state == ObjState.STATE_ATTACK || state == ObjState.STATE_ATTACK_OVER
-	            || state == ObjState.STATE_WIN || state == ObjState.STATE_STAND)
+	            || state == ObjState.STATE_WIN || state == ObjState.STATE_STAND || state == ObjState.STATE_AI_STANDBY)
 	        {
 	            base.SetState(state);
 				
