@@ -162,9 +162,10 @@ public class UIManager
             GameObject panelPrefab = Resources.Load(path) as GameObject;
             GameObject panelObj = GameObject.Instantiate(panelPrefab) as GameObject;
             // Passing false keeps the prefab's local layout under the canvas. Each type is
-            // instantiated once and then reused from _panelDict.
+            // instantiated once and then reused from _panelDict, or instantiated again in place of
+            // a destroyed one.
             panelObj.transform.SetParent(_CanvasTrans, false);
-            _panelDict.Add(panelType, panelObj.GetComponent<BasePanel>());
+            _panelDict[panelType] = panelObj.GetComponent<BasePanel>();
             return panelObj.GetComponent<BasePanel>();
         }
         else
