@@ -91,20 +91,10 @@ public class BattleTests
     {
         using (var game = LoggedIn())
         {
-            // The AI's next fighter is the ghost; head hits knock out the first, then the ghost.
-            game.Match(1001);
-            game.Do("wait 1");
-            GameManager.S._playerAIID[0] = 1011;
-            KnockOut(game);
-            game.WaitFor(() => GameManager.S._playerAI is PlayerGhosts, 8f, "the ghost comes in");
-            var ghost = (PlayerGhosts)GameManager.S._playerAI;
-            game.Do("wait 1");
-            KnockOut(game);
-            game.WaitFor(() => ghost._threeChilds.Count == 3, 3f, "the copies");
+            var ghost = SplitGhost(game);
 
             // A body hit on a copy shows its number and empties its bar; the end of its death clip takes it away.
             PlayerGhosts copy = ghost._threeChilds[0];
-            game.Do("wait 1.5");
             Contact(game.Throw(), "edge", copy.GetComponentsInChildren<Transform>().First(t => t.CompareTag("body")));
             string hit = game.Do("screen");
             Assert.Contains("GameRunPanel(Clone)/blood(Clone)/bg/critTxt: ", hit);
@@ -244,6 +234,22 @@ public class BattleTests
             if (GameObject.Find(panel) != null) UIManager.S.PopPanel();
     }
 
+    // The AI's next fighter is the ghost; head hits knock out the first, then the ghost, which splits into its copies.
+    static PlayerGhosts SplitGhost(StartedGame game)
+    {
+        game.Match(1001);
+        game.Do("wait 1");
+        GameManager.S._playerAIID[0] = 1011;
+        KnockOut(game);
+        game.WaitFor(() => GameManager.S._playerAI is PlayerGhosts, 8f, "the ghost comes in");
+        var ghost = (PlayerGhosts)GameManager.S._playerAI;
+        game.Do("wait 1");
+        KnockOut(game);
+        game.WaitFor(() => ghost._threeChilds.Count == 3, 3f, "the copies");
+        game.Do("wait 1.5");
+        return ghost;
+    }
+
     // Head hits until the AI's fighter is down, then the end of its death clip.
     static void KnockOut(StartedGame game)
     {
@@ -310,16 +316,7 @@ public class BattleTests
     {
         using (var game = LoggedIn())
         {
-            game.Match(1001);
-            game.Do("wait 1");
-            GameManager.S._playerAIID[0] = 1011;
-            KnockOut(game);
-            game.WaitFor(() => GameManager.S._playerAI is PlayerGhosts, 8f, "the ghost comes in");
-            var ghost = (PlayerGhosts)GameManager.S._playerAI;
-            game.Do("wait 1");
-            KnockOut(game);
-            game.WaitFor(() => ghost._threeChilds.Count == 3, 3f, "the copies");
-            game.Do("wait 1.5");
+            var ghost = SplitGhost(game);
 
             // A leg hit hurts the second copy, and the parent with it; the first copy goes down, and the second
             // before the first's death is reported.
