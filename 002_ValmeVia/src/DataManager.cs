@@ -425,7 +425,7 @@ public class DataManager : MonoBehaviour {
 
         string[] str = temp.text.Split('\n');
 
-        float[] temor = {0.013508f ,0.0293541f ,0.015853f ,0.0074298f ,0.010128f ,0.003500666f ,0.005073024f ,0.01084546f , 0.01242264f , 0.00733944f , 0.0093484f , 0.00756921f , 0.0369878f , 
+        float[] inertias = {0.013508f ,0.0293541f ,0.015853f ,0.0074298f ,0.010128f ,0.003500666f ,0.005073024f ,0.01084546f , 0.01242264f , 0.00733944f , 0.0093484f , 0.00756921f , 0.0369878f , 
                         0.0369878f , 0.0369878f , 0.01990325f , 0.01745848f , 0.01745848f };
 
         try
@@ -459,7 +459,7 @@ public class DataManager : MonoBehaviour {
                     // Inertia is picked by row position in the file, not by weapon id. Data row 1
                     // takes entry 0. Reordering or inserting rows shifts every later weapon's
                     // value, and more data rows than entries throw.
-                    prop.inertia = temor[i - 1];
+                    prop.inertia = inertias[i - 1];
                     prop.damagearea = int.Parse(props[index++].Trim());                    
 
                     
@@ -981,14 +981,13 @@ public class DataManager : MonoBehaviour {
 
         // The stall is offset by actionDelta and clamped to 1 to the count. With 5 stalls, stall 4
         // with a delta of +3 gives 5, and stall 2 with a delta of -4 gives 1.
-        int delta = stallId + actionDelta;
-        if (delta > len)
-            delta = len;
-        if (delta < 1)
-            delta = 1;
+        int matchStallId = stallId + actionDelta;
+        if (matchStallId > len)
+            matchStallId = len;
+        if (matchStallId < 1)
+            matchStallId = 1;
 
-        ActionProperty action = roleDics[delta];
-        return action;
+        return roleDics[matchStallId];
     }
 
     /// <summary>

@@ -214,7 +214,7 @@ public class GameOverCtrl : MonoBehaviour {
                 GameManager.S.AddComboNum(0);
                 // The third argument is 0 once the player has watched 100 or more ads and 1
                 // otherwise; the same threshold later chooses between the coin bag and the chest.
-                ProtoManager.Instance.Send3002(1, _winOrNot, RecordDatas.S.GetValueByKey(KnifeKeyProto.Key.KEY_SEE_ADVER_NUM) >= 100 ? 0 : 1, GameManager.S.GetBattleData().killRoleNum, 
+                ProtoManager.Instance.Send3002(1, _winOrNot, RecordDatas.S.GetValueByKey(KnifeKeyProto.Key.KEY_SEE_ADVER_NUM) >= ConstantSet.MAXADSNUM ? 0 : 1, GameManager.S.GetBattleData().killRoleNum, 
                                                GameManager.S.GetBattleData().headShot, (int)GameManager.S.gamemode, GameManager.S.GetBattleData().GetTotalComboNum(), 
                                                GameManager.S.GetBattleData().aliveRoleNum, GameManager.S.GetBattleData().GetMaxComboNum(), GameManager.S.GetBattleData().comboGolds, gameOverState == "draw", (SCBattleEnd_0x3002 sc) => {
                     // 取消连接超时
@@ -407,7 +407,7 @@ public class GameOverCtrl : MonoBehaviour {
 
                 // A loss with 100 or more ads watched gets only the next button. Wins, and players
                 // under the ad threshold, go on to a chest or coin bag.
-                if (_isWin || RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM) < 100) {
+                if (_isWin || RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM) < ConstantSet.MAXADSNUM) {
                     Sequence seq = DOTween.Sequence();
                     //开宝箱
                     seq.AppendInterval(1f);
@@ -417,7 +417,7 @@ public class GameOverCtrl : MonoBehaviour {
 
                     seq.AppendCallback(() => {
                         // Once 100 or more ads have been watched, the coin bag replaces the chest.
-                        if (RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM) >= 100) {
+                        if (RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM) >= ConstantSet.MAXADSNUM) {
                             ShowGoldBag();
                         } else {
                             ShowBox();

@@ -41,8 +41,7 @@ public class PPManager  {
 	/// date format follows the device culture.
 	/// </summary>
 	public static void SendGAOnceToday(string str){
-		System.DateTime time = System.DateTime.Now;
-		string newStr = PPManager.playerid + str + time.ToShortDateString().ToString();
+		string newStr = PPManager.playerid + str + System.DateTime.Now.ToShortDateString();
 		int num = GetInt(newStr);
 		if(num == 0){
 			num++;

@@ -532,7 +532,7 @@ public class PanelPvpCtrl : MonoBehaviour {
         AudioManager.S.PlayAudio("audio_UI_click");
 
 		// 直接进入
-		if (ValmeVia.Framework.RecordDatas.S.GetValueByKey (KnifeKeyProto.Key.KEY_SEE_ADVER_NUM) >= 100) {
+		if (ValmeVia.Framework.RecordDatas.S.GetValueByKey (KnifeKeyProto.Key.KEY_SEE_ADVER_NUM) >= ConstantSet.MAXADSNUM) {
 			MessageBox mb = new MessageBox ();
 			mb.CreateTwoButtonBox (1005, 300, () => {
 				GoToPvp();
@@ -630,7 +630,7 @@ public class PanelPvpCtrl : MonoBehaviour {
         }
         else {
             // 直接进入
-            if (ValmeVia.Framework.RecordDatas.S.GetValueByKey(KnifeKeyProto.Key.KEY_SEE_ADVER_NUM) >= 100) {
+            if (ValmeVia.Framework.RecordDatas.S.GetValueByKey(KnifeKeyProto.Key.KEY_SEE_ADVER_NUM) >= ConstantSet.MAXADSNUM) {
                 MessageBox mb = new MessageBox();
                 mb.CreateTwoButtonBox(1005, 300, () =>
            {

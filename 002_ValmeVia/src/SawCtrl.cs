@@ -326,7 +326,7 @@ public class SawCtrl : MonoBehaviour {
         {
             RequireGetReward();
         }
-        else if (RecordDatas.S.GetValueByKey(KnifeKeyProto.Key.KEY_SEE_ADVER_NUM) >= 100)
+        else if (RecordDatas.S.GetValueByKey(KnifeKeyProto.Key.KEY_SEE_ADVER_NUM) >= ConstantSet.MAXADSNUM)
         {
             MessageBox messageBox = new MessageBox();
             messageBox.CreateTwoButtonBox(1005, 300, delegate {

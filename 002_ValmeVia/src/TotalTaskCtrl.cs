@@ -116,7 +116,7 @@ public class TotalTaskCtrl : MonoBehaviour {
         }
         if (!GameManager.S.needShowAds) {
             RequireResetActivity(pos);
-        } else if (RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM) >= 100) {
+        } else if (RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM) >= ConstantSet.MAXADSNUM) {
             MessageBox msg = new MessageBox();
             msg.CreateOneButtonBox(1005, 307);
         } else {
@@ -133,7 +133,7 @@ public class TotalTaskCtrl : MonoBehaviour {
     private void OnGetReward(TotalTaskItem totalTaskItem) {
         if (!GameManager.S.needShowAds) {
             RequireGetReward(totalTaskItem);
-        } else if (RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM) >= 100) {
+        } else if (RecordDatas.S.GetValueByKey(Key.KEY_SEE_ADVER_NUM) >= ConstantSet.MAXADSNUM) {
             MessageBox msg = new MessageBox();
             msg.CreateTwoButtonBox(1005, 300, () => {
                 RequireGetReward(totalTaskItem);

@@ -71,15 +71,14 @@ namespace ValmeVia.Framework
 			
 			// A key that is missing reads as 0, so a new account gets the first guide. The second
 			// guide is shown only after the first one is done.
-			int guideForNewPlayer = S.GetValueByKey(KnifeKeyProto.Key.KEY_NEW_PLAYER_TASK_DONE);
-			GameManager.S.needGuide = guideForNewPlayer == 0;
+			GameManager.S.needGuide = S.GetValueByKey(KnifeKeyProto.Key.KEY_NEW_PLAYER_TASK_DONE) == 0;
 
 			GameManager.S.needSecondGuide = S.GetValueByKey(KnifeKeyProto.Key.KEY_NEW_PLAYER_TASK_DONE_STEP_2) == 0 && !GameManager.S.needGuide;
 
 			// Ads stay on unless the key is exactly 1.
 			GameManager.S.needShowAds = S.GetValueByKey(KnifeKeyProto.Key.KEY_PLAYER_NO_ADS) != 1;
 			
-			EventManager.S.dispatchEvent("KEY_LOGIN_SUCC", playerData.nick, null);
+			EventManager.S.dispatchEvent(ConstantSet.KEY_LOGIN_SUCC, playerData.nick, null);
 		
 			Debugger.Debuger._i("OnLoginSuccess " + _playerData.nick);
 		}
@@ -94,7 +93,7 @@ namespace ValmeVia.Framework
 			playerData.capNum = 10;
 			// 金币
 			KnifeCommonProto.Item coin = new KnifeCommonProto.Item();
-			coin.itemID = 10001;
+			coin.itemID = (uint)ItemID.Coin;
 			coin.count = 100000;
 			playerData.items.Add(coin);
 			// 角色
@@ -162,7 +161,7 @@ namespace ValmeVia.Framework
 			if (playerData == null)
 				SetVirtualPlayerData();
 			
-			KnifeCommonProto.Item item = playerData.items.Find((KnifeCommonProto.Item obj) => { return obj.itemID == 10001; });
+			KnifeCommonProto.Item item = playerData.items.Find((KnifeCommonProto.Item obj) => { return obj.itemID == (uint)ItemID.Coin; });
 			
 			if (item != null)
 				return (int)item.count;
@@ -531,7 +530,7 @@ namespace ValmeVia.Framework
 			foreach (KeyValuePair<int, int> kv in itemDic)
 			{
 				int count;
-				if (fragmentCount != -1 && kv.Key != 10001)
+				if (fragmentCount != -1 && kv.Key != (int)ItemID.Coin)
 					count = fragmentCount; // you have this fragment
 				else
 					count = GetItemCount(kv.Key);
@@ -597,7 +596,7 @@ namespace ValmeVia.Framework
 				Dictionary<int, int> itemDic = DataManager.S.GetRoleLevelUpItems(roleId, 2);
 				foreach (KeyValuePair<int, int> kv in itemDic)
 				{
-					if (DataManager._itemPropertyList[kv.Key].type == 2) // fragment
+					if (DataManager._itemPropertyList[kv.Key].type == (int)ItemType.fragment) // fragment
 					{
 						count = GetItemCount(kv.Key);
 						total = kv.Value;
@@ -612,7 +611,7 @@ namespace ValmeVia.Framework
 				Dictionary<int, int> itemDic = DataManager.S.GetRoleLevelUpItems(roleId, (int)(role.level >= 10 ? role.level : role.level + 1));
 				foreach (KeyValuePair<int, int> kv in itemDic)
 				{
-					if (DataManager._itemPropertyList[kv.Key].type == 2) // fragment
+					if (DataManager._itemPropertyList[kv.Key].type == (int)ItemType.fragment) // fragment
 					{
 						count = GetItemCount(kv.Key);
 						total = kv.Value;
@@ -648,7 +647,7 @@ namespace ValmeVia.Framework
 				{
 					// Type 1 is read as the coin cost. 999 is returned when the role, its table
 					// entry or a type 1 cost is missing.
-					if (DataManager._itemPropertyList[kv.Key].type == 1)
+					if (DataManager._itemPropertyList[kv.Key].type == (int)ItemType.item)
 					{
 						return kv.Value;
 					}
@@ -669,7 +668,7 @@ namespace ValmeVia.Framework
 				// After each update to key 10102, the current kill task stage is checked. Stages 0
 				// to 3 need 3, 6, 12 and 18 kills. The event fires only when the kill count equals
 				// that target, e.g. stage 2 with 12 kills sends "ga_finish_task_head_9".
-				if (sc.keyValues[i].id == 10102)
+				if (sc.keyValues[i].id == (uint)KnifeKeyProto.Key.KEY_KILL_PLAYER_TASK_KILL_NUM)
 				{
 					int state = RecordDatas.S.GetValueByKey(KnifeKeyProto.Key.KEY_KILL_PLAYER_TASK_KILL_STATE);
 					if (state == 0 || state == 1 || state == 2 || state == 3)
@@ -895,18 +894,18 @@ namespace ValmeVia.Framework
 				return 1;
 			
 			// 看广告不翻倍
-			if (GetValueByKey(KnifeKeyProto.Key.KEY_SEE_ADVER_NUM) >= 100)
+			if (GetValueByKey(KnifeKeyProto.Key.KEY_SEE_ADVER_NUM) >= ConstantSet.MAXADSNUM)
 				return 1;
 			
 			// 金宝分享超过三次  结束广告不翻倍
 			if (serverReward.boxId == 102 && serverReward.rewardState == RewardState.GAMEOVER)
 			{
-				if (GetValueByKey(KnifeKeyProto.Key.KEY_GOLD_BOX_DOUBLE_NUM_WHEN_BATTLE_END) >= 3)
+				if (GetValueByKey(KnifeKeyProto.Key.KEY_GOLD_BOX_DOUBLE_NUM_WHEN_BATTLE_END) >= ConstantSet.GOLDBOXADSNUM)
 					return 1;
 			}
 			else if (serverReward.boxId == 103 && serverReward.rewardState == RewardState.GAMEOVER)
 			{
-				if (GetValueByKey(KnifeKeyProto.Key.KEY_DIAMONDS_BOX_DOUBLE_NUM_WHEN_BATTLE_END) >= 2)
+				if (GetValueByKey(KnifeKeyProto.Key.KEY_DIAMONDS_BOX_DOUBLE_NUM_WHEN_BATTLE_END) >= ConstantSet.DIAMONDBOXADSNUM)
 					return 1;
 			}
 			
@@ -915,9 +914,9 @@ namespace ValmeVia.Framework
 				case 101: // default
 					return 1;
 				case 102: // gold
-					return 3;
+					return ConstantSet.goldBoxCoff;
 				case 103: // diamond
-					return 4;
+					return ConstantSet.diamondBoxCoff;
 			}
 
 			return 1;
@@ -1055,13 +1054,13 @@ namespace ValmeVia.Framework
 			ES2.Save<int>(zoneBit, rePath + "?tag=" + playId + "zonebit");    //存储游戏数据
 		}
 
-		public void SaveData(string pro1,float pro2,int pro3,bool pro4)
+		public void SaveData(string name,float age,int height,bool marriage)
 		{
 			string rePath = _path;
-			ES2.Save<string>(pro1, rePath + "?tag=name");    //存储游戏数据
-			ES2.Save<float>(pro2, rePath + "?tag=age");    //存储游戏数据
-			ES2.Save<int>(pro3, rePath + "?tag=height");    //存储游戏数据
-			ES2.Save<bool>(pro4, rePath + "?tag=marriage");    //存储游戏数据
+			ES2.Save<string>(name, rePath + "?tag=name");    //存储游戏数据
+			ES2.Save<float>(age, rePath + "?tag=age");    //存储游戏数据
+			ES2.Save<int>(height, rePath + "?tag=height");    //存储游戏数据
+			ES2.Save<bool>(marriage, rePath + "?tag=marriage");    //存储游戏数据
 		}
 
 		public void GetData()

@@ -59,7 +59,7 @@ namespace ValmeVia.Framework.PropertySet
         /// </summary>
         public int GetCoinNum()
         {
-            var temp = items.Find(obj => { return obj.itemID == 10001; });
+            var temp = items.Find(obj => { return obj.itemID == (uint)ItemID.Coin; });
             if (temp != null)
             {
                 return (int)temp.count;
