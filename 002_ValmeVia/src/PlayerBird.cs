@@ -99,23 +99,23 @@ public class PlayerBird : BasePlayer {
             // lookups use the bare suffixes. For a child, _parent and its slot field must already
             // be set. CreateChildPlayer sets _parent and _isChild before the child is activated
             // and parented.
-            string intT = _prop.id + "_material_face_" ;
+            string keyPrefix = _prop.id + "_material_face_" ;
             if(_isChild){
                 if(this == _parent._upBird){
-                    KEY_WIN = intT + KEY_WIN;
-                    KEY_ATTACK = intT + KEY_ATTACK;
-                    KEY_HURT = intT + KEY_HURT;
-                    KEY_WAIT = intT + KEY_WAIT;
+                    KEY_WIN = keyPrefix + KEY_WIN;
+                    KEY_ATTACK = keyPrefix + KEY_ATTACK;
+                    KEY_HURT = keyPrefix + KEY_HURT;
+                    KEY_WAIT = keyPrefix + KEY_WAIT;
                 }else if(this ==  _parent._midBird){
-                    KEY_WIN1 = intT + KEY_WIN1;
-                    KEY_ATTACK1 = intT + KEY_ATTACK1;
-                    KEY_HURT1 = intT + KEY_HURT1;
-                    KEY_WAIT1 = intT + KEY_WAIT1;
+                    KEY_WIN1 = keyPrefix + KEY_WIN1;
+                    KEY_ATTACK1 = keyPrefix + KEY_ATTACK1;
+                    KEY_HURT1 = keyPrefix + KEY_HURT1;
+                    KEY_WAIT1 = keyPrefix + KEY_WAIT1;
                 }else if(this == _parent._downBird){
-                    KEY_WIN2 = intT + KEY_WIN2;
-                    KEY_ATTACK2 = intT + KEY_ATTACK2;
-                    KEY_HURT2 = intT + KEY_HURT2;
-                    KEY_WAIT2 = intT + KEY_WAIT2;
+                    KEY_WIN2 = keyPrefix + KEY_WIN2;
+                    KEY_ATTACK2 = keyPrefix + KEY_ATTACK2;
+                    KEY_HURT2 = keyPrefix + KEY_HURT2;
+                    KEY_WAIT2 = keyPrefix + KEY_WAIT2;
                 }
             }
             if(!_isChild){
@@ -185,8 +185,6 @@ public class PlayerBird : BasePlayer {
 
 	//添加动态加载的材质key
 	public override void StartAddMaterial () {
-		string keyT = string.Empty;
-		
 		// Builds the key for the bird's current face, e.g. "<id>_material_face_normal_02" for the
 		// mid bird. The shared material is registered under it so later swaps can release it by
 		// the same key.
@@ -201,11 +199,9 @@ public class PlayerBird : BasePlayer {
 			}
 		}
 		
-		keyT = _curFaceKey;
-		
 		if (_faceM != null) {
 			var m = _faceM.sharedMaterial;
-			ResourceManager.S.AddNewReources<Material> (keyT, m);
+			ResourceManager.S.AddNewReources<Material> (_curFaceKey, m);
 		}
 	}
 	
@@ -765,10 +761,10 @@ public class PlayerBird : BasePlayer {
             faceKey = KEY_WAIT2;
             face = _waitFace2;
         }
-        Material keyT = (Material)ResourceManager.S.GetNewResources(faceKey, face);
-        if(keyT != null){
+        Material m = (Material)ResourceManager.S.GetNewResources(faceKey, face);
+        if(m != null){
             ResourceManager.S.DeleteResources<Material> (_curFaceKey, _faceM.sharedMaterial,false);
-			_faceM.sharedMaterial = keyT;
+			_faceM.sharedMaterial = m;
 			_curFaceKey = faceKey;
 		}
 
@@ -897,15 +893,15 @@ public class PlayerBird : BasePlayer {
                 _weapon.transform.localRotation = Quaternion.Euler(0, 0, _weapon.transform.localRotation.eulerAngles.z);
 
                 //参数时间
-                float t2 = 15f;
+                float flightTime = 15f;
                 if(GameManager.S.gamemode == GameMode.DianJu)
                 {
-                    t2 = 1f;
+                    flightTime = 1f;
                 }
 
                 // About 15 s (±1) of flight time, or about 1 s in DianJu mode. This is passed with
                 // gravity to solve for the launch velocity.
-                PowerTime p = PhysicalTools.FindInitialVelocity(final_pos, end_pos, t2 + UnityEngine.Random.Range(-1f, 1f), Physics.gravity, 0.11f);
+                PowerTime p = PhysicalTools.FindInitialVelocity(final_pos, end_pos, flightTime + UnityEngine.Random.Range(-1f, 1f), Physics.gravity, 0.11f);
 
                 _weapon.StartMove(p, isInjury);
 
@@ -963,8 +959,7 @@ public class PlayerBird : BasePlayer {
             _isState = false;
 		
 	        // 预备
-	        Vector3 s = Vector3.one;
-	        transform.DOScale(s, 0.9f).OnComplete(() =>
+	        transform.DOScale(Vector3.one, 0.9f).OnComplete(() =>
 	        {
 	            EventManager.S.dispatchEvent("role_Enter", false.ToString(), this);
 	        });

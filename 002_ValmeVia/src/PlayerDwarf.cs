@@ -106,7 +106,7 @@ public class PlayerDwarf : BasePlayer {
             GameManager.S._RampageLogic += DecreaceHP;
         }
         // Only the leader builds the three children. The red, purple and blue fields are set by
-        // CreateChildPlayer or CreateChildPlayerUI, and lines 114-119 rely on all three being
+        // CreateChildPlayer or CreateChildPlayerUI, and the lines below rely on all three being
         // non-null afterwards.
         if (!_isChild) {
             if (gameObject.CompareTag("UI")) {
@@ -174,7 +174,6 @@ public class PlayerDwarf : BasePlayer {
     }
 
     public override void StartAddMaterial() {
-        string newKey = string.Empty;
         Material oldM = null;
         _curFaceKey = _prop.id + "_material_face_normal";
         if (_isChild) {
@@ -196,8 +195,7 @@ public class PlayerDwarf : BasePlayer {
                 }
             }
         }
-        newKey = _curFaceKey;
-        ResourceManager.S.AddNewReources<Material>(newKey, oldM);
+        ResourceManager.S.AddNewReources<Material>(_curFaceKey, oldM);
     }
 
     protected override void InitComing() {
@@ -360,7 +358,7 @@ public class PlayerDwarf : BasePlayer {
             if (state == EnumSet.ObjState.STATE_ATTACK_STANDBY || state == EnumSet.ObjState.STATE_ATTACK || state == EnumSet.ObjState.STATE_ATTACK_OVER || state == EnumSet.ObjState.STATE_WIN || state == EnumSet.ObjState.STATE_STAND || state == EnumSet.ObjState.STATE_AI_STANDBY) {
                 base.SetState(state);
                 // Children that are already dead or already in the target state are skipped. The
-                // skip for the same state also stops the child's stand-to-leader call on line 324
+                // skip for the same state also stops the child's stand-to-leader call above
                 // from running back into this method.
                 if (_redDwarf != null && _redDwarf.objS != EnumSet.ObjState.STATE_DEAD && _redDwarf.objS != state) {
                     _redDwarf.SetState(state);
@@ -444,8 +442,7 @@ public class PlayerDwarf : BasePlayer {
         }
         if (!_isChild) {
             _isState = false;
-            Vector3 outside = Vector3.one;
-            transform.DOScale(outside, 0.9f).OnComplete(() => {
+            transform.DOScale(Vector3.one, 0.9f).OnComplete(() => {
                 EventManager.S.dispatchEvent("role_Enter", false.ToString(), this);
             });
         }
@@ -582,7 +579,7 @@ public class PlayerDwarf : BasePlayer {
             int len = groupIds.Count;
             if (len <= 0) return null;
             bool isAi = false;
-            List<PlayerDwarf> pWd = new List<PlayerDwarf>();
+            List<PlayerDwarf> players = new List<PlayerDwarf>();
             for (int i = 0; i < len; i++) {
                 int id = groupIds[i];
                 PlayerProperty prop = DataManager._playerPropertyList[id];
@@ -598,7 +595,7 @@ public class PlayerDwarf : BasePlayer {
                 }
                 player._parent = parent;
                 player._isChild = true;
-                pWd.Add(player);
+                players.Add(player);
                 child.gameObject.SetActive(true);
                 // Red is parented to the leader itself, purple to the left anchor and blue to the
                 // right. Every child takes the left anchor's rotation.
@@ -616,7 +613,7 @@ public class PlayerDwarf : BasePlayer {
                 child.localPosition = Vector3.zero;
                 child.localScale = Vector3.one;
             }
-            return pWd;
+            return players;
         } catch (Exception e) {
             Debugger.Debuger._e("复制角色报错_:" + e.ToString());
         }
@@ -628,7 +625,7 @@ public class PlayerDwarf : BasePlayer {
             int len = groupIds.Count;
             if (len <= 0) return null;
             bool isAi = parent.isAi;
-            List<PlayerDwarf> pWd = new List<PlayerDwarf>();
+            List<PlayerDwarf> players = new List<PlayerDwarf>();
             for (int i = 0; i < len; i++) {
                 int id = groupIds[i];
                 PlayerProperty prop = DataManager._playerPropertyList[id];
@@ -654,7 +651,7 @@ public class PlayerDwarf : BasePlayer {
                 }
                 player._parent = parent;
                 player._isChild = true;
-                pWd.Add(player);
+                players.Add(player);
                 child.gameObject.SetActive(true);
                 // The hash code is appended so each copy gets a name distinct from the others.
                 child.name = child.name + string.Empty + child.GetHashCode();
@@ -677,12 +674,12 @@ public class PlayerDwarf : BasePlayer {
             }
             // Assumes at least three ids, since indices 0-2 are read directly. Fewer ids throw
             // here, and the catch then returns null.
-            string ids = string.Format("{0}_{1}_{2}", pWd[0].GetHashCode(), pWd[1].GetHashCode(), pWd[2].GetHashCode());
+            string ids = string.Format("{0}_{1}_{2}", players[0].GetHashCode(), players[1].GetHashCode(), players[2].GetHashCode());
             EventManager.S.dispatchEvent("hp_id_reset", ids, this);
-            for (int i = 0; i < pWd.Count; i++) {
-                EventManager.S.dispatchEvent("hpUpdate_sp", "1", pWd[i]);
+            for (int i = 0; i < players.Count; i++) {
+                EventManager.S.dispatchEvent("hpUpdate_sp", "1", players[i]);
             }
-            return pWd;
+            return players;
         } catch (Exception e) {
             Debugger.Debuger._e("复制角色报错_:" + e.ToString());
         }

@@ -256,10 +256,7 @@ public class PlayerGhosts : BasePlayer
         {
             // Only when AI do the children stop their pending attacks and take the win face and
             // key.
-            int _cntlenght = _threeChilds.Count - 1;
-
-
-            for (int i = _cntlenght; i >= 0; i--)
+            for (int i = _threeChilds.Count - 1; i >= 0; i--)
             {
                 PlayerGhosts _player = _threeChilds[i];
                 if (isAi)
@@ -340,10 +337,9 @@ public class PlayerGhosts : BasePlayer
             }
         }
 
-        ObjState _showstate = this.objS;
         // A dead child ignores every state change except STATE_COMINGOUT, so group broadcasts
         // cannot revive it.
-        if (this._isChild && _showstate == ObjState.STATE_DEAD && state != ObjState.STATE_COMINGOUT)
+        if (this._isChild && this.objS == ObjState.STATE_DEAD && state != ObjState.STATE_COMINGOUT)
         {
             return;
         }
@@ -478,7 +474,7 @@ public class PlayerGhosts : BasePlayer
 
                 _weaponNext.transform.DOLocalMoveY(
                     _weaponNext.bornOffsetY,
-                    (float)_prop.atkCD
+                    _prop.atkCD
                     ).OnComplete(() =>
                     {
                         // The child count is read again inside the callback because copies may die
@@ -547,33 +543,32 @@ public class PlayerGhosts : BasePlayer
     {
         if (this._isChild)
         {
-            Material _sprite = (Material)ResourceManager.S.GetNewResources
+            Material _mat = (Material)ResourceManager.S.GetNewResources
                                 (KEY_WAITSMALL,
                                 _waitSmallFace);
-            if (_sprite != null)
+            if (_mat != null)
             {
                 ResourceManager.S.DeleteResources<Material>(this._curFaceKey, this._faceM.sharedMaterial, false);
-                this._faceM.sharedMaterial = _sprite;
+                this._faceM.sharedMaterial = _mat;
                 _curFaceKey = KEY_WAITSMALL;
             }
             // One child leaving attack-over sets every sibling's face to its small wait material.
             // Children skip the base ExitAttackOver.
-            int cntlenght = _parent._threeChilds.Count - 1;
-            for (int i = cntlenght; i >= 0; i--)
+            for (int i = _parent._threeChilds.Count - 1; i >= 0; i--)
             {
-                _parent._threeChilds[i]._faceM.sharedMaterial = _sprite;
+                _parent._threeChilds[i]._faceM.sharedMaterial = _mat;
                 _parent._threeChilds[i]._curFaceKey = KEY_WAITSMALL;
             }
         }
         else
         {
-            Material _sprite = (Material)ResourceManager.S.GetNewResources
+            Material _mat = (Material)ResourceManager.S.GetNewResources
                                 (KEY_WAIT,
                                 _waitFace);
-            if (_sprite != null)
+            if (_mat != null)
             {
                 ResourceManager.S.DeleteResources<Material>(this._curFaceKey, this._faceM.sharedMaterial, false);
-                this._faceM.sharedMaterial = _sprite;
+                this._faceM.sharedMaterial = _mat;
                 _curFaceKey = KEY_WAIT;
             }
             base.ExitAttackOver();
@@ -874,7 +869,7 @@ public class PlayerGhosts : BasePlayer
 
             _weaponNext.transform.DOLocalMoveY(
                 _weaponNext.bornOffsetY,
-               (float)_prop.atkCD
+               _prop.atkCD
                 ).OnComplete(() =>
                 {
                     _weapon = _weaponNext;

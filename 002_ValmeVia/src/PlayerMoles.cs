@@ -415,7 +415,7 @@ public class PlayerMoles : BasePlayer
 		BasePlayer unit = murder._player;
 		// Example: curDmg 10, multy 2, GetMultipleDmg 1.5 gives 30 damage. The value is truncated
 		// toward zero for the HP change and the number shown.
-		float hurt = (float)(unit._selfProp.curDmg * multy * unit.GetMultipleDmg());
+		float hurt = unit._selfProp.curDmg * multy * unit.GetMultipleDmg();
 
 		Debuger._i (string.Format("伤害总值{0}  武器伤害:{1}  参数:{2}  倍数:{3}" , hurt , unit._selfProp.curDmg , multy , unit.GetMultipleDmg()));
 		AddHP(- (int)hurt);
@@ -423,7 +423,7 @@ public class PlayerMoles : BasePlayer
 		bool isCrit = false;
 		// Critical numbers appear only when this player is AI and the hit was multiplied or came
 		// from an explosion past HURT_LEG.
-		if(multy > 1 || (int)boomPart > (int)HurtPart.HURT_LEG)
+		if(multy > 1 || boomPart > HurtPart.HURT_LEG)
 		{
 			if(isAi)
 			{
