@@ -1,5 +1,6 @@
 using UnityEngine;
 using ValmeVia.Framework.EnumSet;
+using ValmeVia.Framework;
 
 public class Bird : MonoBehaviour {
 
@@ -51,8 +52,8 @@ public class Bird : MonoBehaviour {
         }
         // Layers 11 and 12 are knife layers. Only knives in flight are destroyed, and they also
         // reset the combo.
-        if (other.gameObject.layer == 11 ||
-            other.gameObject.layer == 12){
+        if (other.gameObject.layer == ConstantSet.LAYER_WEAPONA ||
+            other.gameObject.layer == ConstantSet.LAYER_WEAPONB){
             WeaponKnife3D knife = other.GetComponentInParent<WeaponKnife3D>();
             if (knife != null && knife._state == KnifeState.STATE_MOVING){
                 knife.ResetPlayerCombo();
@@ -60,7 +61,7 @@ public class Bird : MonoBehaviour {
                 _state = ObjState.STATE_DEAD;
                 _showObj.SetActive(false);
                 _dieEffObj.SetActive(true);
-                _animtor.SetInteger("state",14);
+                _animtor.SetInteger("state",(int)ObjState.STATE_DEAD);
             }
         }
     }

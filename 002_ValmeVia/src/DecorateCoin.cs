@@ -1,4 +1,5 @@
 using UnityEngine;
+using ValmeVia.Framework;
 
 public class DecorateCoin : MonoBehaviour {
 	[SerializeField]Rigidbody _rigid;
@@ -10,7 +11,7 @@ public class DecorateCoin : MonoBehaviour {
 	/// slower than 0.8, else after 0.2 s.
 	/// </summary>
 	void OnCollisionEnter(Collision collision){
-		if (collision.gameObject.layer != 8)
+		if (collision.gameObject.layer != ConstantSet.LAYER_GROUND)
 		{
 			Invoke("SetRecircle", 0.3f);
 		}else{

@@ -1,6 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
 using ValmeVia.Framework.EnumSet;
+using ValmeVia.Framework;
 
 public class DianJuMove : MonoBehaviour {
 	public int score;
@@ -80,13 +81,13 @@ public class DianJuMove : MonoBehaviour {
     }
     private void OnTriggerEnter(Collider other) {
 		// Layers 9 and 10 are the player layers; the same pair is used in HideGrass.
-		if(other.gameObject.layer == 9 || other.gameObject.layer == 10)	{
+		if(other.gameObject.layer == ConstantSet.LAYER_PLAYA || other.gameObject.layer == ConstantSet.LAYER_PLAYB)	{
             BasePlayer _player = other.GetComponentInParent<BasePlayer>();
             _player.DianJuComing();
 		}
     }
    private void OnTriggerExit(Collider other) {
-		if(other.gameObject.layer == 9 || other.gameObject.layer == 10)	{
+		if(other.gameObject.layer == ConstantSet.LAYER_PLAYA || other.gameObject.layer == ConstantSet.LAYER_PLAYB)	{
             BasePlayer _player = other.GetComponentInParent<BasePlayer>();
             _player.DianJuLeft();
 		}

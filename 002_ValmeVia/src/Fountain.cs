@@ -1,5 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
+using ValmeVia.Framework;
 
 public class Fountain : MonoBehaviour {
 
@@ -29,7 +30,7 @@ public class Fountain : MonoBehaviour {
 	}
 
 	private void OnTriggerEnter(Collider other) {
-		if(other.gameObject.layer == 11 || other.gameObject.layer == 12){
+		if(other.gameObject.layer == ConstantSet.LAYER_WEAPONA || other.gameObject.layer == ConstantSet.LAYER_WEAPONB){
 			WeaponKnife3D knife = other.GetComponentInParent<WeaponKnife3D>();
 			// Slows a knife to 30% only on its first entry. The flag lives on the knife.
 			if (knife != null && ! knife.onceInFountain){

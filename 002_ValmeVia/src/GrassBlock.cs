@@ -1,12 +1,13 @@
 using UnityEngine;
 using DG.Tweening;
 using ValmeVia.Framework.EnumSet;
+using ValmeVia.Framework;
 
 public class GrassBlock : MonoBehaviour {
 
 	private void OnCollisionEnter(Collision collision) {
-        if (collision.gameObject.layer == 11 ||
-            collision.gameObject.layer == 12)
+        if (collision.gameObject.layer == ConstantSet.LAYER_WEAPONA ||
+            collision.gameObject.layer == ConstantSet.LAYER_WEAPONB)
         {
             // Grass flies up on any knife contact, but only a moving knife destroys the block.
             DecorateManager.GrassFly(collision.contacts[0].point);

@@ -1,11 +1,12 @@
 using UnityEngine;
 using DG.Tweening;
+using ValmeVia.Framework;
 
 public class HideGrass : MonoBehaviour {
 
     private void OnTriggerEnter(Collider collision) {
-        if (collision.gameObject.layer == 9 ||
-            collision.gameObject.layer == 10
+        if (collision.gameObject.layer == ConstantSet.LAYER_PLAYA ||
+            collision.gameObject.layer == ConstantSet.LAYER_PLAYB
             ) {
             BasePlayer player = collision.transform.GetComponentInParent<BasePlayer>();
             // Only AI players are hidden in grass.

@@ -1373,7 +1373,7 @@ public class PlayerBird : BasePlayer {
 		    foreach (Transform t in childT)
 		    {
 		        // Children take the root's layer. Objects on layer 15 keep their own layer.
-		        if (t.gameObject.layer != 15)
+		        if (t.gameObject.layer != ConstantSet.LAYER_SIMULATE)
 		        {
 		            t.gameObject.layer = layerV;
 		        }

@@ -645,7 +645,7 @@ public class PlayerDwarf : BasePlayer {
                 foreach (var c in childs) {
                     // Layer 15 is left as it is on every child object, and the rest take on the
                     // leader's layer.
-                    if (c.gameObject.layer != 15) {
+                    if (c.gameObject.layer != ConstantSet.LAYER_SIMULATE) {
                         c.gameObject.layer = pLayer;
                     }
                 }

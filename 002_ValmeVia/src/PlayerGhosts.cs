@@ -9,6 +9,7 @@ using ValmeVia.Framework.Res;
 using Debugger;
 
 using System.Collections.Generic;
+using ValmeVia.Framework;
 
 public class PlayerGhosts : BasePlayer
 {
@@ -795,7 +796,7 @@ public class PlayerGhosts : BasePlayer
                 {
                     // Objects already on layer 15 keep that layer. Every other object takes the
                     // parent's layer.
-                    if (t.gameObject.layer != 15) t.gameObject.layer = _parentlayer;
+                    if (t.gameObject.layer != ConstantSet.LAYER_SIMULATE) t.gameObject.layer = _parentlayer;
                 }
 
                 ghostShadow._parent = parent;

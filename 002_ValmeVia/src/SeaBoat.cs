@@ -1,5 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
+using ValmeVia.Framework;
 
 public class SeaBoat : MonoBehaviour {
 
@@ -32,13 +33,13 @@ public class SeaBoat : MonoBehaviour {
 
             if (isAI) {
                 weaponRoot = GameManager.S._weaponsAIRoot;
-                weaponOffset = new Vector3(5, 0, 0);
+                weaponOffset = new Vector3(ConstantSet.weaponOffsetX, 0, 0);
                 movex();
             }
             else
             {
                 weaponRoot = GameManager.S._weaponsPlayRoot;
-                weaponOffset = new Vector3(-5, 0, 0);
+                weaponOffset = new Vector3(-ConstantSet.weaponOffsetX, 0, 0);
             }
 
             // Snaps the player and the weapons onto the boat at once rather than waiting for the

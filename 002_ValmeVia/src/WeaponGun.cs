@@ -1,5 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
+using ValmeVia.Framework;
 
 
 
@@ -41,10 +42,10 @@ public class WeaponGun : WeaponKnife3D {
                     // Layer 9 is used for AI throws and 10 for player throws, so the ray only
                     // finds the opposing side; the check is repeated here although this branch is
                     // only reached for AI.
-                    int layer = 10;
+                    int layer = ConstantSet.LAYER_PLAYB;
                     if (this._player.isAi)
                     {
-                        layer = 9;
+                        layer = ConstantSet.LAYER_PLAYA;
                     }
                     int layerMask = 1 << layer;
 				    // The ray is cast along the barrel (negative up) for 40 units. On a miss
@@ -58,8 +59,7 @@ public class WeaponGun : WeaponKnife3D {
                         if (_bulletLeft > 0)
                         {
                             WeaponBullet bullet = CreateBullet();
-                            Rigidbody rigidBuildy = bullet._rigidBody;
-                            rigidBuildy.AddForce(-this.transform.up * 100,ForceMode.Impulse );
+                            bullet._rigidBody.AddForce(-this.transform.up * 100,ForceMode.Impulse );
                             this._bulletLeft--;
                             if (this._bulletLeft <= 0)
                             {
@@ -77,8 +77,7 @@ public class WeaponGun : WeaponKnife3D {
                 if (_isEmission == false && Input.GetMouseButtonDown(0) && this._state == ValmeVia.Framework.EnumSet.KnifeState.STATE_MOVING)
                 {
                     WeaponBullet bullet = CreateBullet();
-                    Rigidbody rigidBuildy = bullet._rigidBody;
-                    rigidBuildy.AddForce(-this.transform.up * 100, ForceMode.Impulse);
+                    bullet._rigidBody.AddForce(-this.transform.up * 100, ForceMode.Impulse);
                     SeparateEmission();
                 }
             }
@@ -136,7 +135,7 @@ public class WeaponGun : WeaponKnife3D {
         {
             // Children on layer 15 keep that layer; the rest take the gun's layer so collisions
             // match its side.
-            if (child.gameObject.layer != 15)
+            if (child.gameObject.layer != ConstantSet.LAYER_SIMULATE)
             {
                 child.gameObject.layer = layer;
             }

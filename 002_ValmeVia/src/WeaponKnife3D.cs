@@ -3,6 +3,7 @@ using DG.Tweening;
 using UnityEngine;
 using ValmeVia.Framework.EnumSet;
 using ValmeVia.Framework.PropertySet;
+using ValmeVia.Framework;
 
 /// <summary>
 /// Base thrown weapon. Its state runs INIT, then READYTOMOVE on throw, then MOVING after a delay,
@@ -437,7 +438,7 @@ public class WeaponKnife3D : MonoBehaviour {
 				this.transform.parent = coll.transform.Find("knife");
 				this.startShock();
 				
-			} else if (coll.layer == 8 || coll.CompareTag("box"))
+			} else if (coll.layer == ConstantSet.LAYER_GROUND || coll.CompareTag("box"))
             { 
 				bool isFlipKillAdd = false;
                 if (this as WeaponBoom)
@@ -493,7 +494,7 @@ public class WeaponKnife3D : MonoBehaviour {
                     this.DestroySelf();
                 }
             }
-            else if (coll.layer == 9 || coll.layer == 10)
+            else if (coll.layer == ConstantSet.LAYER_PLAYA || coll.layer == ConstantSet.LAYER_PLAYB)
             {
                 if (this._isCollision || this._isTrigger)
                 {
@@ -601,10 +602,10 @@ public class WeaponKnife3D : MonoBehaviour {
             this._selfState = KnifeState.STATE_STOP;//停止飞行.
             this._rigidBody.isKinematic = true;
             this._isTrigger = true;
-            int layer = 10;
+            int layer = ConstantSet.LAYER_PLAYB;
             if (this._player.isAi)
             {
-                layer = 9;
+                layer = ConstantSet.LAYER_PLAYA;
             } 
             int layerMask = 1 << layer;	
             // The opponent's single _targetPoint is moved to the hit and parented there, and the
@@ -719,7 +720,7 @@ public class WeaponKnife3D : MonoBehaviour {
         this.SetTrailEmit(false);
         GameObject coll = collision.gameObject;
         // Layer 14 removes the weapon at once and breaks the combo.
-        if (coll.layer == 14)
+        if (coll.layer == ConstantSet.LAYER_WALL)
         {
             if (this._player != null && this.CanSendMessage(false))
             { 
@@ -730,9 +731,9 @@ public class WeaponKnife3D : MonoBehaviour {
         }
         if (_isTrigger || _isCollision)
             yield break;
-        if (coll.layer == 8 || coll.layer == 9 || coll.layer == 10)
+        if (coll.layer == ConstantSet.LAYER_GROUND || coll.layer == ConstantSet.LAYER_PLAYA || coll.layer == ConstantSet.LAYER_PLAYB)
         {
-            if (coll.layer == 9 || coll.layer == 10)
+            if (coll.layer == ConstantSet.LAYER_PLAYA || coll.layer == ConstantSet.LAYER_PLAYB)
             {
                 // Waiting one frame lets the blade's edge contact on the same body stick first; if
                 // it did, this bounce is dropped.
