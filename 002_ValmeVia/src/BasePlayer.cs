@@ -286,39 +286,39 @@ public abstract class BasePlayer : BaseInterface {
     #region 三重奏部分--发送小的血条的事件
     bool isGhostChild = false;
     if (this as PlayerGhosts) {
-      PlayerGhosts temp2 = this as PlayerGhosts;
-      if (temp2._isChild) {
+      PlayerGhosts ghost = this as PlayerGhosts;
+      if (ghost._isChild) {
         int hashCode = GetHashCode();
         //如果是子类
-        for (int i = temp2._threeChilds.Count - 1; i >= 0; i--) {
-          if (temp2._threeChilds[i].GetHashCode() == hashCode) {
+        for (int i = ghost._threeChilds.Count - 1; i >= 0; i--) {
+          if (ghost._threeChilds[i].GetHashCode() == hashCode) {
             break;
           }
         }
         isGhostChild = true;
       }
     } else if (this as PlayerDwarf) {
-      PlayerDwarf temp2 = this as PlayerDwarf;
-      if (temp2._isChild) {
+      PlayerDwarf dwarf = this as PlayerDwarf;
+      if (dwarf._isChild) {
         int hashCode = GetHashCode();
-        if (temp2._parent._redDwarf != null && temp2._parent._redDwarf.GetHashCode() == hashCode) {
+        if (dwarf._parent._redDwarf != null && dwarf._parent._redDwarf.GetHashCode() == hashCode) {
           isGhostChild = true;
-        } else if (temp2._parent._purpleDwarf != null && temp2._parent._purpleDwarf.GetHashCode() == hashCode) {
+        } else if (dwarf._parent._purpleDwarf != null && dwarf._parent._purpleDwarf.GetHashCode() == hashCode) {
           isGhostChild = true;
-        } else if (temp2._parent._blueDwarf != null && temp2._parent._blueDwarf.GetHashCode() == hashCode) {
+        } else if (dwarf._parent._blueDwarf != null && dwarf._parent._blueDwarf.GetHashCode() == hashCode) {
           isGhostChild = true;
         }
       }
     }
     else if (this as PlayerBird) {
-      PlayerBird temp2 = this as PlayerBird;
-      if (temp2._isChild) {
+      PlayerBird bird = this as PlayerBird;
+      if (bird._isChild) {
         int hashCode = GetHashCode();
-        if (temp2._parent._upBird != null && temp2._parent._upBird.GetHashCode() == hashCode)
+        if (bird._parent._upBird != null && bird._parent._upBird.GetHashCode() == hashCode)
           isGhostChild = true;
-        else if (temp2._parent._midBird != null && temp2._parent._midBird.GetHashCode() == hashCode)
+        else if (bird._parent._midBird != null && bird._parent._midBird.GetHashCode() == hashCode)
           isGhostChild = true;
-        else if (temp2._parent._downBird != null && temp2._parent._downBird.GetHashCode() == hashCode)
+        else if (bird._parent._downBird != null && bird._parent._downBird.GetHashCode() == hashCode)
           isGhostChild = true;
       }
     }
@@ -692,14 +692,14 @@ public abstract class BasePlayer : BaseInterface {
         // When the hit chance beats the injury chance, hit is rolled first and injury is rolled
         // only on a hit. Otherwise injury is rolled first, and an injury always counts as a hit.
         // Chances are percentages compared against 0 to 99.
-        bool _mustHit = hit > inj;
+        bool _hitFirst = hit > inj;
         bool _hit = _selfProp.mustHit;
         bool _inj = _selfProp.mustInjury;
         // The forced hit and injury flags last for one throw only, so they are read and then
         // cleared before rolling.
         _selfProp.mustHit = false;
         _selfProp.mustInjury = false;
-        if (_mustHit) {
+        if (_hitFirst) {
           if (!_hit) _hit = (UnityEngine.Random.Range(0, 100) < hit);
           if (_hit) {
             _inj = (UnityEngine.Random.Range(0, 100) < inj);
@@ -812,11 +812,11 @@ public abstract class BasePlayer : BaseInterface {
     } else {
       WeaponHurtControl += murder.DestroySelf;
     }
-    BasePlayer buff = murder._player;
+    BasePlayer attacker = murder._player;
     // Damage is the attacker's current damage × critNum × combo multiplier. For example, 10 × 2 ×
     // 1.5 = 30. The result is truncated to int before use.
-    float cur = buff._selfProp.curDmg * critNum * buff.GetMultipleDmg();
-    Debugger.Debuger._i(string.Format("伤害总值{0}  武器伤害:{1}  参数:{2}  倍数:{3}", cur, buff._selfProp.curDmg, critNum, buff.GetMultipleDmg()));
+    float cur = attacker._selfProp.curDmg * critNum * attacker.GetMultipleDmg();
+    Debugger.Debuger._i(string.Format("伤害总值{0}  武器伤害:{1}  参数:{2}  倍数:{3}", cur, attacker._selfProp.curDmg, critNum, attacker.GetMultipleDmg()));
     AddHP(-(int)cur);
     bool crit = false;
     // The crit flag is raised only when the AI side is hurt.

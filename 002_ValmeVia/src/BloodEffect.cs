@@ -30,8 +30,8 @@ public class BloodEffect : MonoBehaviour
         _bg.color = bs.isCrit ? Color.white : Color.clear;
         _bg.transform.localScale = Vector3.one;
         // Critical hits grow the background to 2.25 times size instead of 1.5.
-        var dot = bs.isCrit ? 1.5f : 1f;
-        _bg.transform.DOScale(Vector3.one * 1.5f * dot, 0.15f);//第1阶段放大背景
+        var critScale = bs.isCrit ? 1.5f : 1f;
+        _bg.transform.DOScale(Vector3.one * 1.5f * critScale, 0.15f);//第1阶段放大背景
         _bg.transform.DOLocalMoveY(bs.v3.y + 50, 0.15f).OnComplete(()=> {
             _bg.transform.DOLocalMoveY(bs.v3.y + 100, 0.5f).OnComplete(() => {
                 _bg.transform.DOLocalMoveY(bs.v3.y + 120, 0.3f);

@@ -14,7 +14,7 @@ public class CameraShake : MonoBehaviour {
     private Camera _camera;             //相机
 
     private Vector3 _originalPos;       //原始位置
-    private float _orthoSize;           //原始size
+    private float _originalFov;           //原始size
 
     public static CameraShake S;
     float damping = 5f;
@@ -41,7 +41,7 @@ public class CameraShake : MonoBehaviour {
     // Use this for initialization
     void OnEnable () {
         _originalPos = _camTransform.localPosition;     //初始化transform
-        _orthoSize = _camera.fieldOfView;
+        _originalFov = _camera.fieldOfView;
         rect = new Rect(-40, 7, 80, 24);
     }
 
@@ -124,8 +124,8 @@ public class CameraShake : MonoBehaviour {
     }
 
     public void ResetData() {
-        _orthoSize = 54f;
-        _camera.fieldOfView = _orthoSize;
+        _originalFov = 54f;
+        _camera.fieldOfView = _originalFov;
         _originalPos = new Vector3 (0, 5.31f, -30.72f);
         _camera.transform.position = _originalPos;
     }
@@ -136,7 +136,7 @@ public class CameraShake : MonoBehaviour {
 
     public float GetScalePercent()
     {
-        return (_camera.fieldOfView - _orthoSize) / _orthoSize;
+        return (_camera.fieldOfView - _originalFov) / _originalFov;
     }
 
     public void UpdatePosition(float pos,bool isReset = false,bool isOver = false)

@@ -94,8 +94,8 @@ public class DianJuFly : MonoBehaviour {
 		upY = Random.Range(15f,17f);
 		downY = Random.Range(10f,12f);
 		// Score is doubled once the time left is at or below the rampage threshold.
-		int domin = GameManager.S._leftTime <= GameManager.S.TIME_RAMPAGE ? 2 : 1;
-		int value = scores[colloc] * domin * score;
+		int rampageMul = GameManager.S._leftTime <= GameManager.S.TIME_RAMPAGE ? 2 : 1;
+		int value = scores[colloc] * rampageMul * score;
 		dianjuMove.changeScore(value);
 		Vector3 scorePos = Camera.main.WorldToScreenPoint(collPoint) * GameManager.S.ScreenScale;
 		// A centre hit (band 0) is shown as a crit. The sign of the value sets direction, so the

@@ -302,7 +302,7 @@ public class GameManager : MonoBehaviour
             _weaponsAIRoot.DOKill();
             // Old tweens are killed before a new move starts, so repeated events do not stack. The
             // AI's weapons sit 5 units to the right of bornX and the player's 5 units to the left.
-            _weaponsAIRoot.DOLocalMoveX(bornX + 5.0f, 0.2f).OnComplete(() =>
+            _weaponsAIRoot.DOLocalMoveX(bornX + ConstantSet.weaponOffsetX, 0.2f).OnComplete(() =>
             {
                 _weaponsAIRoot.DOKill();
             });
@@ -310,7 +310,7 @@ public class GameManager : MonoBehaviour
         else
         {
             _weaponsPlayRoot.DOKill();
-            _weaponsPlayRoot.DOLocalMoveX(bornX - 5.0f, 0.2f).OnComplete(() =>
+            _weaponsPlayRoot.DOLocalMoveX(bornX - ConstantSet.weaponOffsetX, 0.2f).OnComplete(() =>
             {
                 _weaponsPlayRoot.DOKill();
             });
@@ -318,9 +318,9 @@ public class GameManager : MonoBehaviour
 
     }
 
-    private void ShowFireFight(string arg1, object arg2)
+    private void ShowFireFight(string cusType, object cusObj)
     {
-        bool isShow = (bool)arg2;
+        bool isShow = (bool)cusObj;
         if (isShow)
         {
             if (!_fightFire.gameObject.activeSelf)
@@ -345,7 +345,7 @@ public class GameManager : MonoBehaviour
         //tombStonePre Prefabs/
         if (_playerTomb == null)
         {
-            _playerTomb = (GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/particles/tombStone"));
+            _playerTomb = Instantiate(Resources.Load<GameObject>("Prefabs/particles/tombStone"));
             _playerTomb.transform.SetParent(transform);
             _playerTomb.transform.position = Vector3.zero;
             _playerTomb.SetActive(false);
@@ -353,7 +353,7 @@ public class GameManager : MonoBehaviour
         yield return 1;
         if (_bulletPrefab == null)
         {
-            _bulletPrefab = (GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/Weapons/WeaponBullet"));
+            _bulletPrefab = Instantiate(Resources.Load<GameObject>("Prefabs/Weapons/WeaponBullet"));
             _bulletPrefab.transform.SetParent(transform);
             _bulletPrefab.transform.position = Vector3.zero;
             _bulletPrefab.SetActive(false);
@@ -362,11 +362,11 @@ public class GameManager : MonoBehaviour
         if (_fightFire.childCount < 1)
         {
             //creat eff
-            Transform effL = ((GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/particles/fireEff"))).transform;
+            Transform effL = Instantiate(Resources.Load<GameObject>("Prefabs/particles/fireEff")).transform;
             effL.SetParent(_fightFire);
             effL.position = _playerRoot.position;
             effL.localScale = Vector3.one;
-            Transform effR = ((GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/particles/fireEff"))).transform;
+            Transform effR = Instantiate(Resources.Load<GameObject>("Prefabs/particles/fireEff")).transform;
             effR.SetParent(_fightFire);
             effR.position = _aiRoot.position;
             effR.localScale = Vector3.one;
@@ -712,14 +712,12 @@ public class GameManager : MonoBehaviour
     {
         WeaponKnife3D weaponPrefab = GetWeapon(play._prop.weaponId);
 
-        Transform tmpWP = weaponPrefab.transform;
-
-        Transform[] trans = tmpWP.GetComponentsInChildren<Transform>(true);
+        Transform[] trans = weaponPrefab.transform.GetComponentsInChildren<Transform>(true);
         //修改图层
         int _layer = play.gameObject.layer + 2;
         foreach (Transform tran in trans)
         {
-            if (tran.gameObject.layer != 15)
+            if (tran.gameObject.layer != ConstantSet.LAYER_SIMULATE)
             {
                 tran.gameObject.layer = _layer;
             }
@@ -876,13 +874,13 @@ public class GameManager : MonoBehaviour
             // 5 units further out.
             _playerRoot.localPosition = new Vector3(-MapManager.S.mapInfo.bornX, 0, 0);
             _aiRoot.localPosition = new Vector3(MapManager.S.mapInfo.bornX, 0, 0);
-            _weaponsPlayRoot.localPosition = new Vector3(-MapManager.S.mapInfo.bornX - 5, 0, 0);
-            _weaponsAIRoot.localPosition = new Vector3(MapManager.S.mapInfo.bornX + 5, 0, 0);
+            _weaponsPlayRoot.localPosition = new Vector3(-MapManager.S.mapInfo.bornX - ConstantSet.weaponOffsetX, 0, 0);
+            _weaponsAIRoot.localPosition = new Vector3(MapManager.S.mapInfo.bornX + ConstantSet.weaponOffsetX, 0, 0);
         }
         else if (gamemode == GameMode.DianJu)
         {
             float bornX = MapManager.S.mapInfo.bornX;
-            float offsetX = 5f;
+            float offsetX = ConstantSet.weaponOffsetX;
             _playerRoot.localPosition = new Vector3(-bornX, 0, 0);
             // In DianJu the AI stands at 3 × bornX, three times as far out as in PVP.
             _aiRoot.localPosition = new Vector3(bornX + bornX * 2, 0, 0);
@@ -971,12 +969,12 @@ public class GameManager : MonoBehaviour
                 playerTemp._animTor.SetBool("isAI", isAI);
             }
 
-            int expectlayer = 10;
+            int expectlayer = ConstantSet.LAYER_PLAYB;
             if (!isAI)
             {
                 _player = playerTemp;
 
-                expectlayer = 9;
+                expectlayer = ConstantSet.LAYER_PLAYA;
             }
             else
             {
@@ -987,7 +985,7 @@ public class GameManager : MonoBehaviour
             Transform[] trans = playerTemp.GetComponentsInChildren<Transform>(true);
             foreach (Transform tran in trans)
             {
-                if (tran.gameObject.layer != 15)
+                if (tran.gameObject.layer != ConstantSet.LAYER_SIMULATE)
                 {
                     tran.gameObject.layer = expectlayer;
                 }
@@ -1009,10 +1007,10 @@ public class GameManager : MonoBehaviour
                     playerTemp.CreatAction(playerTemp._weapon);
                 if (playerTemp._weapon != null)
                 {
-                    WeaponFire aa = playerTemp._weapon as WeaponFire;
-                    if (aa != null && aa._fireOnEff != null)
+                    WeaponFire weaponFire = playerTemp._weapon as WeaponFire;
+                    if (weaponFire != null && weaponFire._fireOnEff != null)
                     {
-                        aa.SetFireOn(true);
+                        weaponFire.SetFireOn(true);
                     }
                 }
             }
@@ -1099,7 +1097,7 @@ public class GameManager : MonoBehaviour
                 // The player's parts go on layer 9 and the AI's on layer 10, while anything
                 // already on layer 15 keeps it. CreatePlayerWeapon places weapons two layers above
                 // their owner.
-                int expectlayer = 10;
+                int expectlayer = ConstantSet.LAYER_PLAYB;
                 if (!isAI)
                 {
                     // A fighter spawned for a side replaces the one already there, which is
@@ -1110,7 +1108,7 @@ public class GameManager : MonoBehaviour
                     }
                     _player = playerTemp;
 
-                    expectlayer = 9;
+                    expectlayer = ConstantSet.LAYER_PLAYA;
                 }
                 else
                 {
@@ -1127,7 +1125,7 @@ public class GameManager : MonoBehaviour
                 Transform[] trans = playerTemp.GetComponentsInChildren<Transform>(true);
                 foreach (Transform tran in trans)
                 {
-                    if (tran.gameObject.layer != 15)
+                    if (tran.gameObject.layer != ConstantSet.LAYER_SIMULATE)
                     {
                         tran.gameObject.layer = expectlayer;
                     }
@@ -1151,10 +1149,10 @@ public class GameManager : MonoBehaviour
                         playerTemp.CreatAction(playerTemp._weapon);
                     if (playerTemp._weapon != null)
                     {
-                        WeaponFire aa = playerTemp._weapon as WeaponFire;
-                        if (aa != null && aa._fireOnEff != null)
+                        WeaponFire weaponFire = playerTemp._weapon as WeaponFire;
+                        if (weaponFire != null && weaponFire._fireOnEff != null)
                         {
-                            aa.SetFireOn(true);
+                            weaponFire.SetFireOn(true);
                         }
                     }
                 }
@@ -1295,7 +1293,7 @@ public class GameManager : MonoBehaviour
         // The list is walked backwards so that removing entries during the walk does not skip any.
         for (; i >= 0; i--)
         {
-            WeaponKnife3D tempObj = (WeaponKnife3D)list[i];
+            WeaponKnife3D tempObj = list[i];
             if (tempObj == null)
             {
                 list.Remove(tempObj);
@@ -1322,22 +1320,22 @@ public class GameManager : MonoBehaviour
     //干掉所有的武器
     void ClearAllWeapons()
     {
-        Transform[] transA = _weaponsPlayRoot.GetComponentsInChildren<Transform>(true);
-        for (int i = transA.Length - 1; i >= 0; i--)
+        Transform[] playerWeaponTrans = _weaponsPlayRoot.GetComponentsInChildren<Transform>(true);
+        for (int i = playerWeaponTrans.Length - 1; i >= 0; i--)
         {
-            if (_weaponsPlayRoot != transA[i])
+            if (_weaponsPlayRoot != playerWeaponTrans[i])
             {
-                Destroy(transA[i].gameObject);
+                Destroy(playerWeaponTrans[i].gameObject);
             }
         }
         RecycleCutter(_cutterList, true);
 
-        Transform[] transA1 = _weaponsAIRoot.GetComponentsInChildren<Transform>(true);
-        for (int i = transA1.Length - 1; i >= 0; i--)
+        Transform[] aiWeaponTrans = _weaponsAIRoot.GetComponentsInChildren<Transform>(true);
+        for (int i = aiWeaponTrans.Length - 1; i >= 0; i--)
         {
-            if (_weaponsAIRoot != transA1[i])
+            if (_weaponsAIRoot != aiWeaponTrans[i])
             {
-                Destroy(transA1[i].gameObject);
+                Destroy(aiWeaponTrans[i].gameObject);
             }
         }
         RecycleCutter(_cutterAiList, true);
@@ -1432,20 +1430,20 @@ public class GameManager : MonoBehaviour
             GameObject.Destroy(_playerAI.gameObject);
         }
 
-        Transform[] transAAA = _playerRoot.GetComponentsInChildren<Transform>(true);
-        for (int i = transAAA.Length - 1; i >= 0; i--)
+        Transform[] playerTrans = _playerRoot.GetComponentsInChildren<Transform>(true);
+        for (int i = playerTrans.Length - 1; i >= 0; i--)
         {
-            if (_playerRoot != transAAA[i])
+            if (_playerRoot != playerTrans[i])
             {
-                Destroy(transAAA[i].gameObject);
+                Destroy(playerTrans[i].gameObject);
             }
         }
-        Transform[] transAA = _aiRoot.GetComponentsInChildren<Transform>(true);
-        for (int i = transAA.Length - 1; i >= 0; i--)
+        Transform[] aiTrans = _aiRoot.GetComponentsInChildren<Transform>(true);
+        for (int i = aiTrans.Length - 1; i >= 0; i--)
         {
-            if (_aiRoot != transAA[i])
+            if (_aiRoot != aiTrans[i])
             {
-                Destroy(transAA[i].gameObject);
+                Destroy(aiTrans[i].gameObject);
             }
         }
     }

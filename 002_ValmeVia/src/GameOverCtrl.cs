@@ -119,7 +119,7 @@ public class GameOverCtrl : MonoBehaviour {
 
     #endregion
 
-    private void UpdateOver(string gameOverState, object arg2) {
+    private void UpdateOver(string gameOverState, object cusObj) {
 
         if (GameManager.S.needGuide) {
             PPManager.SendGAOnce("ga_guide_result_" + gameOverState);
@@ -560,7 +560,7 @@ public class GameOverCtrl : MonoBehaviour {
         }
     }
 
-    private void GoogleAdFinished(string gameOverState, object arg2) {
+    private void GoogleAdFinished(string gameOverState, object cusObj) {
         // The 0.1 s delay moves FinishAds off the ad callback and onto a later frame.
         Invoke("FinishAds", 0.1f);
     }

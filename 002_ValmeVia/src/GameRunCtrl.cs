@@ -477,13 +477,13 @@ public class GameRunCtrl : MonoBehaviour
         _countDownTxt.text = string.Empty + (int)(num * GameManager.S.TIME_PERROUND);
     }
 
-    private void ShowRampageTime(string arg1, object arg2)
+    private void ShowRampageTime(string tip, object cusObj)
     {
         if(!_tipEff.gameObject.activeSelf)
         {
             _tipEff.gameObject.SetActive(true);
         }
-        _tipEff.text = arg1;
+        _tipEff.text = tip;
     }
 
     private void ShowRound(string isAI, object cusObj = null)

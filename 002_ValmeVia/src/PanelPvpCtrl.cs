@@ -363,7 +363,7 @@ public class PanelPvpCtrl : MonoBehaviour {
 		}, 0);
 	}
 
-	private void UpdateRoleTips(string tip, object arg2){
+	private void UpdateRoleTips(string tip, object cusObj){
 		int newRoles = ValmeVia.Framework.RecordDatas.S.GetNewRoleCount ();
 		int upgradeRoles = ValmeVia.Framework.RecordDatas.S.GetCanUpgradeRoleCount ();
 		Debug.Log ("newRoles: " + newRoles + " upgradeRoles: " + upgradeRoles);
@@ -414,7 +414,7 @@ public class PanelPvpCtrl : MonoBehaviour {
 		}
 	}
 
-	private void UpdateTaskTips(string tipCount, object arg2){
+	private void UpdateTaskTips(string tipCount, object cusObj){
 		// The argument must be an integer string. InitUI sends the reward-task count.
 		if (int.Parse(tipCount) > 0) {
 			taskTipTxt.transform.parent.gameObject.SetActive (true);
@@ -439,17 +439,17 @@ public class PanelPvpCtrl : MonoBehaviour {
 		}
 	}
 
-    private void UpdateServerReward(string str,object arg2)
+    private void UpdateServerReward(string str,object cusObj)
     {
         Debug.Log("UpdateServerReward");
         // The reward is only stored here. It plays after the entry animation.
-        serverReward = arg2 as ServerReward;
+        serverReward = cusObj as ServerReward;
     }
 
-    private void AddServerReward(string str, object arg2)
+    private void AddServerReward(string str, object cusObj)
     {
 		Debug.Log ("AddServerReward");
-		ServerReward sr = arg2 as ServerReward;
+		ServerReward sr = cusObj as ServerReward;
 		// If a reward is already pending, it is kept and the new one is dropped. The effect then
 		// plays right away.
 		if (serverReward == null) {
@@ -714,12 +714,12 @@ public class PanelPvpCtrl : MonoBehaviour {
 	void Update(){
 	}
 
-	void BuyNoAds(string str, object arg2)
+	void BuyNoAds(string str, object cusObj)
 	{
 		_btnAds.transform.DOLocalMoveX (-200, 1);
 	}
 
-	private void HideSelf(string str, object arg2){
+	private void HideSelf(string str, object cusObj){
 		gameObject.SetActive (false);
 	}
 }

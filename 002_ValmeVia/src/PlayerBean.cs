@@ -96,7 +96,7 @@ public class PlayerBean : BasePlayer
             if (_ywAnimtor != null)
             {
                 if (objS == ObjState.STATE_COMINGOUT)
-                    _ywAnimtor.SetInteger("state", 1);
+                    _ywAnimtor.SetInteger("state", (int)ObjState.STATE_COMINGOUT);
             }
             // Defaults the acting head to pp if the base class set none.
             if (_animTor == null)
@@ -160,21 +160,21 @@ public class PlayerBean : BasePlayer
         }
         // Each face swap fetches the new material before releasing the old one, so a failed load
         // leaves the current face in place.
-        Material mat = (Material)ResourceManager.S.GetNewResources(KEY_WAIT, _waitFace);
-        if (mat != null)
+        Material ppMat = (Material)ResourceManager.S.GetNewResources(KEY_WAIT, _waitFace);
+        if (ppMat != null)
         {
             ResourceManager.S.DeleteResources<Material>(_ppFaceKey, _facePpM.sharedMaterial);
             _ppFaceKey = KEY_WAIT;
-            _facePpM.sharedMaterial = mat;
+            _facePpM.sharedMaterial = ppMat;
             _curFaceKey = _ppFaceKey;
 
             // The yw face is changed only after the pp face loaded.
-            Material mat2 = (Material)ResourceManager.S.GetNewResources(KEY_WAIT1, _waitFace1);
-            if (mat2 != null)
+            Material ywMat = (Material)ResourceManager.S.GetNewResources(KEY_WAIT1, _waitFace1);
+            if (ywMat != null)
             {
                 ResourceManager.S.DeleteResources<Material>(_ywFaceKey, _faceYwM.sharedMaterial);
                 _ywFaceKey = KEY_WAIT1;
-                _faceYwM.sharedMaterial = mat2;
+                _faceYwM.sharedMaterial = ywMat;
             }
         }
         base.InitStand();
@@ -182,20 +182,20 @@ public class PlayerBean : BasePlayer
 
     protected override void InitAttackStandBy()
     {
-        Material mat = (Material)ResourceManager.S.GetNewResources(KEY_ATTACK, _attackFace);
-        if (mat != null)
+        Material ppMat = (Material)ResourceManager.S.GetNewResources(KEY_ATTACK, _attackFace);
+        if (ppMat != null)
         {
             ResourceManager.S.DeleteResources<Material>(_ppFaceKey, _facePpM.sharedMaterial);
             _ppFaceKey = KEY_ATTACK;
-            _facePpM.sharedMaterial = mat;
+            _facePpM.sharedMaterial = ppMat;
             _curFaceKey = _ppFaceKey;
 
-            Material mat2 = (Material)ResourceManager.S.GetNewResources(KEY_ATTACK1, _attackFace1);
-            if (mat2 != null)
+            Material ywMat = (Material)ResourceManager.S.GetNewResources(KEY_ATTACK1, _attackFace1);
+            if (ywMat != null)
             {
                 ResourceManager.S.DeleteResources<Material>(_ywFaceKey, _faceYwM.sharedMaterial);
                 _ywFaceKey = KEY_ATTACK1;
-                _faceYwM.sharedMaterial = mat2;
+                _faceYwM.sharedMaterial = ywMat;
             }
         }
         base.InitAttackStandBy();
@@ -206,7 +206,7 @@ public class PlayerBean : BasePlayer
         // States 6 and 7 are sent only to the head that is not acting.
         var isPpActive = _animTor == _ppAnimtor;
         Animator a = isPpActive ? _ywAnimtor : _ppAnimtor;
-        a.SetInteger("state", 6);
+        a.SetInteger("state", (int)ObjState.STATE_ATTACK_IN);
         base.InitAttack();
     }
 
@@ -214,7 +214,7 @@ public class PlayerBean : BasePlayer
     {
         var isActive = _animTor == _ppAnimtor;
         Animator a = isActive ? _ywAnimtor : _ppAnimtor;
-        a.SetInteger("state", 7);
+        a.SetInteger("state", (int)ObjState.STATE_ATTACK_OVER);
         base.InitAttackOver();
     }
 
@@ -225,36 +225,36 @@ public class PlayerBean : BasePlayer
     {
         if (_animTor == _ppAnimtor)
         {
-            Material mat = (Material)ResourceManager.S.GetNewResources(KEY_HURT, _hurtFace);
-            if (mat != null)
+            Material ppMat = (Material)ResourceManager.S.GetNewResources(KEY_HURT, _hurtFace);
+            if (ppMat != null)
             {
                 ResourceManager.S.DeleteResources<Material>(_ppFaceKey, _facePpM.sharedMaterial);
-                _facePpM.sharedMaterial = mat;
+                _facePpM.sharedMaterial = ppMat;
                 _ppFaceKey = KEY_HURT;
                 _curFaceKey = _ppFaceKey;
 
-                Material mat2 = (Material)ResourceManager.S.GetNewResources(KEY_WAIT1, _waitFace1);
-                if (mat2 != null)
+                Material ywMat = (Material)ResourceManager.S.GetNewResources(KEY_WAIT1, _waitFace1);
+                if (ywMat != null)
                 {
                     ResourceManager.S.DeleteResources<Material>(_ywFaceKey, _faceYwM.sharedMaterial);
-                    _faceYwM.sharedMaterial = mat2;
+                    _faceYwM.sharedMaterial = ywMat;
                     _ywFaceKey = KEY_WAIT1;
                 }
             }
         }
         else
         {
-            Material mat3 = (Material)ResourceManager.S.GetNewResources(KEY_HURT1, _hurtFace1);
-            if (mat3 != null)
+            Material ywMat = (Material)ResourceManager.S.GetNewResources(KEY_HURT1, _hurtFace1);
+            if (ywMat != null)
             {
                 ResourceManager.S.DeleteResources<Material>(_ywFaceKey, _faceYwM.sharedMaterial);
-                _faceYwM.sharedMaterial = mat3;
+                _faceYwM.sharedMaterial = ywMat;
                 _ywFaceKey = KEY_HURT1;
-                Material mat = (Material)ResourceManager.S.GetNewResources(KEY_WAIT, _waitFace);
-                if (mat != null)
+                Material ppMat = (Material)ResourceManager.S.GetNewResources(KEY_WAIT, _waitFace);
+                if (ppMat != null)
                 {
                     ResourceManager.S.DeleteResources<Material>(_ppFaceKey, _facePpM.sharedMaterial);
-                    _facePpM.sharedMaterial = mat;
+                    _facePpM.sharedMaterial = ppMat;
                     _ppFaceKey = KEY_WAIT;
                     _curFaceKey = _ppFaceKey;
                 }
@@ -265,43 +265,43 @@ public class PlayerBean : BasePlayer
 
     protected override void InitWin()
     {
-        Material mat = (Material)ResourceManager.S.GetNewResources(KEY_WIN, _winFace);
-        if (mat != null)
+        Material ppMat = (Material)ResourceManager.S.GetNewResources(KEY_WIN, _winFace);
+        if (ppMat != null)
         {
             ResourceManager.S.DeleteResources<Material>(_ppFaceKey, _facePpM.sharedMaterial);
             _ppFaceKey = KEY_WIN;
-            _facePpM.sharedMaterial = mat;
+            _facePpM.sharedMaterial = ppMat;
             _curFaceKey = _ppFaceKey;
         }
 
-        Material mat2 = (Material)ResourceManager.S.GetNewResources(KEY_WIN1, _winFace1);
-        if (mat2 != null)
+        Material ywMat = (Material)ResourceManager.S.GetNewResources(KEY_WIN1, _winFace1);
+        if (ywMat != null)
         {
             ResourceManager.S.DeleteResources<Material>(_ywFaceKey, _faceYwM.sharedMaterial);
             _ywFaceKey = KEY_WIN1;
-            _faceYwM.sharedMaterial = mat2;
+            _faceYwM.sharedMaterial = ywMat;
         }
         base.InitWin();
     }
 
     protected override void InitDead()
     {
-        Material mat = (Material)ResourceManager.S.GetNewResources(KEY_HURT, _hurtFace);
-        if (mat != null)
+        Material ppMat = (Material)ResourceManager.S.GetNewResources(KEY_HURT, _hurtFace);
+        if (ppMat != null)
         {
             ResourceManager.S.DeleteResources<Material>(_ppFaceKey, _facePpM.sharedMaterial);
             _ppFaceKey = KEY_HURT;
-            _facePpM.sharedMaterial = mat;
+            _facePpM.sharedMaterial = ppMat;
             _curFaceKey = KEY_HURT;
             _curFaceKey = _ppFaceKey;
         }
 
-        Material mat2 = (Material)ResourceManager.S.GetNewResources(KEY_HURT1, _hurtFace1);
-        if (mat2 != null)
+        Material ywMat = (Material)ResourceManager.S.GetNewResources(KEY_HURT1, _hurtFace1);
+        if (ywMat != null)
         {
             ResourceManager.S.DeleteResources<Material>(_ywFaceKey, _faceYwM.sharedMaterial);
             _ywFaceKey = KEY_HURT1;
-            _faceYwM.sharedMaterial = mat2;
+            _faceYwM.sharedMaterial = ywMat;
         }
         base.InitDead();
     }
@@ -345,7 +345,7 @@ public class PlayerBean : BasePlayer
         AddHP(-(int)hp);
         bool isDouble = false;
         // The double flag is raised only when this fighter is the AI.
-        if(criMux>1 || (int)boomPart >= 4)
+        if(criMux>1 || boomPart >= HurtPart.HURT_BOOM_OUT)
         {
             if(isAi)
                 isDouble = true;
@@ -375,7 +375,7 @@ public class PlayerBean : BasePlayer
         }
         else
         {
-            if (isAi && (int)part >= 3)
+            if (isAi && part >= HurtPart.HURT_HEAD)
             GameManager.S._camera._shake = 0.1f;
 
             if (CantChangeToHurt())
@@ -421,25 +421,25 @@ public class PlayerBean : BasePlayer
     {
         var isActive = _animTor == _ppAnimtor;
         Animator a = isActive ? _ywAnimtor : _ppAnimtor;
-        a.SetInteger("state",2);
+        a.SetInteger("state",(int)ObjState.STATE_STAND);
         base.ExitAttackOver();
 
-        Material mat = (Material)ResourceManager.S.GetNewResources(KEY_WAIT, _waitFace);
-        if (mat != null)
+        Material ppMat = (Material)ResourceManager.S.GetNewResources(KEY_WAIT, _waitFace);
+        if (ppMat != null)
         {
             ResourceManager.S.DeleteResources<Material>(_ppFaceKey, _facePpM.sharedMaterial);
             _ppFaceKey = KEY_WAIT;
-            _facePpM.sharedMaterial = mat;
+            _facePpM.sharedMaterial = ppMat;
             _curFaceKey = KEY_WAIT;
         }
 
 
-        Material mat2 = (Material)ResourceManager.S.GetNewResources(KEY_WAIT1, _waitFace1);
-        if (mat2 != null)
+        Material ywMat = (Material)ResourceManager.S.GetNewResources(KEY_WAIT1, _waitFace1);
+        if (ywMat != null)
         {
             ResourceManager.S.DeleteResources<Material>(_ywFaceKey, _faceYwM.sharedMaterial);
             _ywFaceKey = KEY_WAIT1;
-            _faceYwM.sharedMaterial = mat2;
+            _faceYwM.sharedMaterial = ywMat;
         }
     }
 

@@ -17,12 +17,12 @@ public class WindTrash : MonoBehaviour {
     }
 
 
-	Vector3 forceV3;
+	Vector3 posV3;
     void Update () {
 		_rigidBody.AddForce(Vector3.right * MapManager.S.windSpd, ForceMode.Force);
         // Keeps z at 5 so the physics force only moves the debris in x and y.
-        forceV3 = new Vector3(transform.localPosition.x,transform.localPosition.y,5);
-        transform.localPosition = forceV3;
+        posV3 = new Vector3(transform.localPosition.x,transform.localPosition.y,5);
+        transform.localPosition = posV3;
 
 		// Wraps to the far side at ±49, just inside the ±50 limits, so it does not trigger again
 		// at once.
