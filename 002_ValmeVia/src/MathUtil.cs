@@ -73,8 +73,7 @@ public class MathUtil
         }
 
 
-        float angle = Mathf.Atan((b.x) / (b.y)) * 180 / Mathf.PI + add;
-        return angle;
+        return Mathf.Atan((b.x) / (b.y)) * 180 / Mathf.PI + add;
     }
     /// <summary>
     /// 
@@ -194,13 +193,13 @@ public class MathUtil
         RandomNumberGenerator rd = RandomNumberGenerator.Create();
         byte[] randomBytes = new byte[4];
         //实例(随机)
-        int dictionaryLength;
+        int index;
         for (int i = 0; i < pwdLength; i++)
         {
             rd.GetBytes(randomBytes);
-            dictionaryLength = (int)(BitConverter.ToUInt32(randomBytes, 0) % (uint)dictionaries.Length);
+            index = (int)(BitConverter.ToUInt32(randomBytes, 0) % (uint)dictionaries.Length);
             //得到长度为 dictionaries.Length 类型为int 的随机数 例如：如果字典字符串长度为26,则我得到的随机数可能在0-25之间
-            pwd += dictionaries[dictionaryLength];
+            pwd += dictionaries[index];
             //取pwdLength个字符凑成一个随机字符串(字典中随机抽取)
         }
         return pwd;

@@ -39,8 +39,8 @@ public class SpineTool
         attachment.SetScale(1.5f,1.5f);
         // Offsets must be recomputed after scaling, or the attachment keeps its old vertex layout.
         attachment.UpdateOffset();
-        int attachmentIndex = skeleton.FindSlotIndex(slotName);
-        skin.AddAttachment(attachmentIndex, attachmentName, attachment);
+        int slotIndex = skeleton.FindSlotIndex(slotName);
+        skin.AddAttachment(slotIndex, attachmentName, attachment);
         // Reapplying the skin and the setup pose makes the new attachment show on the slot at
         // once.
         skeleton.SetSkin(skin);
@@ -55,8 +55,8 @@ public class SpineTool
         attachment.SetPositionOffset(Vector3.zero);
         attachment.Rotation = 0;
         attachment.UpdateOffset();
-        int attachmentIndex = skeleton.FindSlotIndex(slotName);
-        skin.AddAttachment(attachmentIndex, attachmentName	, attachment);
+        int slotIndex = skeleton.FindSlotIndex(slotName);
+        skin.AddAttachment(slotIndex, attachmentName	, attachment);
         skeleton.SetSkin(skin);
         skeleton.SetToSetupPose();
         Resources.UnloadUnusedAssets();
