@@ -136,7 +136,7 @@ public class AnimCardItem : MonoBehaviour
     {
         // The offset direction is opposite to the entry slide, so the root moves back towards the
         // centre.
-        float sign = _isAi? 60:-60;
+        float offset = _isAi? 60:-60;
         switch (st)
         {
             case CardState.Card_ComeOut1:
@@ -166,7 +166,7 @@ public class AnimCardItem : MonoBehaviour
                             _ani2.transform.localScale = Vector3.one * 100;
                             _ani2.state.SetAnimation(0, "ChuPai", false).Complete += CreateNextPlayer;
                             // 2.8 times the offset, for example 60 * 2.8 = 168 units for the AI.
-                            CardFlyInto(_root.localPosition.x+sign*2.8f, 0.6f, 1.8f);
+                            CardFlyInto(_root.localPosition.x+offset*2.8f, 0.6f, 1.8f);
                             _icon2.DOFade(0, 0.9f).SetDelay(1f);
                             _icon2.transform.parent.GetComponent<Image>().DOFade(0, 0.9f).SetDelay(1f);
                         }
@@ -183,7 +183,7 @@ public class AnimCardItem : MonoBehaviour
                             _ani2.state.SetAnimation(0, "HuanPai", false).delay = 0.2f;
                             // The last-fighter move goes six offsets (360 units), against one
                             // offset (60) in the normal switch below.
-                            CardFlyInto(_root.localPosition.x+sign*6, 0.6f, 1.3f);
+                            CardFlyInto(_root.localPosition.x+offset*6, 0.6f, 1.3f);
                         }
 
                     }
@@ -198,7 +198,7 @@ public class AnimCardItem : MonoBehaviour
                         _ani2.transform.DOLocalRotate(Vector3.zero, state.AnimationTime);
                         state.Complete += IconMove;
                         _ani2.state.SetAnimation(0, "HuanPai", false).delay = 0.2f;
-                        CardFlyInto(_root.localPosition.x+sign, 0.6f, 1.3f);
+                        CardFlyInto(_root.localPosition.x+offset, 0.6f, 1.3f);
                     }
                 }
                     break;
@@ -215,10 +215,10 @@ public class AnimCardItem : MonoBehaviour
     }
 
     //卡牌飞入
-    void CardFlyInto(float offset,float duration=0.6f,float delay=1f)
+    void CardFlyInto(float targetX,float duration=0.6f,float delay=1f)
     {
         // Attacking is only allowed once the fly-in tween completes.
-        _root.DOLocalMoveX(offset, duration).SetDelay(delay).OnComplete(()=> {
+        _root.DOLocalMoveX(targetX, duration).SetDelay(delay).OnComplete(()=> {
             GameManager.S._isStartAttack = true;
         });
     }

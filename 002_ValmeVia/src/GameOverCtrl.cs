@@ -160,19 +160,19 @@ public class GameOverCtrl : MonoBehaviour {
         if (ProtoManager.Instance.IsSingleGame()) {
             // 新手引导奖励
             List<Item> newbieItems = new List<Item>();
-            Item i1 = new Item();
-            i1.itemID = 10001;
-            i1.count = 100;
-            Item i2 = new Item();
-            i2.itemID = 1002;
-            i2.count = 2;
-            Item i3 = new Item();
-            i3.itemID = 1004;
-            i3.count = 2;
+            Item coinItem = new Item();
+            coinItem.itemID = (uint)ItemID.Coin;
+            coinItem.count = 100;
+            Item firstItem = new Item();
+            firstItem.itemID = 1002;
+            firstItem.count = 2;
+            Item secondItem = new Item();
+            secondItem.itemID = 1004;
+            secondItem.count = 2;
 
-            newbieItems.Add(i1);
-            newbieItems.Add(i2);
-            newbieItems.Add(i3);
+            newbieItems.Add(coinItem);
+            newbieItems.Add(firstItem);
+            newbieItems.Add(secondItem);
 
             // Offline games use fixed reward items, and closing the reward returns to the menu.
             ServerReward _serverReward = new ServerReward(RewardState.GAMEOVER, 101, null, newbieItems, 0, -1, -1, (ServerReward sr) => {
@@ -196,7 +196,7 @@ public class GameOverCtrl : MonoBehaviour {
                     GameManager.S.needGuide = false;
 
                     // 新手引导奖励
-                    ShowRewardDetails(gameOverState, new ServerReward(RewardState.NEWBIEGUIDE, 102, sc.roles, sc.items, -1, -1, -1, (ServerReward sr) => {
+                    ShowRewardDetails(gameOverState, new ServerReward(RewardState.NEWBIEGUIDE, ConstantSet.guideBoxId, sc.roles, sc.items, -1, -1, -1, (ServerReward sr) => {
                         // Items and roles are added only when the reward closes, not when the
                         // server replies.
                         RecordDatas.S.AddItemAndRoles(sc.items, sc.roles);
@@ -272,11 +272,11 @@ public class GameOverCtrl : MonoBehaviour {
         // The new sprite is loaded under a key built from the state. The old key is released
         // before the new one is stored, so the manager never holds two title sprites from this
         // screen.
-        Sprite spr2 = (Sprite)ResourceManager.S.GetNewResources(gameOverBgName, gameOverBgFile);
-        if (spr2 != null) {
+        Sprite titleSpr = (Sprite)ResourceManager.S.GetNewResources(gameOverBgName, gameOverBgFile);
+        if (titleSpr != null) {
             ResourceManager.S.DeleteResources<Sprite>(_titleKey, _titleImg.sprite);
-            if (_titleImg.sprite != spr2) {
-                _titleImg.sprite = spr2;
+            if (_titleImg.sprite != titleSpr) {
+                _titleImg.sprite = titleSpr;
                 _titleImg.SetNativeSize();
             }
             _titleKey = gameOverBgName;

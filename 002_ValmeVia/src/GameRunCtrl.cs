@@ -258,11 +258,11 @@ public class GameRunCtrl : MonoBehaviour
             _playerAIEnterEff.SetActive(false);
         }
         yield return 2;
-        GameObject eff1 = Resources.Load<GameObject>("Prefabs/particles/flikEff");
+        GameObject flipEff = Resources.Load<GameObject>("Prefabs/particles/flikEff");
         yield return 1;
         if (_flipEff == null)
         {
-            _flipEff = GameObject.Instantiate<GameObject>(eff1);
+            _flipEff = GameObject.Instantiate<GameObject>(flipEff);
             _flipEff.transform.SetParent(_effectRoot);
             GameTools.S.ResetTransform(_flipEff);
             _flipEff.SetActive(false);
@@ -821,7 +821,7 @@ public class GameRunCtrl : MonoBehaviour
             if (temp.magnitude > 10.0f)
             {
                 float num = temp.magnitude / _pointSize;
-                Vector3 dir = (num > 6.0f ? 6.0f : num) / 7.5f * Vector3.one;
+                Vector3 pointScale = (num > 6.0f ? 6.0f : num) / 7.5f * Vector3.one;
                 // Dot scale grows with drag length measured in dot widths, capped at 6 widths. For
                 // example, a 320-unit drag with 32-unit dots gives 10, capped to 6, so each dot is
                 // scaled by 6 / 7.5 = 0.8 and the last dot by 1.04.
@@ -846,9 +846,9 @@ public class GameRunCtrl : MonoBehaviour
                     // 1/6 … 6/6. The guide therefore starts at the weapon, not where the finger
                     // went down, and has the drag's length.
                     _pointAngle[i].transform.localPosition = startPointT + temp * i / 6.0f;
-                    _pointAngle[i].transform.localScale = dir;
+                    _pointAngle[i].transform.localScale = pointScale;
                 }
-                _pointAngle[6].transform.localScale = dir * 1.3f;
+                _pointAngle[6].transform.localScale = pointScale * 1.3f;
                 ShowAnglePower((int)angleUp, (int)temp.magnitude);
             }
         }

@@ -46,7 +46,7 @@ public class LoadingBox
             return false;
         }
         GameObject prefab = Resources.Load("Prefabs/UIItem/LoadingBox") as GameObject;
-        GameObject obj = MonoBehaviour.Instantiate(prefab) as GameObject;
+        GameObject obj = MonoBehaviour.Instantiate(prefab);
         obj.transform.SetParent(canvasObj.transform);
         obj.transform.localPosition = new Vector3(x, y, -5000);
         obj.transform.localEulerAngles = Vector3.zero;

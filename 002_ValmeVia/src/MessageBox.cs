@@ -78,7 +78,7 @@ public class MessageBox
             return false;
         }
         GameObject prefab = Resources.Load("Prefabs/UIItem/MessageBox") as GameObject;
-        GameObject obj = MonoBehaviour.Instantiate(prefab) as GameObject;
+        GameObject obj = MonoBehaviour.Instantiate(prefab);
         obj.transform.SetParent(canvasObj.transform);
         obj.transform.localPosition = new Vector3(0, 0, -5000);
         obj.transform.localEulerAngles = Vector3.zero;

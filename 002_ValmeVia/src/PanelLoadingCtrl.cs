@@ -136,15 +136,15 @@ public class PanelLoadingCtrl : MonoBehaviour
         _playerIds.Clear();
         // Picks three distinct role ids, so the stall needs at least three roles or indexing
         // fails.
-        int _index = temp[Random.Range(0, temp.Count)];
-        _playerIds.Add(_index);
-        temp.Remove(_index);
-        int _index2 = temp[Random.Range(0, temp.Count)];
-        _playerIds.Add(_index2);
-        temp.Remove(_index2);
-        int _index3 = temp[Random.Range(0, temp.Count)];
-        _playerIds.Add(_index3);
-        temp.Remove(_index3);
+        int firstRoleId = temp[Random.Range(0, temp.Count)];
+        _playerIds.Add(firstRoleId);
+        temp.Remove(firstRoleId);
+        int secondRoleId = temp[Random.Range(0, temp.Count)];
+        _playerIds.Add(secondRoleId);
+        temp.Remove(secondRoleId);
+        int thirdRoleId = temp[Random.Range(0, temp.Count)];
+        _playerIds.Add(thirdRoleId);
+        temp.Remove(thirdRoleId);
         temp.Clear();
         temp = null;
         if (GameManager.S.gamemode == GameMode.PVP)
@@ -236,14 +236,14 @@ public class PanelLoadingCtrl : MonoBehaviour
                 for (int i = 0; i < _num; i++)
                 {
                     string path = DataManager._playerPropertyList[ids[i]].headImgPath;
-                    string _one = "sprite_icon" + path;
-                    Sprite sprite = (Sprite)ResourceManager.S.GetNewResources(_one, path);
+                    string iconKey = "sprite_icon" + path;
+                    Sprite sprite = (Sprite)ResourceManager.S.GetNewResources(iconKey, path);
                     if (sprite != null)
                     {
                         // 先清除之前的数据
                         ResourceManager.S.DeleteResources<Image>(playerInfo.iconKey[i], playerInfo.icons[i], false);
                         playerInfo.icons[i].sprite = sprite;
-                        playerInfo.iconKey[i] = _one;
+                        playerInfo.iconKey[i] = iconKey;
                     }
                 }
             }

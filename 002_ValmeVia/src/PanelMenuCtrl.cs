@@ -173,10 +173,10 @@ public class PanelMenuCtrl : MonoBehaviour
 	/// randomAccountValue.
 	/// </summary>
 	private void GetAccount(){
-		ProtoManager.Instance.Send201((SCGetTownServerInfo_0x0202 sc2) => {
+		ProtoManager.Instance.Send201((SCGetTownServerInfo_0x0202 sc) => {
 			ProtoManager.Instance.onTimeOut = null;
-			serverIp = sc2.server_ip;
-			serverPort = (int)sc2.server_port;
+			serverIp = sc.server_ip;
+			serverPort = (int)sc.server_port;
 			finishLoadingAccount = true;
 		});
 	}
@@ -267,8 +267,8 @@ public class PanelMenuCtrl : MonoBehaviour
         bar.fillAmount = loadingBfb;
 
         // Maps fill 0..1 to x -328..328; e.g. 0.75 gives 164.
-        float _swordY = loadingBfb * 656 - 328;
-        sword.GetComponent<RectTransform>().anchoredPosition = new Vector2(_swordY,-270);
+        float swordX = loadingBfb * 656 - 328;
+        sword.GetComponent<RectTransform>().anchoredPosition = new Vector2(swordX,-270);
         if (loadingBfb > 0.95f)
         {
             sword.gameObject.SetActive(false);
@@ -305,11 +305,11 @@ public class PanelMenuCtrl : MonoBehaviour
         int days = day == DayOfWeek.Sunday ? 1 : 8 - (int)day;
         DateTime weekDate = new DateTime(currDate.Year, currDate.Month, currDate.Day).AddDays(days);
         Debuger._i("endWeekTime " + weekDate);
-        uint date1 = (uint)RecordDatas.S.GetUintTime(nextDate);
-        uint date2 = (uint)RecordDatas.S.GetUintTime(weekDate);
+        uint dayEndTime = (uint)RecordDatas.S.GetUintTime(nextDate);
+        uint weekEndTime = (uint)RecordDatas.S.GetUintTime(weekDate);
 
         // Sends the end of today and end of this week as uint times.
-        ProtoManager.Instance.SendHeartBeat(date1, date2);
+        ProtoManager.Instance.SendHeartBeat(dayEndTime, weekEndTime);
 
         ProtoManager.Instance.Send3025((sc3025) => { GetConfigSuccess(sc3025); });
     }

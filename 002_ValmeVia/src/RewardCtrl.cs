@@ -134,13 +134,13 @@ public class RewardCtrl : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Animates reward at index count, then moves it aside and recurses to the next one. onFinish
+	/// Animates the reward at index, then moves it aside and recurses to the next one. onFinish
 	/// runs only after the last reward.
 	/// </summary>
-	void ShowReward(int count,System.Action onFinish)
+	void ShowReward(int index,System.Action onFinish)
 	{
 		AudioManager.S.PlayAudio("audio_UI_fightAfterAccount", 0);
-		Transform showTrans = rewardTransList[count];
+		Transform showTrans = rewardTransList[index];
 		Vector3 showScale = Vector3.one;
 
 		showTrans.localScale = Vector3.zero;
@@ -158,19 +158,19 @@ public class RewardCtrl : MonoBehaviour {
 		sequence.Append(showTrans.DOScale(showScale *0.9f, 0.2f));
 		sequence.Append(showTrans.DOScale(showScale, 0.1f));
 		sequence.AppendCallback(()=>{
-			if (count == rewardTransList.Count - 1)
+			if (index == rewardTransList.Count - 1)
 			{
 				onFinish();
 			}
 			else
 			{
-				Sequence sequence1 = DOTween.Sequence();
+				Sequence moveSeq = DOTween.Sequence();
 				// The first reward goes to showPos[1] and every later one to showPos[2], so
 				// showPos needs at least three entries.
-				sequence1.Append(showTrans.DOLocalMove(showPos[count == 0 ? 1 : 2], 0.3f).SetEase(Ease.InOutCirc));
-				sequence1.Join(showTrans.DOScale(showScale * 0.7f, 0.3f));
-				sequence1.AppendCallback(()=>{
-					ShowReward(count + 1,onFinish);
+				moveSeq.Append(showTrans.DOLocalMove(showPos[index == 0 ? 1 : 2], 0.3f).SetEase(Ease.InOutCirc));
+				moveSeq.Join(showTrans.DOScale(showScale * 0.7f, 0.3f));
+				moveSeq.AppendCallback(()=>{
+					ShowReward(index + 1,onFinish);
 				});
 			}
 		});
@@ -236,8 +236,8 @@ public class RewardCtrl : MonoBehaviour {
 				break;
 			case RewardState.KILLTASK:
 				adType = ADType.renwushuangbei;
-				int index = RecordDatas.S.GetValueByKey(KnifeKeyProto.Key.KEY_KILL_PLAYER_TASK_KILL_STATE);
-				PPManager.SendGA("ga_double_ad_task_head_" + 3 * index);
+				int killState = RecordDatas.S.GetValueByKey(KnifeKeyProto.Key.KEY_KILL_PLAYER_TASK_KILL_STATE);
+				PPManager.SendGA("ga_double_ad_task_head_" + 3 * killState);
 				break;
 			default:
 				adType = ADType.jiesuan;
@@ -298,7 +298,7 @@ public class RewardCtrl : MonoBehaviour {
 			SCGetBattleGift_0x3005 sc = new SCGetBattleGift_0x3005();
 			Item coinItem = new Item()
 			{
-				itemID = 10001,
+				itemID = (uint)ItemID.Coin,
 				count = (uint)(adNum == 1 ? 100 : 200),
 			};
 			Item firstItem = new Item()
@@ -488,7 +488,7 @@ public class RewardCtrl : MonoBehaviour {
 	/// </summary>
 	private Transform CreateRole(int roleId,int count)
 	{
-		GameObject role = GameObject.Instantiate(rolePrefab, this.transform) as GameObject;
+		GameObject role = GameObject.Instantiate(rolePrefab, this.transform);
 		role.transform.localPosition = showPos[0];
 		role.transform.SetParent(_itemRoot);
 		RewardRole rewardRole = role.GetComponent<RewardRole>();
@@ -505,7 +505,7 @@ public class RewardCtrl : MonoBehaviour {
 
 	private Transform CreateFragment(int fragmentId,int count)
 	{
-		GameObject fragment = GameObject.Instantiate(fragmentPrefab, this.transform) as GameObject;
+		GameObject fragment = GameObject.Instantiate(fragmentPrefab, this.transform);
 		fragment.transform.localPosition = showPos[0];
 		fragment.transform.SetParent(_itemRoot);
 		RewardFragment rewardFragment = fragment.GetComponent<RewardFragment>();
@@ -522,7 +522,7 @@ public class RewardCtrl : MonoBehaviour {
 
 	private Transform CreateCoin(int count)
 	{
-		GameObject coin = GameObject.Instantiate(coinPrefab, this.transform) as GameObject;
+		GameObject coin = GameObject.Instantiate(coinPrefab, this.transform);
 		coin.transform.localPosition = showPos[0];
 		coin.transform.SetParent(_itemRoot);
 		RewardCoin rewardCoin = coin.GetComponent<RewardCoin>();

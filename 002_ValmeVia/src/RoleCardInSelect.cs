@@ -91,13 +91,12 @@ public class RoleCardInSelect : RoleCardBase
         if (rectTransform == false)
             return;
 
-        var rt = rectTransform;
         Vector3 globalMousePos;
         // The pointer is projected onto the card's plane; if the ray misses that plane, the card
         // stays where it is.
         if (RectTransformUtility.ScreenPointToWorldPointInRectangle(rectTransform, eventData.position, eventData.pressEventCamera, out globalMousePos))
         {
-            rt.position = globalMousePos;
+            rectTransform.position = globalMousePos;
         }
     }
 }

@@ -144,26 +144,26 @@ public class SawCtrl : MonoBehaviour {
     /// </summary>
     private void PlayPanelAnimation()
     {
-        DG.Tweening.Sequence tempASeqPanel = DOTween.Sequence();
-        tempASeqPanel.Append(upPanelTrans.DOLocalMoveY(21, 0.3f).SetEase( Ease.InCirc));
-        tempASeqPanel.Join(downPanelTrans.DOLocalMoveY(21, 0.3f).SetEase(Ease.InCirc));
+        DG.Tweening.Sequence panelSeq = DOTween.Sequence();
+        panelSeq.Append(upPanelTrans.DOLocalMoveY(21, 0.3f).SetEase( Ease.InCirc));
+        panelSeq.Join(downPanelTrans.DOLocalMoveY(21, 0.3f).SetEase(Ease.InCirc));
 
-        tempASeqPanel.Append(upPanelTrans.DOLocalMoveY(50, 0.2f).SetEase( Ease.InOutBack));
-        tempASeqPanel.Join(downPanelTrans.DOLocalMoveY(-10, 0.2f).SetEase(Ease.InOutBack));
+        panelSeq.Append(upPanelTrans.DOLocalMoveY(50, 0.2f).SetEase( Ease.InOutBack));
+        panelSeq.Join(downPanelTrans.DOLocalMoveY(-10, 0.2f).SetEase(Ease.InOutBack));
 
-        tempASeqPanel.Append(upPanelTrans.DOLocalMoveY(21, 0.25f).SetEase(Ease.OutBack));
-        tempASeqPanel.Join(downPanelTrans.DOLocalMoveY(21, 0.25f).SetEase(Ease.OutBack));
+        panelSeq.Append(upPanelTrans.DOLocalMoveY(21, 0.25f).SetEase(Ease.OutBack));
+        panelSeq.Join(downPanelTrans.DOLocalMoveY(21, 0.25f).SetEase(Ease.OutBack));
     }
 
     private void PlayButtonAnimation(Action onFinish)
     {
-        DG.Tweening.Sequence tempASeqButton = DOTween.Sequence();
+        DG.Tweening.Sequence buttonSeq = DOTween.Sequence();
         // The 0.3 s delay lets the panels finish their first drop before the buttons slide in.
-        tempASeqButton.AppendInterval(0.3f);
-        tempASeqButton.Append(backBtnTrans.DOAnchorPosX(42, 0.3f, false));
-        tempASeqButton.Join(goBtnTrans.DOAnchorPosX(-117, 0.3f, false));
-        tempASeqButton.Join(goldTrans.DOAnchorPosX(-266, 0.3f, false));
-        tempASeqButton.AppendCallback(() => {
+        buttonSeq.AppendInterval(0.3f);
+        buttonSeq.Append(backBtnTrans.DOAnchorPosX(42, 0.3f, false));
+        buttonSeq.Join(goBtnTrans.DOAnchorPosX(-117, 0.3f, false));
+        buttonSeq.Join(goldTrans.DOAnchorPosX(-266, 0.3f, false));
+        buttonSeq.AppendCallback(() => {
             onFinish();
         });
     }

@@ -134,14 +134,14 @@ public class SelectRoleCtrl : MonoBehaviour
         seq.Join(downPanelTrans.DOLocalMoveY(0, 0.25f).SetEase(Ease.OutBack));
         seq.AppendCallback(() => { EventManager.S.dispatchEvent("KEY_HIDE_PANELPVP", ""); });
 
-        Sequence seq2 = DOTween.Sequence();
-        seq2.SetDelay(0.1f);
-        seq2.Append(leftArrowTrans.DOLocalMoveX(-614, 0.3f).SetEase(Ease.InCirc));
-        seq2.Join(rightArrowTrans.DOLocalMoveX(614, 0.3f).SetEase(Ease.InCirc));
-        seq2.Append(leftArrowTrans.DOLocalMoveX(-644, 0.2f).SetEase(Ease.InOutBack));
-        seq2.Join(rightArrowTrans.DOLocalMoveX(644, 0.2f).SetEase(Ease.InOutBack));
+        Sequence arrowSeq = DOTween.Sequence();
+        arrowSeq.SetDelay(0.1f);
+        arrowSeq.Append(leftArrowTrans.DOLocalMoveX(-614, 0.3f).SetEase(Ease.InCirc));
+        arrowSeq.Join(rightArrowTrans.DOLocalMoveX(614, 0.3f).SetEase(Ease.InCirc));
+        arrowSeq.Append(leftArrowTrans.DOLocalMoveX(-644, 0.2f).SetEase(Ease.InOutBack));
+        arrowSeq.Join(rightArrowTrans.DOLocalMoveX(644, 0.2f).SetEase(Ease.InOutBack));
         // The list is built only after the arrows land, 0.1 s delay plus 0.5 s of arrow motion.
-        seq2.AppendCallback(() => { InitAvailableCards(); PlayButtonAnimation(); });
+        arrowSeq.AppendCallback(() => { InitAvailableCards(); PlayButtonAnimation(); });
     }
 
     private void PlayButtonAnimation()

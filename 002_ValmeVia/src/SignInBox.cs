@@ -72,10 +72,10 @@ public class SignInBox : SignInItem
         // Waits for the 0.5 s check-mark fade before showing the box.
         yield return new WaitForSeconds(0.5f);
 
-        ServerBox serverBox = new ServerBox(102, () => {
+        ServerBox serverBox = new ServerBox(ConstantSet.signInBoxId, () => {
            
             UIManager.S.PushPanel(ValmeVia.Framework.EnumSet.UIPanelType.RewardPanel);
-            EventManager.S.dispatchEvent("reward", "reward", new ServerReward(RewardState.SIGNIN, 102, null, items, -1, -1, -1, (ServerReward sr) => {
+            EventManager.S.dispatchEvent("reward", "reward", new ServerReward(RewardState.SIGNIN, ConstantSet.signInBoxId, null, items, -1, -1, -1, (ServerReward sr) => {
 
                 if (onAnimFinish != null)
                 {

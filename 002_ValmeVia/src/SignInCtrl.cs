@@ -58,13 +58,13 @@ public class SignInCtrl : MonoBehaviour
         {
             if (ProtoManager.Instance.IsConnected())
             {
-                ProtoManager.Instance.Send3008((int)RecordDatas.S.GetCurrentSignInCount(), (SCSetActivity_0x3008 sc) =>
+                ProtoManager.Instance.Send3008(RecordDatas.S.GetCurrentSignInCount(), (SCSetActivity_0x3008 sc) =>
                 {
                     RecordDatas.S.AddItemAndRoles(sc.items, sc.roles);
 
                     // serverReward stays null when the panel closes without a server claim, and
                     // that null is what gets dispatched.
-                    serverReward = new ServerReward(RewardState.SIGNIN, 102, sc.roles, sc.items, -1, -1, -1, null);
+                    serverReward = new ServerReward(RewardState.SIGNIN, ConstantSet.signInBoxId, sc.roles, sc.items, -1, -1, -1, null);
 
                     Exit();
                 });

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ValmeVia.Framework;
+using ValmeVia.Framework.EnumSet;
 using DG.Tweening;
 using DG;
 using System.Collections.Generic;
@@ -87,7 +88,7 @@ public class SignInItem : MonoBehaviour {
                     });
                 }
                 // Only the reward under key 10001 is shown; if that key is missing, coin stays 0.
-                rewardDict.TryGetValue(10001, out coin);
+                rewardDict.TryGetValue((int)ItemID.Coin, out coin);
                 this.rewardCoin.SetCoin(coin);
                 this.getDayTxt.text = dayIndex.ToString();
                 break;
@@ -95,7 +96,7 @@ public class SignInItem : MonoBehaviour {
                 this.notGetTrans.gameObject.SetActive(false);
                 this.getDayTxt.text = dayIndex.ToString();
                 this.gouImg.gameObject.SetActive(true);
-                rewardDict.TryGetValue(10001, out coin);
+                rewardDict.TryGetValue((int)ItemID.Coin, out coin);
                 this.rewardCoin.SetCoin(coin);
                 break;
         }

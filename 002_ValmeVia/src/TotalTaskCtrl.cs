@@ -109,7 +109,7 @@ public class TotalTaskCtrl : MonoBehaviour {
     /// </summary>
     private void OnResetActivity(int pos) {
         // When a refresh has already been used this only shows a notice.
-        if (RecordDatas.S.GetValueByKey(Key.KEY_RESET_ACTIVITY_NUM) >= 1) {
+        if (RecordDatas.S.GetValueByKey(Key.KEY_RESET_ACTIVITY_NUM) >= ConstantSet.MAXRESETACTIVITYNUM) {
             MessageBox msg = new MessageBox();
             msg.CreateOneButtonBox(1005, 1008);
             return;

@@ -125,7 +125,7 @@ public class TotalTaskItem : MonoBehaviour {
 
         this.onResetActivity = _onResetActivity;
         // Only one refresh is allowed; the button hides once the stored count reaches 1.
-        resetBtnObj.SetActive(RecordDatas.S.GetValueByKey(Key.KEY_RESET_ACTIVITY_NUM) < 1);
+        resetBtnObj.SetActive(RecordDatas.S.GetValueByKey(Key.KEY_RESET_ACTIVITY_NUM) < ConstantSet.MAXRESETACTIVITYNUM);
     }
 
     public void SetFinishState(int _id, int _pos, uint nextMissionTime) {
@@ -140,7 +140,7 @@ public class TotalTaskItem : MonoBehaviour {
     }
 
     public void UpdateRefreshBtnState() {
-        resetBtnObj.SetActive(RecordDatas.S.GetValueByKey(Key.KEY_RESET_ACTIVITY_NUM) < 1);
+        resetBtnObj.SetActive(RecordDatas.S.GetValueByKey(Key.KEY_RESET_ACTIVITY_NUM) < ConstantSet.MAXRESETACTIVITYNUM);
     }
 
     public int GetId() {

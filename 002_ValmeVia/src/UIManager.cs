@@ -20,8 +20,7 @@ public class UIPanelInfo : ISerializationCallbackReceiver
     {
         // Enum.Parse is case-sensitive and throws on a name that is not a UIPanelType, so one bad
         // entry stops the whole config from loading.
-        UIPanelType type = (UIPanelType)Enum.Parse(typeof(UIPanelType), panelTypeString);
-        panelType = type;
+        panelType = (UIPanelType)Enum.Parse(typeof(UIPanelType), panelTypeString);
     }
 
     //序列化之前会调用此方法
@@ -145,8 +144,8 @@ public class UIManager
             return;
         }
 
-        BasePanel topPanel2 = _panelStack.Peek();
-        topPanel2.OnResume();
+        BasePanel newTopPanel = _panelStack.Peek();
+        newTopPanel.OnResume();
     }
 
     private BasePanel GetPanel(UIPanelType panelType)
@@ -160,7 +159,7 @@ public class UIManager
         {
             string path = _panelPathDict.TryGet(panelType);
             GameObject panelPrefab = Resources.Load(path) as GameObject;
-            GameObject panelObj = GameObject.Instantiate(panelPrefab) as GameObject;
+            GameObject panelObj = GameObject.Instantiate(panelPrefab);
             // Passing false keeps the prefab's local layout under the canvas. Each type is
             // instantiated once and then reused from _panelDict, or instantiated again in place of
             // a destroyed one.
@@ -184,14 +183,14 @@ public class UIManager
     {
         _panelPathDict = new Dictionary<UIPanelType, string>();
 
-        TextAsset testText = Resources.Load<TextAsset>("ConfigFile/panels");
-        UIPanelTypeJson jsonObject = JsonUtility.FromJson<UIPanelTypeJson>(testText.text);
+        TextAsset panelsText = Resources.Load<TextAsset>("ConfigFile/panels");
+        UIPanelTypeJson jsonObject = JsonUtility.FromJson<UIPanelTypeJson>(panelsText.text);
         foreach (var item in jsonObject.infoList)
         {
             // Add throws on a duplicate panelType in the config.
             _panelPathDict.Add(item.panelType, item.path);
         }
-        testText = null;
+        panelsText = null;
 
     }
 }

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using RecordDataManager = ValmeVia.Framework.RecordDatas;
+using ValmeVia.Framework;
 using ValmeVia.Framework.PropertySet;
 using DG.Tweening;
 using ValmeVia.Framework.EnumSet;
@@ -268,9 +269,9 @@ public class UpgradeRoleCtrl : MonoBehaviour
         }
         // Seven cards fit without widening; each extra card adds cardSpacing to the right edge,
         // e.g. 10 cards widen content by 3 × 191 = 573.
-        if(sortList.Count > 7)
+        if(sortList.Count > showCardCount)
         {
-            AdjustContent(0, cardSpacing * (sortList.Count- 7), false);
+            AdjustContent(0, cardSpacing * (sortList.Count- showCardCount), false);
         }
     }
 
@@ -590,7 +591,7 @@ public class UpgradeRoleCtrl : MonoBehaviour
             if(needCoin > RecordDataManager.S.GetGoldNum())
             {
                 //赢得更多金币,每日限五次
-                if(RecordDataManager.S.GetValueByKey(Key.KEY_ADVE_NUM_LIMIT_FOR_GET_GOLD) >= 5)
+                if(RecordDataManager.S.GetValueByKey(Key.KEY_ADVE_NUM_LIMIT_FOR_GET_GOLD) >= ConstantSet.MAXCOINADNUM)
                 {
                     //今日影片已观看五次！
                     MessageBox ms = new MessageBox();
@@ -636,7 +637,7 @@ public class UpgradeRoleCtrl : MonoBehaviour
                     // level 3 gives a reply with level 4.
                     sc.level = (uint)(RecordDataManager.S.GetRoleLevel(currentSelectedRoleCard.GetRoleId()) + 1);
                     Item item = new Item();
-                    item.itemID = 10001;
+                    item.itemID = (uint)ItemID.Coin;
                     item.count = (uint)RecordDataManager.S.GetRoleLevelUpCoin(currentSelectedRoleCard.GetRoleId());
                     sc.delItems.Add(item);
                     UpgradeRoleSuccess(sc);
@@ -767,7 +768,7 @@ public class UpgradeRoleCtrl : MonoBehaviour
     {
         AudioManager.S.PlayAudio("audio_UI_click");
         // Unlock-by-ad views are capped at 20 per the stored key.
-        if(RecordDataManager.S.GetValueByKey(Key.KEY_ADVE_NUM_FOR_UNLOCK_PLAYER) >= 20)
+        if(RecordDataManager.S.GetValueByKey(Key.KEY_ADVE_NUM_FOR_UNLOCK_PLAYER) >= ConstantSet.MAXROLEADSNUM)
         {
             MessageBox ms = new MessageBox();
             //今日影片已观看20次
